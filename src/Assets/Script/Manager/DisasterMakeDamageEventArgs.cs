@@ -1,0 +1,9 @@
+using System;
+
+namespace Assets.Script.Manager
+{
+    /// <summary>A disaster made damage.</summary>
+    public class DisasterMakeDamageEventArgs : EventArgs
+    {
+    }
+}

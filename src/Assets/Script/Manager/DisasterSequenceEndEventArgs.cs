@@ -1,0 +1,9 @@
+using System;
+
+namespace Assets.Script.Manager
+{
+    /// <summary>A disaster chain finished.</summary>
+    public class DisasterSequenceEndEventArgs : EventArgs
+    {
+    }
+}

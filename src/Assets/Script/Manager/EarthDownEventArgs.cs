@@ -1,0 +1,9 @@
+using System;
+
+namespace Assets.Script.Manager
+{
+    /// <summary>Pointer pressed on the globe.</summary>
+    public class EarthDownEventArgs : EventArgs
+    {
+    }
+}

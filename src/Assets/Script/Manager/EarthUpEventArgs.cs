@@ -1,0 +1,9 @@
+using System;
+
+namespace Assets.Script.Manager
+{
+    /// <summary>Pointer released on the globe.</summary>
+    public class EarthUpEventArgs : EventArgs
+    {
+    }
+}

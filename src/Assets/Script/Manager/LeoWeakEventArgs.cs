@@ -1,0 +1,9 @@
+using System;
+
+namespace Assets.Script.Manager
+{
+    /// <summary>Leo was weakened.</summary>
+    public class LeoWeakEventArgs : EventArgs
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Assets.Script.Manager
+{
+    /// <summary>A click on the UI.</summary>
+    public class UIClickEventArgs : EventArgs
+    {
+    }
+}
