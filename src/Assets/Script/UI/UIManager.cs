@@ -1,0 +1,64 @@
+using System.Collections.Generic;
+using Assets.Script.Manager;
+using UnityEngine;
+
+namespace Assets.Script.UI
+{
+    /// <summary>The in-game scene's UI manager: in-game panels, stop-time rule, music connection.</summary>
+    public class UIManager : UIManagerBase
+    {
+        public static UIManager Instance;
+
+        public string Loc_Start_Hint_1 = "LOC_UI_Start_Hint_1";
+        public string Loc_Start_Hint_2 = "LOC_UI_Start_Hint_2";
+
+        /// <summary>Guards a save-and-quit or language change in progress.</summary>
+        public bool IsProcessing { get; set; }
+
+        void Awake()
+        {
+            if (Instance != null && Instance != this)
+            {
+                Destroy(gameObject);
+                return;
+            }
+            Instance = this;
+        }
+
+        public void Initialize()
+        {
+            allSpawnedPanelList = new Dictionary<UIPanelType, UIPanelBase>();
+            activedPanelList = new List<UIPanelBase>();
+            GameObject ui = GameObject.Find("UI") ?? new GameObject("UI");
+            UIRoot = ui.transform;
+            UICamera = UIRoot.GetComponentInChildren<Camera>();
+        }
+
+        public void Reset()
+        {
+            IsProcessing = false;
+        }
+
+        /// <summary>True while an open panel needs game time stopped.</summary>
+        public bool NeedStopTime()
+        {
+            return activedPanelList.Exists(p => p != null && p.gameObject.activeSelf && p.GetTimeType() == UITimeType.StopGame);
+        }
+
+        /// <summary>The in-game music of the current game phase.</summary>
+        public SoundConnection GetSoundConnection
+        {
+            get { return new SoundConnection("mus_phase" + (int)WorldManager.Instance.CurrentGamePhase); }
+        }
+
+        /// <summary>Hides the game controls until the start region is chosen.</summary>
+        public static void ShowHideUIForGameStart(bool show)
+        {
+            Panel_InGameHUD hud = Instance.GetPanel(UIPanelType.InGame_HUD) as Panel_InGameHUD;
+            if (hud != null)
+            {
+                hud.ShowGameControls(show);
+            }
+        }
+    }
+}
