@@ -19,7 +19,7 @@ namespace UnityEngine
         public static Object Load(string path, Type systemTypeInstance)
         {
             var type = systemTypeInstance ?? typeof(Object);
-            var key = (path.ToLowerInvariant(), type);
+            var key = (Application.dataPath + "|" + path.ToLowerInvariant(), type);
             if (s_loaded.TryGetValue(key, out var asset) && asset) return asset;
             if (type.IsAssignableFrom(typeof(TextAsset)))
             {
