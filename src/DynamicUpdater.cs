@@ -9,6 +9,7 @@ using Assets.Script.Manager.General;
 using Assets.Script.Plugin.Utilities;
 using Assets.Script.UI;
 using SevenZip.Compression.LZMA;
+using Decoder = SevenZip.Compression.LZMA.Decoder;
 using UnityEngine;
 using Application = UnityEngine.Application;
 
@@ -23,10 +24,10 @@ public class DynamicUpdater : Singleton<DynamicUpdater>
     public static string s_platform = "android";
     public static string s_versionType = "live";
     /// <summary>
-    /// Built once when the instance is constructed; later changes to s_platform or s_versionType do
-    /// not reach it.
+    /// Built once when the instance is constructed from the "UpdateAddress" setting; later changes to
+    /// s_platform or s_versionType do not reach it.
     /// </summary>
-    string m_updateAddress = string.Format("https://updates.example/{0}/{1}", s_versionType, s_platform);
+    string m_updateAddress = string.Format(PlayerPrefs.GetString("UpdateAddress", "https://updates.example") + "/{0}/{1}", s_versionType, s_platform);
 
 
     public Version AppVersion;
