@@ -1,10 +1,12 @@
+using System;
 using System.Collections.Generic;
 using Assets.Script.Manager;
+using Assets.Script.Manager.General;
 using UnityEngine;
 
 namespace Assets.Script.UI
 {
-    /// <summary>The in-game scene's UI manager: in-game panels, stop-time rule, music connection.</summary>
+    /// <summary>The in-game scene's UI manager: the scenario's panel variants, music connection, start-of-game UI.</summary>
     public class UIManager : UIManagerBase
     {
         public static UIManager Instance;
@@ -39,10 +41,14 @@ namespace Assets.Script.UI
             IsProcessing = false;
         }
 
-        /// <summary>True while an open panel needs game time stopped.</summary>
-        public bool NeedStopTime()
+        /// <summary>The scenario's variant of a panel class when there is one (Panel_NewsHint_Scenario1, ..._Tutorial).</summary>
+        protected override Type GetPanelClass(UIPanelType type)
         {
-            return activedPanelList.Exists(p => p != null && p.gameObject.activeSelf && p.GetTimeType() == UITimeType.StopGame);
+            Type panel = base.GetPanelClass(type);
+            EScenarioType scenario = ScenarioManager.Instance.CurrentScenarioType;
+            string suffix = scenario == EScenarioType.TUTORIAL ? "_Tutorial" : "_Scenario" + (int)scenario;
+            Type variant = panel.Assembly.GetType(panel.FullName + suffix);
+            return variant != null && panel.IsAssignableFrom(variant) ? variant : panel;
         }
 
         /// <summary>The in-game music of the current game phase.</summary>
