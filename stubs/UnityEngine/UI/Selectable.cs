@@ -1,0 +1,45 @@
+// Stand-in for UnityEngine.UI's selectables (the Unity engine is not available here): Selectable, Button and
+// InputField. A button calls its onClick listeners when onClick.Invoke() is called or it is clicked.
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class Selectable : UIBehaviour
+    {
+        public bool interactable { get; set; } = true;
+
+        /// <summary>The nearest active interactable selectable below this one, scored as Unity's automatic navigation.</summary>
+        public Selectable FindSelectableOnDown()
+        {
+            Selectable best = null; float bestScore = 0f;
+            foreach (var s in FindObjectsOfType<Selectable>())
+            {
+                if (s == this || !s.interactable) continue;
+                var d = s.transform.position - transform.position;
+                if (-d.y <= 0f) continue;
+                float score = -d.y / d.sqrMagnitude;
+                if (score > bestScore) { bestScore = score; best = s; }
+            }
+            return best;
+        }
+    }
+
+    public class Button : Selectable, IPointerClickHandler
+    {
+        public class ButtonClickedEvent : UnityEvent { }
+        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (isActiveAndEnabled && interactable) onClick.Invoke();
+        }
+    }
+
+    public class InputField : Selectable, IPointerClickHandler
+    {
+        public string text { get; set; } = "";
+
+        public virtual void OnPointerClick(PointerEventData eventData) => EventSystem.current?.SetSelectedGameObject(gameObject, eventData);
+    }
+}
