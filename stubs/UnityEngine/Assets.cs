@@ -16,6 +16,7 @@ namespace UnityEngine
     {
         public Texture2D() { }
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) { this.width = width; this.height = height; }
+        public void ReadPixels(Rect source, int destX, int destY) { }
         public void Apply() { }
         /// <summary>No pixels exist here, so the encoded image is empty.</summary>
         public byte[] EncodeToJPG() => new byte[0];
@@ -27,7 +28,10 @@ namespace UnityEngine
         public static void ReleaseTemporary(RenderTexture temp) { }
     }
 
-    public class Sprite : Object { }
+    public class Sprite : Object
+    {
+        public Rect rect { get; set; }
+    }
 
     public class Font : Object { }
 

@@ -7,6 +7,7 @@ namespace UnityEngine
     {
         public int sortingOrder { get; set; }
         public RenderMode renderMode { get; set; }
+        public Camera worldCamera { get; set; }
     }
 
     public sealed class CanvasGroup : Behaviour

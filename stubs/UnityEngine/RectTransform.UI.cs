@@ -5,6 +5,7 @@ namespace UnityEngine
     public partial class RectTransform
     {
         public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
+        public Rect rect => new Rect(-sizeDelta.x / 2f, -sizeDelta.y / 2f, sizeDelta.x, sizeDelta.y);
         public Vector2 anchoredPosition
         {
             get => new Vector2(localPosition.x, localPosition.y);
