@@ -1,9 +1,8 @@
 namespace Assets.Script.Plugin.Models
 {
-    /// <summary>One globe block (RegionId 0 = sea): a weight per landscape (property named after the camel-cased ELandscapeType) and its famine source block.</summary>
+    /// <summary>One globe block (id = region * 1000 + n; n = 9 is the region's sea block): a weight per landscape (property named after the camel-cased ELandscapeType) and its famine source block.</summary>
     public class BlockListStatic : FEBaseStaticModel, IConfigItem
     {
-        public int RegionId { get; set; }
         public int FamineSource { get; set; }
         public float Sea { get; set; }
         public float Crops { get; set; }
