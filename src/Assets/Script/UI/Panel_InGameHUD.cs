@@ -48,8 +48,8 @@ namespace Assets.Script.UI
         public Image precastTemperatureBar;
         public Image populationBar;
         public Image coolDownImage;
-        public CanvasGroup canvasGroup;
 
+        private CanvasGroup _canvasGroup;
         private bool _creatorReady;
         private bool _fading;
         private float _precastTemperature;
@@ -64,6 +64,7 @@ namespace Assets.Script.UI
 
         void Awake()
         {
+            _canvasGroup = gameObject.AddComponent<CanvasGroup>();
             foreach (string n in new[] { "ShinningAnim2C", "ShinningAnim4C", "ShinningAnim6C", "Arrow" })
             {
                 Child(themometerTrans, n).SetActive(false);
@@ -327,14 +328,14 @@ namespace Assets.Script.UI
         private IEnumerator Fade(float target)
         {
             _fading = true;
-            float start = canvasGroup.alpha;
+            float start = _canvasGroup.alpha;
             for (float t = 0f; t < 0.5f; t += Time.deltaTime)
             {
-                canvasGroup.alpha = Mathf.Lerp(start, target, t / 0.5f);
+                _canvasGroup.alpha = Mathf.Lerp(start, target, t / 0.5f);
                 yield return null;
             }
-            canvasGroup.alpha = target;
-            canvasGroup.blocksRaycasts = target > 0f;
+            _canvasGroup.alpha = target;
+            _canvasGroup.blocksRaycasts = target > 0f;
             _fading = false;
         }
         #endregion animations
