@@ -7,7 +7,8 @@ namespace Assets.Script.UI
 {
     /// <summary>
     /// Tutorial hint box. It shows the layouts queued in WorldManager.tutorialLayoutOrder (while
-    /// maxTutorialLayout allows any), one per click; with none queued it shows the general hint.
+    /// maxTutorialLayout allows any), one per click; with none queued it shows the disaster
+    /// placing hint, which closes once no disaster is selected.
     /// </summary>
     public class Panel_TutorialHint : UIPanelBase
     {
@@ -18,6 +19,8 @@ namespace Assets.Script.UI
 
         /// <summary>Set by a flow whose next queued layout needs one more unlock once this hint is dismissed.</summary>
         public bool UnlockNext { get; set; }
+
+        private bool _isPlaceHint;
 
         public override UIPanelType GetPanelType()
         {
@@ -31,9 +34,10 @@ namespace Assets.Script.UI
 
         public override void OnShowPanel()
         {
-            if (!ShowNextLayout())
+            _isPlaceHint = !ShowNextLayout();
+            if (_isPlaceHint)
             {
-                hintText.text = LocalizationManager.Instance.GetText("LOC_Tutorial_Hint_Default");
+                hintText.text = LocalizationManager.Instance.GetText("LOC_Hint_Content_PlaceDisaster");
             }
             isHideAnimPlayed = false;
             SoundManager.PlaySFX("hud_ingame_hint");
@@ -42,6 +46,15 @@ namespace Assets.Script.UI
         public override void OnHidePanel()
         {
             isHideAnimPlayed = true;
+        }
+
+        void Update()
+        {
+            Panel_InGameHUD hud = UIManager.Instance.GetPanel(UIPanelType.InGame_HUD) as Panel_InGameHUD;
+            if (_isPlaceHint && hud != null && !hud.uiDisaterCreator.IsButtonSelected())
+            {
+                OnClick();
+            }
         }
 
         private bool ShowNextLayout()
@@ -60,6 +73,7 @@ namespace Assets.Script.UI
         public void OnClick()
         {
             SoundManager.PlaySFX("hud_ingame_hintdown");
+            _isPlaceHint = false;
             if (!ShowNextLayout())
             {
                 isHideAnimPlayed = true;
