@@ -5,8 +5,9 @@ using UnityEngine;
 namespace Assets.Script.Manager
 {
     /// <summary>
-    /// Queues news popups and shows them one at a time once play has started: must-show items in
-    /// the news hint panel (paged with Next), the others in the small news banner.
+    /// Queues news popups and shows them one at a time once play has started and no panel stops
+    /// time: must-show items in the news hint panel (paged with Next), the others in the small
+    /// news banner.
     /// </summary>
     public class NewsManager : MonoBehaviour
     {
@@ -69,7 +70,7 @@ namespace Assets.Script.Manager
             if (PanelNewsList.Count == 0 || UIManager.Instance == null || WorldManager.Instance == null || TimeManager.Instance == null
                 || !WorldManager.Instance.StartRegionChoosed || WorldManager.Instance.IsSequenceStart
                 || TimeManager.Instance.GetGameState() == TimeManager.EGameState.GAME_END
-                || IsShowing(UIPanelType.InGame_NewsHint))
+                || UIManager.Instance.NeedStopTime())
             {
                 return;
             }
