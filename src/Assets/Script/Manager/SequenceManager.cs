@@ -1,13 +1,16 @@
+using System;
 using System.Collections.Generic;
+using Assets.Script.SaveLoad;
+using Assets.Script.Utilities;
 using UnityEngine;
 
 namespace Assets.Script.Manager
 {
     /// <summary>
     /// Story sequencer: holds the story flags and, as the game phase rises, queues the scripted
-    /// news that show the disaster button (phase 2) and melt the ice (phases 3 and 4).
+    /// news that show the disaster button (phase 2) and melt the ice (phases 3 and 4). Saved with the game.
     /// </summary>
-    public class SequenceManager : MonoBehaviour
+    public class SequenceManager : MonoBehaviour, ISerializableData
     {
         private static SequenceManager _instance;
         public static SequenceManager Instance
@@ -82,6 +85,31 @@ namespace Assets.Script.Manager
             news.lastTime = 10;
             news.objNames = new List<string>();
             NewsManager.Instance.PanelNewsList.Add(news);
+        }
+
+        /// <summary>"0" CCS tutorial happened, "1" disaster button shown, "2" names of the news already queued.</summary>
+        public Dictionary<string, object> Serialize(SerializationContext context)
+        {
+            var data = new Dictionary<string, object>();
+            data["0"] = IsCcsTutorialHappened;
+            data["1"] = IsDisasterButtonShow;
+            data["2"] = _queued.ConvertAll(t => (object)t.ToString());
+            return data;
+        }
+
+        public void Deserialize(SerializationContext context, CWDictionary<string, object> data)
+        {
+            IsCcsTutorialHappened = Convert.ToBoolean(data["0"]);
+            IsDisasterButtonShow = Convert.ToBoolean(data["1"]);
+            _queued.Clear();
+            var queued = data["2"] as List<object>;
+            if (queued != null)
+            {
+                foreach (object name in queued)
+                {
+                    _queued.Add((TutorialType)Enum.Parse(typeof(TutorialType), Convert.ToString(name)));
+                }
+            }
         }
     }
 }
