@@ -37,3 +37,4 @@ namespace Assets.Script.Achievements { }
 namespace AssemblyCSharp { }
 namespace Excalibur { }
 namespace Plugin.ContractModels { }
+namespace UnityEngine.Internal { }
