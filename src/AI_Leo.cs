@@ -54,7 +54,7 @@ public class AI_Leo : Agent {
 		}
 		
 		if (m_affectedRegionList.Count == 0) {
-			Debug.LogWarning("Can't find any region affected bad habits!");
+			UnityEngine.Debug.LogWarning("Can't find any region affected bad habits!");
 		}
 	}
 
@@ -250,7 +250,7 @@ public class AI_Leo : Agent {
 			}
 			else
 			{
-				Debug.LogError("Behavior tree data load failed! "+ btFilename);
+				UnityEngine.Debug.LogError("Behavior tree data load failed! "+ btFilename);
 			}
 		}
 

@@ -1,7 +1,6 @@
 // Namespaces that the first commit's files import but that hold none of their types: declared so the imports resolve.
 namespace Assets { }
 namespace Assets.Script.Skill.Atomic { }
-namespace Assets.Script.Enum { }
 namespace Assets.Script.World { }
 namespace Assets.Script.Scenario { }
 namespace Assets.Script.Plugin.DataMasterTool { }

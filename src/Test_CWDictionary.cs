@@ -1,3 +1,4 @@
+using UnityEngine;
 using System.Collections.Generic;
 using Assets.Script.Utilities;
 

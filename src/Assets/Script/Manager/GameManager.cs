@@ -101,7 +101,7 @@ namespace Assets.Script.Manager
             // Tutorial always uses the plain postfix. Other scenarios get one per difficulty, e.g.
             // NORMAL loads "Common/ScenarioInfo/Scenario1.INFO_D2.txt". An unknown difficulty logs
             // an error and passes resourcePath with no postfix.
-            if (ScenarioManager.Instance.CurrentScenarioType != ScenarioType.TUTORIAL)
+            if (ScenarioManager.Instance.CurrentScenarioType != EScenarioType.TUTORIAL)
             {
                 switch (ScenarioManager.Instance.Difficulty)
                 {

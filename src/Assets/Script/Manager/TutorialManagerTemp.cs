@@ -1,5 +1,4 @@
 using UnityEngine;
-using Assets.Script.Enum;
 using Assets.Script.Data;
 using UnityEngine.UI;
 using Assets.Script.Utilities;

@@ -1,5 +1,4 @@
 using Assets.Script.Data;
-using Assets.Script.Enum;
 using Assets.Script.Localization;
 using Assets.Script.Manager;
 using Assets.Script.Manager.General;

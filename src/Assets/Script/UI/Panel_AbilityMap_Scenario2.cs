@@ -8,7 +8,6 @@ using UnityEngine.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Assets.Script.Manager;
-using Assets.Script.Enum;
 using Assets.Script.Common.Logging;
 using Assets.Script.Scenario;
 using Assets.Script.Localization;
