@@ -38,6 +38,7 @@ namespace UnityEngine
     public class Shader : Object
     {
         static readonly List<string> s_ids = new List<string>();
+        public static int globalMaximumLOD { get; set; } = int.MaxValue;
         public static Shader Find(string name) => new Shader { name = name };
         public static int PropertyToID(string name)
         {
