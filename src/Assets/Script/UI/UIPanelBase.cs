@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace Assets.Script.UI
+{
+    /// <summary>Base of every panel: its type, its effect on game time, and what it does when shown and hidden.</summary>
+    public abstract class UIPanelBase : MonoBehaviour
+    {
+        public abstract UIPanelType GetPanelType();
+        public abstract UITimeType GetTimeType();
+        public abstract void OnShowPanel();
+        public abstract void OnHidePanel();
+    }
+}

@@ -1,0 +1,42 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace Assets.ServiceSocial
+{
+    /// <summary>Achievements on the active social platform.</summary>
+    public class AchievementMgr
+    {
+        private List<string> m_completed = new List<string>();
+
+        /// <summary>The ids completed so far; the platform's list is asked for and replaces it when it arrives.</summary>
+        public List<string> LoadAchievements()
+        {
+            Social.LoadAchievements(achievements =>
+            {
+                if (achievements != null)
+                {
+                    m_completed = achievements.Where(a => a.completed).Select(a => a.id).ToList();
+                }
+            });
+            return new List<string>(m_completed);
+        }
+
+        public void ReportProgress(string achievementID, double progress)
+        {
+            Social.ReportProgress(achievementID, progress, success =>
+            {
+                Debug.Log("Achievement " + achievementID + " " + progress + "%: " + (success ? "reported" : "failed"));
+                if (success && progress >= 100 && !m_completed.Contains(achievementID))
+                {
+                    m_completed.Add(achievementID);
+                }
+            });
+        }
+
+        public void ShowAchievementsUI()
+        {
+            Social.ShowAchievementsUI();
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+
+namespace Assets.ServiceSocial
+{
+    /// <summary>Leaderboards on the active social platform; a board's id is its ELeaderboardType name.</summary>
+    public class LeaderboardMgr
+    {
+        public void ReportScore(int score, ELeaderboardType board)
+        {
+            Social.ReportScore(score, board.ToString(), success =>
+            {
+                Debug.Log("Score " + score + " on " + board + ": " + (success ? "reported" : "failed"));
+            });
+        }
+
+        public void ShowLeaderboardUI()
+        {
+            Social.ShowLeaderboardUI();
+        }
+    }
+}
