@@ -89,7 +89,7 @@ namespace Assets.Script.Manager.General
 
         public void OnPurchaseFailed(Product product, PurchaseFailureReason reason)
         {
-            m_answers.Enqueue(() => Bought(product.definition.id, reason.ToString(), null));
+            m_answers.Enqueue(() => Bought(product != null ? product.definition.id : null, reason.ToString(), null));
         }
 
         private void Initialized(bool success)
