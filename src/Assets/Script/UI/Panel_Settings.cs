@@ -323,7 +323,7 @@ namespace Assets.Script.UI
             MessageBoxEvent m = UIGeneralManager.MessageBox(LocalizationManager.Instance.GetText("LOC_Setting_ChangeLanguage"), LocalizationManager.Instance.GetText("LOC_Setting_WarningReset"), EMBButton.OK_CANCEL);
             m.onButtonClick = delegate(Panel_PopUpMessageBox mb, EMBButton btn)
             {
-                if (btn == EMBButton.NOW)
+                if (btn == EMBButton.OK)
                 {
                     LocalizationManager.ELanguage language = (LocalizationManager.ELanguage)index;
                     DataTrackBase.Instance.SetEventLog(DataTrack.EDataTrackType.LoadingScene, new System.Collections.Generic.Dictionary<string, object>{
@@ -348,7 +348,7 @@ namespace Assets.Script.UI
                         ScenarioManager.Instance.ExitScenario();
                     }
                 }
-                else if (btn == EMBButton.NOTNOW)
+                else if (btn == EMBButton.CANCEL)
                 {
                     // Declining closes the whole settings panel, not only the language list.
                     OnClickClose();
