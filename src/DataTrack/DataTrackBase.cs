@@ -36,7 +36,7 @@ namespace DataTrack
             get { return Application.persistentDataPath + "/datatrack.log"; }
         }
 
-        public void SetEventLog(EDataTrackType category, Dictionary<EDataTrackType, object> data)
+        public void SetEventLog(EDataTrackType category, IDictionary<EDataTrackType, object> data)
         {
             var named = new Dictionary<string, object>();
             if (data != null)

@@ -1,3 +1,4 @@
+using System.Collections;
 using Assets.Script.Localization;
 using Assets.Script.UI;
 using Assets.ServiceSocial;
@@ -40,9 +41,17 @@ namespace Assets.Script.Manager.General
             Add<SocialManager>();
             Add<LocalNotificationController>();
             Add<SessionManager>();
+            StartCoroutine(Boot());
+        }
 
+        /// <summary>One frame later, once the first scene is in place: boots the title's services, runs the update
+        /// check and then loads the title through the loading page.</summary>
+        private IEnumerator Boot()
+        {
+            yield return null;
             BuildScene(UnitySceneManager.GetActiveScene().name);
             UIGeneralManager.Instance.Initialize();
+            m_booted = true;
 
             ScenarioManager.Instance.Initialize();
             LocalizationManager.Instance.LoadData();
@@ -54,7 +63,6 @@ namespace Assets.Script.Manager.General
                 LocalizationManager.Instance.LoadData();
                 SceneManager.Instance.LoadScene(ESceneType.TITLE_SCREEN);
             });
-            m_booted = true;
         }
 
         private T Add<T>() where T : Component
