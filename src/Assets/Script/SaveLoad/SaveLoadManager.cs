@@ -14,8 +14,8 @@ namespace Assets.Script.SaveLoad
     /// Saves and restores the participants: the managers named below that are present now (a live script of that
     /// class or a subclass, or a created singleton) and have Serialize/Deserialize. Each is stored under its name in
     /// one of two JSON files under persistentDataPath: the global file (scenario progress, settings, notifications,
-    /// sound mutes) and the game file (the scenario being played). The game file is written only inside a scenario and
-    /// is what IsSaveExist reports; participants absent at save time keep what the file held.
+    /// sound mutes) and the game file (the scenario being played, made by New inside a scenario, removed by Delete);
+    /// IsSaveExist reports the game file. Participants absent at save time keep what the file held.
     /// </summary>
     public class SaveLoadManager : Singleton<SaveLoadManager>
     {
@@ -28,7 +28,6 @@ namespace Assets.Script.SaveLoad
             "AIManager", "NewsManager", "CameraControl",
         };
         private readonly SerializationContext m_context = new SerializationContext();
-        private bool m_gameDeleted;
 
         private static string GlobalPath { get { return Application.persistentDataPath + "/save_global.json"; } }
         private static string GamePath { get { return Application.persistentDataPath + "/save_game.json"; } }
@@ -38,12 +37,11 @@ namespace Assets.Script.SaveLoad
             return File.Exists(GamePath);
         }
 
-        /// <summary>globalOnly leaves the game file alone.</summary>
+        /// <summary>Writes the global file, and the game file when it exists and a scenario is on (not with globalOnly).</summary>
         public void Save(bool globalOnly = false)
         {
             Write(GlobalPath, s_global);
-            bool inScenario = ScenarioManager.Instance != null && ScenarioManager.Instance.IsInScenario;
-            if (!globalOnly && inScenario && !m_gameDeleted)
+            if (!globalOnly && IsSaveExist() && ScenarioManager.Instance != null && ScenarioManager.Instance.IsInScenario)
             {
                 Write(GamePath, s_game);
             }
@@ -51,13 +49,12 @@ namespace Assets.Script.SaveLoad
 
         public void Load()
         {
-            m_gameDeleted = false;
             Read(GlobalPath, s_global);
             Read(GamePath, s_game);
         }
 
-        /// <summary>Starts a new save: drops the game file and writes the current state; withGlobal first restores the
-        /// global progress kept from earlier games.</summary>
+        /// <summary>Starts a new save from the current state: inside a scenario a fresh game file, which later saves keep
+        /// up to date; withGlobal first restores the global progress kept from earlier games.</summary>
         public void New(bool withGlobal = true)
         {
             if (withGlobal)
@@ -65,16 +62,18 @@ namespace Assets.Script.SaveLoad
                 Read(GlobalPath, s_global);
             }
             Delete(false);
-            m_gameDeleted = false;
-            Save();
+            Write(GlobalPath, s_global);
+            if (ScenarioManager.Instance != null && ScenarioManager.Instance.IsInScenario)
+            {
+                Write(GamePath, s_game);
+            }
         }
 
-        /// <summary>Deletes the game file (and the global one with withGlobal); the game is not written again until New or Load.</summary>
+        /// <summary>Deletes the game file, and the global one too with withGlobal.</summary>
         public void Delete(bool withGlobal)
         {
             if (File.Exists(GamePath)) File.Delete(GamePath);
             if (withGlobal && File.Exists(GlobalPath)) File.Delete(GlobalPath);
-            m_gameDeleted = true;
         }
 
         private void Write(string path, string[] names)

@@ -9,7 +9,8 @@ namespace Assets.Script.UI
 {
     /// <summary>
     /// Base of the UI managers. A panel is made on its first show: a new object named after its type under UIRoot,
-    /// carrying the panel class that answers that type, with the values its prefab would hold. Show activates it and
+    /// carrying the panel class that answers that type, with the values its prefab would hold (slot lists, numbers,
+    /// inactive samples, a label under each button). Show activates it and
     /// calls OnShowPanel; hide calls OnHidePanel and deactivates it; DestroyPanel drops it.
     /// </summary>
     public class UIManagerBase : MonoBehaviour
@@ -126,6 +127,12 @@ namespace Assets.Script.UI
                 else if (f.Name.EndsWith("Sample") && f.GetValue(panel) is GameObject)
                 {
                     ((GameObject)f.GetValue(panel)).SetActive(false);
+                }
+                else if (f.GetValue(panel) is Button && ((Button)f.GetValue(panel)).GetComponentInChildren<Text>() == null)
+                {
+                    var label = new GameObject("Text");
+                    label.transform.SetParent(((Button)f.GetValue(panel)).transform, false);
+                    label.AddComponent<Text>();
                 }
             }
             allSpawnedPanelList[type] = panel;
