@@ -44,10 +44,11 @@ namespace Assets.Script.Manager.General
             StartCoroutine(Boot());
         }
 
-        /// <summary>One frame later, once the first scene is in place: boots the title's services, runs the update
+        /// <summary>In the next frame, once the first scene is in place: boots the title's services, runs the update
         /// check and then loads the title through the loading page.</summary>
         private IEnumerator Boot()
         {
+            yield return new WaitForEndOfFrame();
             yield return null;
             BuildScene(UnitySceneManager.GetActiveScene().name);
             UIGeneralManager.Instance.Initialize();
