@@ -85,6 +85,7 @@ namespace Assets.Script.UI
             activedPanelList.Remove(panel);
             if (panel != null)
             {
+                panel.OnDestroyPanel();
                 Destroy(panel.gameObject);
             }
         }
