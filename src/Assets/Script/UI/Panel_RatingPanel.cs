@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
+using Assets.Script.Manager;
 using Assets.Script.Manager.General;
 using Assets.Script.Localization;
 using Assets.Script.SaveLoad;
