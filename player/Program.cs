@@ -55,7 +55,7 @@ public static class Program
     public static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Step(FrameTime); }
 
     public static Type GameType(string name) =>
-        AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetName().Name == "Game" || a.GetName().Name == "Stubs")
+        new[] { System.Reflection.Assembly.Load("Game") }.Concat(AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetName().Name == "Stubs"))
             .SelectMany(a => a.GetTypes()).FirstOrDefault(t => t.Name == name || t.FullName == name)
         ?? throw new ArgumentException("no type " + name);
 

@@ -36,7 +36,7 @@ namespace UnityEngine
         /// <summary>The active instance of a type, as a button wired in the editor would reach it.</summary>
         public static Object FindActive(Type type) => FindObjects(type).FirstOrDefault();
 
-        internal static bool IsBuiltIn(Type t) => t.Assembly == typeof(Engine).Assembly && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract
+        internal static bool IsBuiltIn(Type t) => t.Assembly == typeof(Engine).Assembly && t.Namespace?.StartsWith("UnityEngine") == true && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract
             && t != typeof(Transform) && t != typeof(RectTransform);
 
         // ---- messages ----
