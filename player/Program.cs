@@ -1,6 +1,6 @@
 // The player: does Unity's part for the game's scripts. It sets the Application folders, creates the first scene's
 // ApplicationMgr object, runs frames at a fixed step, prints the log and reads typed commands, one a line:
-//   frames N | call Type.Method [args] | tap X Y | key NAME | show | pause | resume | quit
+//   frames N | call Type.Method [args] | tap X Y | tap NAME | key NAME | show | pause | resume | quit
 using System;
 using System.IO;
 using System.Linq;
@@ -21,7 +21,7 @@ public static class Program
             else if (args[i] == "--update-url") updateAddress = args[++i];
         }
         Start(root, persistent, updateAddress);
-        Console.WriteLine("> ready: frames N | call Type.Method [args] | tap X Y | key NAME | show | pause | resume | quit");
+        Console.WriteLine("> ready: frames N | call Type.Method [args] | tap X Y | tap NAME | key NAME | show | pause | resume | quit");
         string line;
         while ((line = Console.ReadLine()) != null)
         {
@@ -70,7 +70,7 @@ public static class Program
             {
                 case "frames": Frames(parts.Length > 1 ? int.Parse(parts[1]) : 1); break;
                 case "call": Console.WriteLine("> " + Call(parts[1], parts.Skip(2).ToArray())); break;
-                case "tap": Input.SimulateTap(new Vector2(float.Parse(parts[1]), float.Parse(parts[2]))); Frames(2); break;
+                case "tap": if (parts.Length == 2) TapUI(parts[1]); else Input.SimulateTap(new Vector2(float.Parse(parts[1]), float.Parse(parts[2]))); Frames(2); break;
                 case "key": Input.SimulateKey((KeyCode)Enum.Parse(typeof(KeyCode), parts[1], true)); Frames(1); break;
                 case "show": Console.Write(Show()); break;
                 case "pause": Engine.Pause(true); break;
@@ -104,6 +104,15 @@ public static class Program
         }
         var result = method.Invoke(instance, values);
         return method.ReturnType == typeof(void) ? "ok" : result ?? "null";
+    }
+
+    /// <summary>A pointer click on the active UI element of that name (the topmost one), as the event system sends it.</summary>
+    public static void TapUI(string name)
+    {
+        var target = Engine.AllObjects().LastOrDefault(g => g.name == name && g.activeInHierarchy && g.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>().Length > 0)
+            ?? throw new ArgumentException("no active UI element " + name);
+        foreach (var h in target.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>())
+            h.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
     }
 
     /// <summary>The active panels and the text each shows.</summary>
