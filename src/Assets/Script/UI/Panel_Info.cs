@@ -98,10 +98,10 @@ public class Panel_Info : UIPanelBase {
 
     /// <summary>
     /// The tutorial check must come first, because img_gray shows only in the
-    /// Tutorial_ShowGolemSkill scenario.
+    /// tutorial scenario.
     /// </summary>
     public override void OnShowPanel() {
-        if (Assets.Script.Manager.General.ScenarioManager.Instance.CurrentScenarioType == Assets.Script.Manager.General.ScenarioManager.EScenarioType.Tutorial_ShowGolemSkill) {
+        if (Assets.Script.Manager.General.ScenarioManager.Instance.CurrentScenarioType == Assets.Script.Manager.General.EScenarioType.TUTORIAL) {
             isTutorial = true;
         } else {
             isTutorial = false;

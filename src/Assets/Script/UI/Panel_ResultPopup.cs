@@ -502,7 +502,7 @@ namespace Assets.Script.UI
                 content = LocalizationManager.Instance.GetText("LOC_Hint_Content_Sequence_070");
             }
             Panel_NewsHint panelNewHint = (UIManager.Instance.ShowPanel(UIPanelType.InGame_NewsHint, true) as Panel_NewsHint);
-            panelNewHint.SetLayout("", content);
+            panelNewHint.SetLayout("", content, 0, 0);
             // The hint counts as dismissed once its GameObject is inactive.
             while(panelNewHint.gameObject.activeSelf)
             {
