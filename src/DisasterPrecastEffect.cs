@@ -220,7 +220,7 @@ public class DisasterPrecastEffect : MonoBehaviour
         }            
 
         string strType = DisasterManager.Instance.TranslateStrToCamel(block.GetBlockLandscapeType().ToString());
-        var disasterSequence = StaticDataManager.Instance.Get<DisasterSequenceStatic>((int)EDisasterType.DisasterPlaceHolder);
+        var disasterSequence = StaticDataManager.Instance.Get<DisasterSequenceStatic>((int)EDisasterType.HOTAIR);
         // Reads the property named after the camel-cased landscape type from the placeholder row
         // by reflection. A type with no such property makes GetProperty return null, and the call
         // throws.
@@ -318,14 +318,14 @@ public class DisasterPrecastEffect : MonoBehaviour
                         Block sourceBlock = null;
                         if (WorldManager.Instance.GetBlockDictionary().TryGetValue(blockListStatic.FamineSource, out sourceBlock))
                         {
-                            AddSpreadBlock(sourceBlock, nSpread + 1, (int)EDisasterType.DisasterFamine);
+                            AddSpreadBlock(sourceBlock, nSpread + 1, (int)EDisasterType.FAMINE);
                         }
                     }
                 }
             }
 
             // 飓风与移民
-            if(curBlock.GetBlockLandscapeType() == ELandscapeType.SEA && nDisasterType == (int)EDisasterType.DisasterHurricane)
+            if(curBlock.GetBlockLandscapeType() == ELandscapeType.SEA && nDisasterType == (int)EDisasterType.HURRICANE)
             {
                 var disasterTrackInfo = DisasterManager.Instance.GetDisasterTrackDictionary();
                 if(disasterTrackInfo.ContainsKey(curBlock.blockId))
@@ -339,7 +339,7 @@ public class DisasterPrecastEffect : MonoBehaviour
                         Block nextBlock = null;
                         if (WorldManager.Instance.GetBlockDictionary().TryGetValue(nBlockId, out nextBlock))
                         {
-                            AddSpreadBlock(nextBlock, nSpread + 1, (int)EDisasterType.DisasterHurricane, disasterTrack.TravelTime);
+                            AddSpreadBlock(nextBlock, nSpread + 1, (int)EDisasterType.HURRICANE, disasterTrack.TravelTime);
 
                         }
                     }

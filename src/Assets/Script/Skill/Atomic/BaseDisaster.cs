@@ -1,0 +1,10 @@
+namespace Assets.Script.Skill.Atomic
+{
+    /// <summary>Legacy base of DisasterRandom and DisasterSuper.</summary>
+    public class BaseDisaster
+    {
+        public virtual void Initialize()
+        {
+        }
+    }
+}

@@ -1,0 +1,138 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Assets.Script.Data;
+using Assets.Script.Manager;
+using Assets.Script.SaveLoad;
+using Assets.Script.UI;
+using Assets.Script.Utilities;
+
+namespace Assets.Script.Skill
+{
+    /// <summary>
+    /// Input and movement of one disaster: a tap selects it and opens its info panel; Move sends it
+    /// along a track of positions over the globe, changing its block at each stop.
+    /// </summary>
+    public class DisasterController : MonoBehaviour
+    {
+        public float moveSpeed = 10f;
+
+        private DisasterBase _disaster;
+        private List<Vector3> _route = new List<Vector3>();
+        private int _routeIndex;
+        private GameObject _track;
+
+        public void OnInit(InputListener listener, int uid, DisasterBase disaster)
+        {
+            _disaster = disaster;
+            listener.onPointerClick -= _OnClickDisaster;
+            listener.onPointerClick += _OnClickDisaster;
+        }
+
+        private void _OnClickDisaster(PointerEventData data)
+        {
+            DisasterManager.Instance.selectedDisaster = _disaster;
+            Panel_DisasterInfo panel = UIManager.Instance.ShowPanel(UIPanelType.InGame_DisasterInfo) as Panel_DisasterInfo;
+            if (panel != null)
+            {
+                panel.SetInfo(_disaster.enhanced ? Panel_DisasterInfo.EMode.Normal : Panel_DisasterInfo.EMode.First, _disaster);
+            }
+        }
+
+        public void Move(DisasterBase disaster, Vector3 start, List<Vector3> route)
+        {
+            _disaster = disaster;
+            _route = new List<Vector3>(route);
+            _routeIndex = 0;
+            disaster.transform.position = start;
+            if (_track == null)
+            {
+                _track = new GameObject("DisasterTrack_" + disaster.UniqueId);
+                _track.transform.SetParent(DisasterManager.Instance.DisasterTrackRoot, false);
+            }
+        }
+
+        public void DestroyDisasterTrack(int uid)
+        {
+            if (_track != null)
+            {
+                Destroy(_track);
+                _track = null;
+            }
+            _route.Clear();
+            _routeIndex = 0;
+        }
+
+        void Update()
+        {
+            if (_disaster == null || _routeIndex >= _route.Count || TimeManager.Instance.GetGameState() != TimeManager.EGameState.GAME_ON)
+            {
+                return;
+            }
+            Vector3 center = GameConstConfig.earthcenter;
+            Vector3 target = center + (_route[_routeIndex] - center).normalized * GameConstConfig.disasterHeight;
+            Vector3 pos = transform.position;
+            float step = moveSpeed * _disaster.velocity * TimeManager.Instance.deltaTime;
+            bool arrived = (target - pos).magnitude <= step;
+            pos = arrived ? target : pos + (target - pos).normalized * step;
+            transform.position = center + (pos - center).normalized * GameConstConfig.disasterHeight;
+            transform.LookAt(center);
+            if (arrived)
+            {
+                _OnReachStop(_route[_routeIndex]);
+                _routeIndex++;
+            }
+        }
+
+        /// <summary>The disaster now sits on the block of this stop.</summary>
+        private void _OnReachStop(Vector3 stop)
+        {
+            foreach (Block block in WorldManager.Instance.GetBlockDictionary().Values)
+            {
+                if ((block.transform.position - stop).sqrMagnitude < 0.01f)
+                {
+                    if (block != _disaster.affectBlock)
+                    {
+                        if (_disaster.affectBlock != null)
+                        {
+                            _disaster.affectBlock.RemoveActiveDisasterInList(_disaster.UniqueId);
+                        }
+                        _disaster.affectBlock = block;
+                        block.InsertActiveDisasterInList(_disaster.UniqueId);
+                        _disaster.CheckAffectedBlock(block);
+                    }
+                    return;
+                }
+            }
+        }
+
+        public Dictionary<string, object> Serialize(SerializationContext context)
+        {
+            List<object> route = new List<object>();
+            foreach (Vector3 p in _route)
+            {
+                route.Add(JsonUtility.ToJson(p));
+            }
+            return new Dictionary<string, object>() { { "0", route }, { "1", _routeIndex } };
+        }
+
+        /// <summary>Restores the track and wires the tap again, since a loaded disaster does not run OnStart.</summary>
+        public void Deserialize(SerializationContext context, CWDictionary<string, object> data)
+        {
+            DisasterBase disaster = GetComponent<DisasterBase>();
+            OnInit(InputListener.Get(gameObject), disaster.UniqueId, disaster);
+            List<object> route = data["0"] as List<object>;
+            List<Vector3> points = new List<Vector3>();
+            for (int i = 0; route != null && i < route.Count; i++)
+            {
+                points.Add((Vector3)JsonUtility.FromJson(route[i] as string, typeof(Vector3)));
+            }
+            if (points.Count > 0)
+            {
+                Move(disaster, transform.position, points);
+                _routeIndex = Convert.ToInt32(data["1"]);
+            }
+        }
+    }
+}

@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Assets.Script.Manager;
+using Assets.Script.Utilities;
+
+namespace Assets.Script.Skill.DisasterFactory
+{
+    /// <summary>
+    /// Creates the disasters of one type from the object pool and keeps them by instance id until they stop.
+    /// </summary>
+    public abstract class AbstractDisasterFactory
+    {
+        public Dictionary<int, DisasterBase> createdDisasterDic = new Dictionary<int, DisasterBase>();
+
+        protected abstract EDisasterType DisasterType { get; }
+        protected abstract EPoolObjectType PoolType { get; }
+
+        /// <summary>
+        /// Spawns the pooled prefab at pos on the disaster root, facing the earth centre, and builds it for the phase.
+        /// </summary>
+        public virtual DisasterBase OnCreateDisaster(int phase, Vector3 pos, Vector3 normal)
+        {
+            GameObject go = SimpleObjectPool.Instance.SpawnObject(PoolType);
+            go.transform.SetParent(DisasterManager.Instance.DisasterRoot, true);
+            go.transform.position = pos;
+            go.transform.LookAt(pos - normal);
+            DisasterBase disaster = go.GetComponent<DisasterBase>();
+            disaster.createStage = phase;
+            disaster.OnConstruct(DisasterType);
+            disaster.lifeTime = DisasterManager.Instance.GetDisasterLifeTime(DisasterType, phase);
+            disaster.InitialLifeTime = disaster.lifeTime;
+            disaster.enhanced = false;
+            createdDisasterDic[disaster.GetInstanceID()] = disaster;
+            return disaster;
+        }
+
+        public virtual void OnDestroyDisaster(DisasterBase disaster)
+        {
+            disaster.OnStop();
+            createdDisasterDic.Remove(disaster.GetInstanceID());
+        }
+
+        public void OnDestroyAllDisasters()
+        {
+            foreach (DisasterBase disaster in new List<DisasterBase>(createdDisasterDic.Values))
+            {
+                OnDestroyDisaster(disaster);
+            }
+            createdDisasterDic.Clear();
+        }
+    }
+}
