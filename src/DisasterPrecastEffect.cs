@@ -220,7 +220,7 @@ public class DisasterPrecastEffect : MonoBehaviour
         }            
 
         string strType = DisasterManager.Instance.TranslateStrToCamel(block.GetBlockLandscapeType().ToString());
-        var disasterSequence = StaticDataManager.Instance.Get<DisasterSequenceStatic>((int)EDisasterType.HOTAIR);
+        var disasterSequence = StaticDataManager.Instance.Get<DisasterSequenceStatic>((int)EDisasterType.DisasterPlaceHolder);
         // Reads the property named after the camel-cased landscape type from the placeholder row
         // by reflection. A type with no such property makes GetProperty return null, and the call
         // throws.

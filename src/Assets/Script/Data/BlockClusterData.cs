@@ -8,7 +8,7 @@ namespace Assets.Script.Data
 {
     /// <summary>
     /// Key blocks are the blocks where a placed disaster becomes a real one: their landscape has a
-    /// disaster in the HOTAIR row of DisasterSequence. They are grouped into clusters of touching
+    /// disaster in the placeholder row of DisasterSequence. They are grouped into clusters of touching
     /// blocks of one landscape; the first id of each cluster is its leader, which shows the icon.
     /// </summary>
     public class BlockClusterData
@@ -70,7 +70,7 @@ namespace Assets.Script.Data
                 {
                     return false;
                 }
-                DisasterSequenceStatic row = StaticDataManager.Instance.Get<DisasterSequenceStatic>((int)EDisasterType.HOTAIR);
+                DisasterSequenceStatic row = StaticDataManager.Instance.Get<DisasterSequenceStatic>((int)EDisasterType.DisasterPlaceHolder);
                 return DisasterSequenceManager.GetLandscapeValue(row, block.GetBlockLandscapeType()) > 0;
             }
         }

@@ -1,6 +1,9 @@
 namespace Assets.Script.Skill
 {
-    /// <summary>Disaster kinds; the int value is the DisasterId of the disaster tables (1..14).</summary>
+    /// <summary>
+    /// Disaster kinds; the int value is the DisasterId of the disaster tables (1..14).
+    /// DisasterPlaceHolder is the DisasterSequence row giving the disaster of each landscape.
+    /// </summary>
     public enum EDisasterType
     {
         NONE = 0,
@@ -18,5 +21,6 @@ namespace Assets.Script.Skill
         WILDFIRE = 12,
         TSUNAMI = 13,
         SEALEVELRISING = 14,
+        DisasterPlaceHolder = 100,
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Assets.Script.Manager;
@@ -13,14 +14,15 @@ namespace Assets.Script.Skill.DisasterFactory
         public Dictionary<int, DisasterBase> createdDisasterDic = new Dictionary<int, DisasterBase>();
 
         protected abstract EDisasterType DisasterType { get; }
-        protected abstract EPoolObjectType PoolType { get; }
 
         /// <summary>
-        /// Spawns the pooled prefab at pos on the disaster root, facing the earth centre, and builds it for the phase.
+        /// Spawns the pooled prefab of the type (pool entry DISASTER_&lt;type&gt;) at pos on the disaster
+        /// root, facing the earth centre, and builds it for the phase.
         /// </summary>
         public virtual DisasterBase OnCreateDisaster(int phase, Vector3 pos, Vector3 normal)
         {
-            GameObject go = SimpleObjectPool.Instance.SpawnObject(PoolType);
+            EPoolObjectType poolType = (EPoolObjectType)Enum.Parse(typeof(EPoolObjectType), "DISASTER_" + DisasterType);
+            GameObject go = SimpleObjectPool.Instance.SpawnObject(poolType);
             go.transform.SetParent(DisasterManager.Instance.DisasterRoot, true);
             go.transform.position = pos;
             go.transform.LookAt(pos - normal);
