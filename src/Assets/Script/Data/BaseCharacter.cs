@@ -60,7 +60,7 @@ namespace Assets.Script.Data
             gameObject.SetActive(false);
         }
 
-        public void Show()
+        public virtual void Show()
         {
             gameObject.SetActive(true);
         }

@@ -8,12 +8,19 @@ using Assets.Script.Utilities;
 namespace Assets.Script.Data
 {
     /// <summary>
-    /// Leo, the opposing character. Its influence in a region is what the region's Leo rumors leave
-    /// of it; without influence it is disabled. When hidden it waits ReBirthTime periods to return.
+    /// Leo, the opposing character. Each period it runs its life: once the world is warm enough
+    /// (and after ReBirthTime periods when it was removed) it appears on the most polluted city,
+    /// prepares for PrepareTime periods, then acts every ActionInterval periods as the action mode
+    /// says: cleans the city's carbon, raises the region's awareness or builds a lab. Its influence
+    /// is what the region's Leo rumors leave of it; without influence it is disabled.
     /// </summary>
     public class CharacterLeo : BaseCharacter
     {
         public int ReBirthTime = 12;
+        public int PrepareTime = 2;
+        public int ActionInterval = 3;
+        public GameObject model;
+        private int _lastTurn = -1;
 
         public LeoState currentState = LeoState.NOT_WORK;
         public int ReBirthTimeCount { get; set; }
@@ -45,6 +52,8 @@ namespace Assets.Script.Data
             ReBirthTimeCount = 0;
             cityObj = null;
             base.Reset();
+            model.SetActive(false);
+            gameObject.SetActive(true);
         }
 
         public void OnUpdate(float deltaTime)
@@ -53,6 +62,106 @@ namespace Assets.Script.Data
             if (!IsTraveling && ActiveState == CharacterState.Active)
             {
                 currentState = Influence > 0f ? LeoState.WORK : LeoState.DISABLE;
+            }
+        }
+
+        void Update()
+        {
+            if (CharacterManager.Instance == null || CharacterManager.Instance.Leo != this
+                || TimeManager.Instance.GetGameState() != TimeManager.EGameState.GAME_ON || TimeManager.Instance.gameTime == _lastTurn)
+            {
+                return;
+            }
+            _lastTurn = TimeManager.Instance.gameTime;
+            OnUpdatePerPeriod();
+        }
+
+        public void OnUpdatePerPeriod()
+        {
+            WorldManager world = WorldManager.Instance;
+            if (ActiveState == CharacterState.Hide)
+            {
+                int cityId = _SelectStartCity();
+                if (ReBirthTimeCount <= 0 && CharacterManager.Instance.LeoShouldActive && cityId != -1)
+                {
+                    if (world.PM_LeoActionMode == 0)
+                    {
+                        world.PM_LeoActionMode = LeoActionMode.CleanCarbon;
+                    }
+                    world.PM_LeoCurrentDisappearWait = world.PM_LeoCurrentDisappearWait_Max = PrepareTime;
+                    CharacterManager.Instance.ShowLeo(cityId);
+                }
+                return;
+            }
+            if (cityObj != null && cityObj.GetIsDestroyed())
+            {
+                CharacterManager.Instance.HideLeo();
+                return;
+            }
+            if (ActiveState == CharacterState.MoveTo)
+            {
+                if (--world.PM_LeoCurrentDisappearWait <= 0)
+                {
+                    ActiveState = CharacterState.Active;
+                    currentState = LeoState.WORK;
+                    world.PM_LeoCurrentActionInterval = world.PM_LeoCurrentActionInterval_Max = ActionInterval;
+                }
+            }
+            else if (!IsTraveling && cityObj != null && currentState == LeoState.WORK && --world.PM_LeoCurrentActionInterval <= 0)
+            {
+                _DoAction();
+                world.PM_LeoCurrentActionInterval = ActionInterval;
+            }
+        }
+
+        /// <summary>The living city with the highest pollution share times its region's preference, as the AI picks it.</summary>
+        private int _SelectStartCity()
+        {
+            float best = 0f;
+            int cityId = -1;
+            foreach (Region region in WorldManager.Instance.GetRegionDictionary().Values)
+            {
+                float preference;
+                if (!WorldManager.Instance.regionPreference.TryGetValue(region.regionId, out preference))
+                {
+                    preference = 1f;
+                }
+                foreach (SourceNode city in region.sourceNodeDictionary.Values)
+                {
+                    float score = city.GetIsDestroyed() ? 0f : city.GetCityPollutionPercent() * preference;
+                    if (score > best)
+                    {
+                        best = score;
+                        cityId = city.m_sourceId;
+                    }
+                }
+            }
+            return cityId;
+        }
+
+        private void _DoAction()
+        {
+            WorldManager world = WorldManager.Instance;
+            int phase = Mathf.Clamp((int)CharacterManager.Instance.LeoCurrentPhase, 1, 3);
+            float strength = Influence * world.PM_LeoSpeedNewsModifier;
+            switch (world.PM_LeoActionMode)
+            {
+                case LeoActionMode.CleanCarbon:
+                    float carbon = phase == 1 ? world.GlobalTable.LeoDecreaseCarbonP1 : phase == 2 ? world.GlobalTable.LeoDecreaseCarbonP2 : world.GlobalTable.LeoDecreaseCarbonP3;
+                    float left = cityObj.LeoCanDecreasePollutionPoints - cityObj.LeoDecreasePollutionNumber;
+                    cityObj.LeoDecreasePollutionNumber += Mathf.Clamp(carbon * strength, 0f, Mathf.Max(0f, left));
+                    break;
+                case LeoActionMode.Awareness:
+                case LeoActionMode.Terminator:
+                    float awareness = phase == 1 ? world.GlobalTable.LeoIncreaseResearchAwarenessP1 : phase == 2 ? world.GlobalTable.LeoIncreaseResearchAwarenessP2 : world.GlobalTable.LeoIncreaseResearchAwarenessP3;
+                    cityObj.BelongedRegion.UpdateDisasterAwarenessPoints(awareness * strength);
+                    break;
+                case LeoActionMode.Lab:
+                    if (!world.PM_GetLeoLabList().Contains(StaySourceId))
+                    {
+                        world.PM_GetLeoLabList().Add(StaySourceId);
+                    }
+                    break;
             }
         }
 
@@ -65,7 +174,12 @@ namespace Assets.Script.Data
         {
             ReBirthTimeCount = ReBirthTime;
             cityObj = null;
-            base.Hide();
+            model.SetActive(false);
+        }
+
+        public override void Show()
+        {
+            model.SetActive(true);
         }
 
         public int GetStayRegionId()
@@ -122,7 +236,7 @@ namespace Assets.Script.Data
             TargetPosition = (Vector3)JsonUtility.FromJson(data[T(SaveLoadItem.TARGETPOSITION)] as string, typeof(Vector3));
             IsTraveling = Convert.ToBoolean(data[T(SaveLoadItem.ISTRAVELING)]);
             cityObj = WorldManager.Instance.GetSourceNode(StaySourceId);
-            gameObject.SetActive(ActiveState != CharacterState.Hide);
+            model.SetActive(ActiveState != CharacterState.Hide);
         }
     }
 }
