@@ -14,10 +14,10 @@ namespace Assets.Script.Data
         public int IncreaseSpreadRange;
         public float IncreaseCarbon;
         public float ReduceAwareness;
-        public int UnlockReturnToken;
+        public float UnlockReturnToken;
         public float ReduceCcsProgression;
         public float ReduceWarThreshold;
-        public int UnlockAutoWar;
+        public float UnlockAutoWar;
         public float DamageShow;
         public float SpreadShow;
         public float AwarenessShow;

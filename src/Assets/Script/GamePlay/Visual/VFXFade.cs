@@ -1,4 +1,5 @@
 using UnityEngine;
+using Assets.Script.Manager;
 
 namespace Assets.Script.GamePlay.Visual
 {

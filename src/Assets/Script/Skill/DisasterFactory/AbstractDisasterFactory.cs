@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Assets.Script.Manager;
@@ -21,7 +20,7 @@ namespace Assets.Script.Skill.DisasterFactory
         /// </summary>
         public virtual DisasterBase OnCreateDisaster(int phase, Vector3 pos, Vector3 normal)
         {
-            EPoolObjectType poolType = (EPoolObjectType)Enum.Parse(typeof(EPoolObjectType), "DISASTER_" + DisasterType);
+            EPoolObjectType poolType = (EPoolObjectType)System.Enum.Parse(typeof(EPoolObjectType), "DISASTER_" + DisasterType);
             GameObject go = SimpleObjectPool.Instance.SpawnObject(poolType);
             go.transform.SetParent(DisasterManager.Instance.DisasterRoot, true);
             go.transform.position = pos;
