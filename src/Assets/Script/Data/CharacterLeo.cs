@@ -67,7 +67,7 @@ namespace Assets.Script.Data
 
         void Update()
         {
-            if (CharacterManager.Instance == null || CharacterManager.Instance.Leo != this
+            if (CharacterManager.Instance == null || TimeManager.Instance == null || CharacterManager.Instance.Leo != this
                 || TimeManager.Instance.GetGameState() != TimeManager.EGameState.GAME_ON || TimeManager.Instance.gameTime == _lastTurn)
             {
                 return;
@@ -81,8 +81,8 @@ namespace Assets.Script.Data
             WorldManager world = WorldManager.Instance;
             if (ActiveState == CharacterState.Hide)
             {
-                int cityId = _SelectStartCity();
-                if (ReBirthTimeCount <= 0 && CharacterManager.Instance.LeoShouldActive && cityId != -1)
+                int cityId = ReBirthTimeCount <= 0 && CharacterManager.Instance.LeoShouldActive ? _SelectStartCity() : -1;
+                if (cityId != -1)
                 {
                     if (world.PM_LeoActionMode == 0)
                     {

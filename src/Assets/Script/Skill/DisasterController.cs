@@ -4,6 +4,8 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Assets.Script.Data;
 using Assets.Script.Manager;
+using Assets.Script.Plugin.Models;
+using Assets.Script.Plugin.StaticSync;
 using Assets.Script.SaveLoad;
 using Assets.Script.UI;
 using Assets.Script.Utilities;
@@ -12,7 +14,8 @@ namespace Assets.Script.Skill
 {
     /// <summary>
     /// Input and movement of one disaster: a tap selects it and opens its info panel; Move sends it
-    /// along a track of positions over the globe, changing its block at each stop.
+    /// along a track of positions over the globe, changing its block at each stop, where the
+    /// block's landscape may set off a follow-on (a hurricane floods crops).
     /// </summary>
     public class DisasterController : MonoBehaviour
     {
@@ -101,6 +104,10 @@ namespace Assets.Script.Skill
                         _disaster.affectBlock = block;
                         block.InsertActiveDisasterInList(_disaster.UniqueId);
                         _disaster.CheckAffectedBlock(block);
+                        StaticDataManager tables = StaticDataManager.Instance;
+                        DisasterSequenceManager.Instance.GetSequenceControlDictionary()[_disaster.type].TriggerDisasterInBlock(
+                            tables.Get<DisasterSequenceInsideBlockStatic>((int)_disaster.type), block, _disaster, stop,
+                            tables.Get<GlobalTableStatic>(WorldManager.Instance.GlobalTableReadLine), 0, true);
                     }
                     return;
                 }

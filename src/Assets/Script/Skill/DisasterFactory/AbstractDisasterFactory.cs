@@ -15,13 +15,16 @@ namespace Assets.Script.Skill.DisasterFactory
         protected abstract EDisasterType DisasterType { get; }
 
         /// <summary>
-        /// Spawns the pooled prefab of the type (pool entry DISASTER_&lt;type&gt;) at pos on the disaster
-        /// root, facing the earth centre, and builds it for the phase.
+        /// Spawns the pooled prefab of the type (pool entry DISASTER_&lt;type&gt;, or a bare disaster
+        /// object when the pool has no such kind) at pos on the disaster root, facing the earth
+        /// centre, and builds it for the phase.
         /// </summary>
         public virtual DisasterBase OnCreateDisaster(int phase, Vector3 pos, Vector3 normal)
         {
-            EPoolObjectType poolType = (EPoolObjectType)System.Enum.Parse(typeof(EPoolObjectType), "DISASTER_" + DisasterType);
-            GameObject go = SimpleObjectPool.Instance.SpawnObject(poolType);
+            EPoolObjectType poolType;
+            GameObject go = System.Enum.TryParse("DISASTER_" + DisasterType, out poolType)
+                ? SimpleObjectPool.Instance.SpawnObject(poolType)
+                : new GameObject(DisasterType.ToString(), typeof(DisasterBase));
             go.transform.SetParent(DisasterManager.Instance.DisasterRoot, true);
             go.transform.position = pos;
             go.transform.LookAt(pos - normal);
