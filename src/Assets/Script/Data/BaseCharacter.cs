@@ -5,8 +5,8 @@ using Assets.Script.Manager;
 namespace Assets.Script.Data
 {
     /// <summary>
-    /// A character on the globe. It stays in a city (StaySourceId) and travels to another one along
-    /// the sphere at DistanceFromEarthCenter, spending one move per trip.
+    /// A character on the globe. It belongs to a city (StaySourceId, set as soon as it heads there)
+    /// and travels to it along the sphere at DistanceFromEarthCenter, spending one move per trip.
     /// </summary>
     public class BaseCharacter : MonoBehaviour
     {
@@ -18,8 +18,6 @@ namespace Assets.Script.Data
         /// <summary>CharacterState value: 0 hidden, 1 moving in/preparing, 2 active.</summary>
         public int ActiveState { get; set; }
         public bool IsTraveling { get; protected set; }
-
-        protected int _preStayId = -1;
 
         protected virtual int MovingLimit
         {
@@ -35,17 +33,16 @@ namespace Assets.Script.Data
         {
             ActiveState = CharacterState.Hide;
             StaySourceId = -1;
-            _preStayId = -1;
             IsTraveling = false;
             MovingTimeLeft = MovingLimit;
             TargetPosition = transform.position;
             gameObject.SetActive(false);
         }
 
-        /// <summary>The city the character is heading for; it becomes StaySourceId on arrival.</summary>
+        /// <summary>The city the character is heading for.</summary>
         public void SetPreStayId(int sourceId)
         {
-            _preStayId = sourceId;
+            StaySourceId = sourceId;
         }
 
         /// <summary>Starts the trip to TargetPosition; being there already counts as arriving.</summary>
@@ -78,16 +75,10 @@ namespace Assets.Script.Data
             {
                 transform.position = TargetPosition;
                 IsTraveling = false;
-                StaySourceId = _preStayId;
-                OnArrive();
                 return;
             }
             pos += (TargetPosition - pos).normalized * step;
             transform.position = center + (pos - center).normalized * DistanceFromEarthCenter;
-        }
-
-        protected virtual void OnArrive()
-        {
         }
     }
 }

@@ -73,10 +73,10 @@ namespace Assets.Script.Data
                 return;
             }
             _lastTurn = TimeManager.Instance.gameTime;
-            OnUpdatePerPeriod();
+            _OnPeriod();
         }
 
-        public void OnUpdatePerPeriod()
+        private void _OnPeriod()
         {
             WorldManager world = WorldManager.Instance;
             if (ActiveState == CharacterState.Hide)
@@ -92,6 +92,10 @@ namespace Assets.Script.Data
                     CharacterManager.Instance.ShowLeo(cityId);
                 }
                 return;
+            }
+            if (cityObj == null || cityObj.m_sourceId != StaySourceId)
+            {
+                cityObj = world.GetSourceNode(StaySourceId);
             }
             if (cityObj != null && cityObj.GetIsDestroyed())
             {
@@ -165,11 +169,6 @@ namespace Assets.Script.Data
             }
         }
 
-        protected override void OnArrive()
-        {
-            cityObj = WorldManager.Instance.GetSourceNode(StaySourceId);
-        }
-
         public override void Hide()
         {
             ReBirthTimeCount = ReBirthTime;
@@ -198,7 +197,6 @@ namespace Assets.Script.Data
         {
             ACTIVESTATE,
             STAYSOURCEID,
-            PRESTAYID,
             MOVINGTIMELEFT,
             REBIRTHTIMECOUNT,
             CURRENTSTATE,
@@ -214,7 +212,6 @@ namespace Assets.Script.Data
             Dictionary<string, object> dict = new Dictionary<string, object>();
             dict[T(SaveLoadItem.ACTIVESTATE)] = ActiveState;
             dict[T(SaveLoadItem.STAYSOURCEID)] = StaySourceId;
-            dict[T(SaveLoadItem.PRESTAYID)] = _preStayId;
             dict[T(SaveLoadItem.MOVINGTIMELEFT)] = MovingTimeLeft;
             dict[T(SaveLoadItem.REBIRTHTIMECOUNT)] = ReBirthTimeCount;
             dict[T(SaveLoadItem.CURRENTSTATE)] = (int)currentState;
@@ -228,7 +225,6 @@ namespace Assets.Script.Data
         {
             ActiveState = Convert.ToInt32(data[T(SaveLoadItem.ACTIVESTATE)]);
             StaySourceId = Convert.ToInt32(data[T(SaveLoadItem.STAYSOURCEID)]);
-            _preStayId = Convert.ToInt32(data[T(SaveLoadItem.PRESTAYID)]);
             MovingTimeLeft = Convert.ToInt32(data[T(SaveLoadItem.MOVINGTIMELEFT)]);
             ReBirthTimeCount = Convert.ToInt32(data[T(SaveLoadItem.REBIRTHTIMECOUNT)]);
             currentState = (LeoState)Convert.ToInt32(data[T(SaveLoadItem.CURRENTSTATE)]);

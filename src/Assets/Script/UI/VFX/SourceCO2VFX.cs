@@ -1,13 +1,13 @@
 using System;
 using UnityEngine;
 using Assets.Script.GamePlay.Visual;
-using Assets.Script.Manager;
 
 namespace Assets.Script.UI.VFX
 {
     /// <summary>
     /// The CO2 bubble over a city or harbor icon: an idle bubble, a cloud that can be collected and
-    /// the collect button. A tap on the button (OnClickVFX) collects the cloud through onClickCO2Vfx.
+    /// the collect button. A tap on the button (OnClickVFX) collects the cloud through onClickCO2Vfx;
+    /// the explosion shows for explosionTime seconds.
     /// </summary>
     public class SourceCO2VFX : MonoBehaviour
     {
@@ -19,6 +19,8 @@ namespace Assets.Script.UI.VFX
         public CanvasGroup cloudCanvasGroup;
         public GameObject co2Button;
         public GameObject explosionVFX;
+        public float explosionTime = 1f;
+        private float _explosionLeft;
 
         public bool IsBubbleIdleOn { get; set; }
         public bool IsBubbleCloudOn { get; set; }
@@ -83,6 +85,15 @@ namespace Assets.Script.UI.VFX
         public void PlayBubbleExplosionVFX(bool isPlay)
         {
             explosionVFX.SetActive(isPlay);
+            _explosionLeft = isPlay ? explosionTime : 0f;
+        }
+
+        void Update()
+        {
+            if (_explosionLeft > 0f && (_explosionLeft -= Time.deltaTime) <= 0f)
+            {
+                explosionVFX.SetActive(false);
+            }
         }
     }
 }
