@@ -96,12 +96,19 @@ namespace Assets.Script.Manager
             }
         }
 
-        /// <summary>Creates the step now, or keeps it until its delay has run out.</summary>
+        /// <summary>
+        /// Creates the step now, or keeps it until its delay has run out; nothing is created where a
+        /// disaster of that type is already active on that block.
+        /// </summary>
         public DisasterBase CreateSequenceDisaster(EDisasterType type, SequenceData data)
         {
             if (data.delay > 0)
             {
                 InsertInDisasterSequence(data.disasterUniqueId, data);
+                return null;
+            }
+            if (DisasterManager.Instance.activeDisasterList.Exists(d => d.type == type && d.affectBlock != null && d.affectBlock.blockId == data.blockId))
+            {
                 return null;
             }
             DisasterBase disaster = _sequenceControlDic[type].OnCreateSequenceDisaster(data);

@@ -19,11 +19,13 @@ namespace Assets.Script.Skill
     /// </summary>
     public class DisasterController : MonoBehaviour
     {
-        public float moveSpeed = 10f;
+        public float moveSpeed = 1f;
 
         private DisasterBase _disaster;
         private List<Vector3> _route = new List<Vector3>();
         private int _routeIndex;
+        private Vector3 _from;
+        private float _progress;
         private GameObject _track;
 
         public void OnInit(InputListener listener, int uid, DisasterBase disaster)
@@ -48,6 +50,8 @@ namespace Assets.Script.Skill
             _disaster = disaster;
             _route = new List<Vector3>(route);
             _routeIndex = 0;
+            _progress = 0f;
+            _from = start;
             disaster.transform.position = start;
             if (_track == null)
             {
@@ -67,23 +71,23 @@ namespace Assets.Script.Skill
             _routeIndex = 0;
         }
 
+        /// <summary>Travels moveSpeed stops per game period (TimeManager.deltaTime counts periods).</summary>
         void Update()
         {
             if (_disaster == null || _routeIndex >= _route.Count || TimeManager.Instance.GetGameState() != TimeManager.EGameState.GAME_ON)
             {
                 return;
             }
+            _progress += moveSpeed * _disaster.velocity * TimeManager.Instance.deltaTime;
             Vector3 center = GameConstConfig.earthcenter;
-            Vector3 target = center + (_route[_routeIndex] - center).normalized * GameConstConfig.disasterHeight;
-            Vector3 pos = transform.position;
-            float step = moveSpeed * _disaster.velocity * TimeManager.Instance.deltaTime;
-            bool arrived = (target - pos).magnitude <= step;
-            pos = arrived ? target : pos + (target - pos).normalized * step;
-            transform.position = center + (pos - center).normalized * GameConstConfig.disasterHeight;
+            Vector3 dir = Vector3.Lerp(_from - center, _route[_routeIndex] - center, _progress);
+            transform.position = center + dir.normalized * GameConstConfig.disasterHeight;
             transform.LookAt(center);
-            if (arrived)
+            if (_progress >= 1f)
             {
                 _OnReachStop(_route[_routeIndex]);
+                _from = _route[_routeIndex];
+                _progress = 0f;
                 _routeIndex++;
             }
         }

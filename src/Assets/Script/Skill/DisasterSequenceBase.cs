@@ -153,14 +153,8 @@ namespace Assets.Script.Skill
                 block.blockId, global.SpreadReduce, spreadRange, 1f, 1f, 0));
         }
 
-        /// <summary>Creates the step's disaster, unless this chain already hit that block with that type.</summary>
         public virtual DisasterBase OnCreateSequenceDisaster(SequenceData data)
         {
-            Block block;
-            if (WorldManager.Instance.GetBlockDictionary().TryGetValue(data.blockId, out block) && block.IsDisasterOnceInBlock(data.disasterType, data.disasterUniqueId))
-            {
-                return null;
-            }
             return DisasterManager.Instance.CreateDisaster(data.disasterType, data.endPosition, data.spreadRange, data.spreadReduce,
                 data.disasterSequenceId, data.disasterUniqueId, data.blockId, data.scaleIncreaseOnSpread, data.damageIncreaseOnSpread);
         }
