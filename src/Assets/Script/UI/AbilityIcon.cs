@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Assets.Script.Data;
 using Assets.Script.Manager;
@@ -11,7 +12,7 @@ namespace Assets.Script.UI
     /// ability is learnt, affordable or still locked (grey), and hides rumor abilities the page may
     /// not show yet. A tap selects it on its page.
     /// </summary>
-    public class AbilityIcon : MonoBehaviour
+    public class AbilityIcon : MonoBehaviour, IPointerClickHandler
     {
         public int ID;
         public Panel_AbilityMap Parent;
@@ -28,7 +29,7 @@ namespace Assets.Script.UI
         public bool IsVisible { get; private set; }
         public float FlashAlpha { get; private set; }
 
-        public void OnClick()
+        public void OnPointerClick(PointerEventData eventData)
         {
             if (Parent != null)
             {

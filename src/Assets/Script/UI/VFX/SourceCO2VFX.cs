@@ -1,15 +1,16 @@
 using System;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Assets.Script.GamePlay.Visual;
 
 namespace Assets.Script.UI.VFX
 {
     /// <summary>
     /// The CO2 bubble over a city or harbor icon: an idle bubble, a cloud that can be collected and
-    /// the collect button. A tap on the button (OnClickVFX) collects the cloud through onClickCO2Vfx;
+    /// the collect button. A tap on the bubble (OnClickVFX) collects the cloud through onClickCO2Vfx;
     /// the explosion shows for explosionTime seconds.
     /// </summary>
-    public class SourceCO2VFX : MonoBehaviour
+    public class SourceCO2VFX : MonoBehaviour, IPointerClickHandler
     {
         public event Action onClickCO2Vfx;
 
@@ -66,6 +67,11 @@ namespace Assets.Script.UI.VFX
                 }
             }
             return 1f;
+        }
+
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            OnClickVFX();
         }
 
         /// <summary>Collects the cloud, when there is one.</summary>
