@@ -1,0 +1,9 @@
+namespace Assets.Script.Data
+{
+    public enum EFogType
+    {
+        FOG_ESSENTIAL,
+        FOG_HIGHLIGTH,
+        FOG_HINT,
+    }
+}

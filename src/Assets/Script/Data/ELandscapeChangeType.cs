@@ -1,0 +1,10 @@
+namespace Assets.Script.Data
+{
+    public enum ELandscapeChangeType
+    {
+        DESTROY,
+        NORMAL,
+        DESERT,
+        SEA,
+    }
+}

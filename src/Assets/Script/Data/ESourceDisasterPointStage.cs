@@ -1,0 +1,7 @@
+namespace Assets.Script.Data
+{
+    public enum ESourceDisasterPointStage
+    {
+        Stage0,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Assets.Script.Manager
+{
+    public enum GameStateFlag
+    {
+        START,
+        GAME,
+        END,
+    }
+}
