@@ -8,8 +8,8 @@ namespace Assets.Script.Cameras
 {
     /// <summary>
     /// Orbit camera around the globe: the container turns about the earth centre by longitude and latitude and the
-    /// camera looks at the centre from cameraDistance. A drag turns it, the wheel zooms between MinSize and MaxSize
-    /// (field of view), a tap picks the block under the pointer. Moves to a point are eased over moveTime.
+    /// camera looks at the centre from cameraDistance. A drag turns it, a tap picks the block under the pointer; the
+    /// field of view stays between MinSize and MaxSize. Moves to a point are eased over moveTime.
     /// </summary>
     public class CameraControl : MonoBehaviour
     {
@@ -20,7 +20,7 @@ namespace Assets.Script.Cameras
         public GameObject cameraContainer;
         public Camera targetCamera, earthUICamera, uiCamera, popupCamera;
         public float MinSize = 20f, MaxSize = 60f;
-        public float cameraDistance = 220f, moveTime = 0.6f, dragSpeed = 0.2f, zoomSpeed = 20f, sightseeingSpeed = 6f, dragThreshold = 5f;
+        public float cameraDistance = 220f, moveTime = 0.6f, dragSpeed = 0.2f, sightseeingSpeed = 6f, dragThreshold = 5f;
 
         public bool IsInGame { get; set; }
         public bool InSightseeing { get; set; }
@@ -73,8 +73,8 @@ namespace Assets.Script.Cameras
             if (_moveProgress < 1f)
             {
                 _moveProgress = Mathf.Min(1f, _moveProgress + Time.deltaTime / moveTime);
-                float t = Mathf.SmoothStep(0, 1, _moveProgress);
-                _longitude = Mathf.LerpAngle(_fromLongitude, _toLongitude, t);
+                float t = _moveProgress * _moveProgress * (3f - 2f * _moveProgress);
+                _longitude = _fromLongitude + (Mathf.Repeat(_toLongitude - _fromLongitude + 180f, 360f) - 180f) * t;
                 _latitude = Mathf.Lerp(_fromLatitude, _toLatitude, t);
                 targetCamera.fieldOfView = Mathf.Lerp(_fromSize, _toSize, t);
                 if (_moveProgress >= 1f) IsInTutorialMoving = IsInCameraOperation = false;
@@ -130,9 +130,6 @@ namespace Assets.Script.Cameras
             {
                 _OnTap(mouse);
             }
-
-            float wheel = Input.GetAxis("Mouse ScrollWheel");
-            if (wheel != 0) targetCamera.fieldOfView = Mathf.Clamp(targetCamera.fieldOfView - wheel * zoomSpeed, MinSize, MaxSize);
         }
 
         /// <summary>A tap on the globe: the block (and its region) under the pointer is clicked and selected.</summary>
@@ -154,7 +151,7 @@ namespace Assets.Script.Cameras
             _fromLatitude = _latitude;
             _fromSize = targetCamera.fieldOfView;
             _toLongitude = Mathf.Atan2(direction.x, direction.z) * Mathf.Rad2Deg;
-            _toLatitude = Mathf.Clamp(Mathf.Asin(direction.y) * Mathf.Rad2Deg, -80f, 80f);
+            _toLatitude = Mathf.Clamp(Mathf.Atan2(direction.y, Mathf.Sqrt(direction.x * direction.x + direction.z * direction.z)) * Mathf.Rad2Deg, -80f, 80f);
             _toSize = Mathf.Clamp(size, MinSize, MaxSize);
             _moveProgress = animated ? 0f : 1f;
             if (!animated)

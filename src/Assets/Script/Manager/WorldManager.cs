@@ -556,11 +556,12 @@ namespace Assets.Script.Manager
             if (topNewsList.Count > 20) topNewsList.RemoveAt(0);
         }
 
-        /// <summary>Plays a spawned effect's animators at the game speed.</summary>
+        /// <summary>Plays a spawned effect's animations at the game speed.</summary>
         public void InitializeObjectPlaySpeed(GameObject obj)
         {
             float speed = Mathf.Max(1f, TimeManager.Instance.timeFactor);
-            foreach (var animator in obj.GetComponentsInChildren<Animator>(true)) animator.speed = speed;
+            foreach (var animation in obj.GetComponentsInChildren<Animation>(true))
+                foreach (AnimationState state in animation) state.speed = speed;
         }
         #endregion
 

@@ -17,7 +17,7 @@ namespace Assets.Script.Manager
         public List<int> PM_LeoFollower_RecordList = new List<int>();
         /// <summary>Remaining months of each follower by kind and city; every kind has an entry.</summary>
         public Dictionary<Leo_Follower_Type, Dictionary<int, float>> PM_LeoFollower_List =
-            Enum.GetValues(typeof(Leo_Follower_Type)).Cast<Leo_Follower_Type>().ToDictionary(t => t, t => new Dictionary<int, float>());
+            System.Enum.GetValues(typeof(Leo_Follower_Type)).Cast<Leo_Follower_Type>().ToDictionary(t => t, t => new Dictionary<int, float>());
 
         public override void Reset()
         {

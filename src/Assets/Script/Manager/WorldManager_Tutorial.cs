@@ -13,7 +13,6 @@ using Assets.Script.Data;
 using Assets.Script.Common;
 using Assets.Script.Localization;
 using Assets.Script.UI;
-using Assets.Script.SourceNode;
 
 namespace Assets.Script.Manager
 {
