@@ -41,6 +41,7 @@ namespace Assets.Script.Data
         {
             moneyPackVFX = new GameObject("MoneyPack").AddComponent<VFXMoneyPack_Icon>();
             moneyPackVFX.transform.SetParent(linkPointObject.transform, false);
+            moneyPackVFX.icon.AddComponent<MeshRenderer>();
             moneyPackVFX.Initialize();
             Reset();
         }
@@ -237,6 +238,7 @@ namespace Assets.Script.Data
             data["4"] = new List<object>(NewShelterCityList.Cast<object>());
             data["5"] = new List<object>(comboProfitList.Cast<object>());
             data["6"] = moneyPackVFX.Serialize(context);
+            data["7"] = IsPollutionAbilityLearned;
             return data;
         }
 
@@ -248,6 +250,7 @@ namespace Assets.Script.Data
             RegionBioResearchPoints = Convert.ToSingle(data["3"]);
             NewShelterCityList = ((data["4"] as List<object>) ?? new List<object>()).Select(o => Convert.ToInt32(o)).ToList();
             comboProfitList = ((data["5"] as List<object>) ?? new List<object>()).Select(o => Convert.ToInt32(o)).ToList();
+            IsPollutionAbilityLearned = Convert.ToBoolean(data["7"]);
             var vfx = data["6"] as Dictionary<string, object>;
             if (vfx != null) moneyPackVFX.Deserialize(context, vfx);
         }
