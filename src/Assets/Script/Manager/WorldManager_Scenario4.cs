@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Script.SaveLoad;
 using Assets.Script.Utilities;
+using Assets.Script.Data;
 
 namespace Assets.Script.Manager
 {

@@ -7,7 +7,7 @@ namespace Assets.Script.Plugin.Models
         public float MaxTempature { get; set; }
         public float MaxCarbonAmount { get; set; }
         public float InitialDarkForceValue { get; set; }
-        public float AbilityPointIncreaseValue { get; set; }
+        public int AbilityPointIncreaseValue { get; set; }
         public float ReliefFundPhase1 { get; set; }
         public float ReliefFundPhase2 { get; set; }
         public float ReliefFundPhase3 { get; set; }
@@ -21,7 +21,7 @@ namespace Assets.Script.Plugin.Models
         public float P1DisasterGaugeLength { get; set; }
         public float P2DisasterGaugeLength { get; set; }
         public float P3DisasterGaugeLength { get; set; }
-        public float FirstDisasterInitialValue { get; set; }
+        public int FirstDisasterInitialValue { get; set; }
         public float InitialBioccs { get; set; }
         public float LeoDecreaseCarbonP1 { get; set; }
         public float LeoDecreaseCarbonP2 { get; set; }
