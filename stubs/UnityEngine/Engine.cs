@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's player loop (the Unity engine is not available here). It keeps every live object,
 // sends the MonoBehaviour messages in Unity's order, runs coroutines and Invoke timers, destroys objects at the end of
 // the frame, loads scenes, clones object trees for Instantiate, and plays the part of scene and prefab data: a
-// component's empty inspector fields of object type are filled with new child objects, asset fields with blanks.
+// component's empty inspector fields of object type are filled with new child objects, asset fields with blanks,
+// and, as Unity's serialization does, null strings, lists, arrays and serializable classes with empty ones.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -92,6 +93,11 @@ namespace UnityEngine
                         var go = Child(c, f.Name);
                         f.SetValue(c, ft == typeof(Transform) || ft == typeof(RectTransform) ? go.transform : go.GetComponent(ft) ?? AddComponent(go, ft, true));
                     }
+                    else if (f.GetValue(c) != null) continue;
+                    else if (ft == typeof(string)) f.SetValue(c, "");
+                    else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
+                    else if (ft.IsClass && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null) f.SetValue(c, Activator.CreateInstance(ft));
                     else if (typeof(Object).IsAssignableFrom(ft) && !ft.IsAbstract && ft.GetConstructor(Type.EmptyTypes) != null)
                     {
                         var asset = (Object)Activator.CreateInstance(ft);

@@ -147,6 +147,7 @@ namespace Assets.Script.Manager
             CameraControl.Instance.Initialize();
             GameSettings.Instance.Initialize();
             DisasterSequenceManager.Instance.Initialize();            
+            Assets.Script.AI.AIManager.Instance.Initialize();
             #endregion Manager Init
 
             #region UI Init

@@ -1,4 +1,11 @@
 using System.Collections;
+using System.Collections.Generic;
+using Assets.Script.AI;
+using Assets.Script.Cameras;
+using Assets.Script.GamePlay.Visual;
+using Assets.Script.Skill;
+using Assets.Script.UI.VFX;
+using Assets.Script.Utilities;
 using Assets.Script.Localization;
 using Assets.Script.UI;
 using Assets.ServiceSocial;
@@ -110,12 +117,76 @@ namespace Assets.Script.Manager.General
         }
 
         /// <summary>
-        /// TO BE FILLED BY THE LEAD: the objects of a game scene (MainScene, TutorialScene, Scenario2..7): the UI root,
-        /// GameManager and the scene's managers, GameSaveController, SimpleObjectPool...
+        /// The objects a game scene holds: the UI root, GameManager with the table index of its scenario, and the
+        /// scene's managers, each scenario's variants in place of their base. GameManager's Start boots them.
         /// </summary>
         private void BuildGameScene(string sceneName)
         {
             BuildUIRoot();
+            int scenario = sceneName.StartsWith("Scenario") ? int.Parse(sceneName.Substring(8)) : 1;
+            bool tutorial = sceneName == "TutorialScene";
+            var scene = new GameObject("Game");
+
+            Add(scene, typeof(EventManager));
+            Add(scene, typeof(GameDBViewer));
+            Add(scene, typeof(LandscapeManager));
+            Add(scene, typeof(UIManager));
+            Add(scene, tutorial ? typeof(WorldManager_Tutorial) : scenario == 4 ? typeof(WorldManager_Scenario4) : typeof(WorldManager));
+            Add(scene, scenario == 2 ? typeof(AbilityManager_Scenario2) : typeof(AbilityManager));
+            Add(scene, scenario == 2 ? typeof(DarkForceManager_Scenario2) : typeof(DarkForceManager));
+            Add(scene, typeof(TimeManager));
+            var disasters = (DisasterManager)Add(scene, scenario == 2 ? typeof(DisasterManager_Scenario2) : scenario == 5 ? typeof(DisasterManager_Scenario5) : typeof(DisasterManager));
+            disasters.disasterVFXBgPrefabList = new List<SDisasterVFXBg>();
+            foreach (EDisasterType type in System.Enum.GetValues(typeof(EDisasterType)))
+            {
+                disasters.disasterVFXBgPrefabList.Add(new SDisasterVFXBg { type = type });
+            }
+            Add(scene, typeof(SequenceManager));
+            Add(scene, typeof(NewsManager));
+            Add(scene, scenario == 4 ? typeof(CharacterManager_Scenario4) : typeof(CharacterManager));
+            Add(scene, typeof(CameraControl));
+            Add(scene, tutorial ? typeof(WinLoseManager_Tutorial) : scenario == 5 ? typeof(WinLoseManager_Scenario5) : typeof(WinLoseManager));
+            Add(scene, typeof(AIManager));
+            Add(scene, typeof(HudVFXCanvas));
+            Add(scene, typeof(AudioManager));
+            Add(scene, typeof(TutorialManagerTemp));
+            Add(scene, typeof(GameSaveController));
+            Transform hud = WorldManager.Instance.HUDVFXCanvasObj.transform;
+            Add(hud.gameObject, typeof(DisasterDamageVFXManager), "DisasterDamageVFXManager");
+            Add(hud.gameObject, typeof(DisasterPointVFXManager), "DisasterPointVFXManager");
+            Add(hud.gameObject, scenario == 2 ? typeof(DarkForcePointVFXManager_Scenario2) : typeof(DarkForcePointVFXManager), "DarkForcePointVFXManager");
+            Add(hud.gameObject, typeof(DisasterHintVFXManager), "DisasterHintVFXManager");
+
+            var game = (GameManager)Add(scene, typeof(GameManager));
+            game.SimpleObjectPrefab.AddComponent<SimpleObjectPool>().poolList = PoolList();
+            game.resourcePath = "Common/ScenarioInfo/Scenario" + scenario + ".INFO";
+        }
+
+        private static Component Add(GameObject parent, System.Type type, string name = null)
+        {
+            var go = new GameObject(name ?? type.Name);
+            go.transform.SetParent(parent.transform, false);
+            return go.AddComponent(type);
+        }
+
+        /// <summary>The pooled effects the game spawns, each with the component its spawner reads.</summary>
+        private static List<SimpleObjectPool.ObjectInfo> PoolList()
+        {
+            var list = new List<SimpleObjectPool.ObjectInfo>();
+            foreach (EPoolObjectType type in System.Enum.GetValues(typeof(EPoolObjectType)))
+            {
+                var prefab = Resources.Load<GameObject>("Pool/" + type);
+                System.Type component = type == EPoolObjectType.CO2_BUBBLE ? typeof(SourceCO2VFX)
+                    : type == EPoolObjectType.DISASTER_HIT ? typeof(DisasterHitVFX)
+                    : type == EPoolObjectType.VFX_CITY_DESTROY ? typeof(VFXCityDestroy)
+                    : type.ToString().StartsWith("DISASTER_SPREAD") ? typeof(VFXDisasterSpread) : null;
+                if (component != null && prefab.GetComponent(component) == null)
+                {
+                    prefab.AddComponent(component);
+                }
+                list.Add(new SimpleObjectPool.ObjectInfo { objectType = type, poolSize = 1, prefab = prefab });
+            }
+            return list;
         }
     }
 }
