@@ -209,17 +209,17 @@ namespace Assets.Script.Manager
             {
                 Region region;
                 m_regionDictionary.TryGetValue(group.Key, out region);
-                int k = 0;
+                int k = 0, rows = (group.Count() + 3) / 4;
                 foreach (var row in group.OrderBy(b => b.Id))
                 {
                     var go = new GameObject("Block_" + row.Id);
                     go.transform.SetParent(region != null ? region.transform : m_planetEarth, false);
-                    float latitude = (region != null ? -30f : 42f) + (k / 4) * blockAngle;
+                    float latitude = (region != null ? -(rows - 1) * blockAngle / 2 : 42f) + (k / 4) * blockAngle;
                     go.transform.position = _SurfacePoint((group.Key - 1) * 60f + 6f + (k % 4) * blockAngle, latitude, radius);
                     go.transform.LookAt(GameConstConfig.earthcenter);
                     go.layer = LayerMask.NameToLayer(row.Sea > 0 ? "Sea" : "MapRegion");
                     go.AddComponent<MeshRenderer>();
-                    go.AddComponent<SphereCollider>().radius = blockSpacing / 2;
+                    go.AddComponent<SphereCollider>().radius = blockSpacing * 0.75f;
                     var block = go.AddComponent<Block>();
                     block.blockId = row.Id;
                     block.regionId = group.Key;
@@ -340,6 +340,7 @@ namespace Assets.Script.Manager
             UIManager.ShowHideUIForGameStart(true);
             SwitchSourceIconCanvasBlock(true);
             TimeManager.Instance.OnUpdateDataFirstTime();
+            TimeManager.Instance.SetGameState(TimeManager.EGameState.GAME_ON);
         }
 
         public Region StartRegion { get { return TryGetRegionByRegionId(_startRegionId); } }
