@@ -335,7 +335,7 @@ namespace Assets.Script.UI
                 Title.text = relatedButton.transform.FindChild("Text_title").GetComponent<Text>().text;
                 // The same variable is reused for the consume button's label, which shows the
                 // cost.
-                Title = UnLockPopupConsumeBtn.transform.GetComponentInChildren<Text>();
+                Title = UnLockPopupConsumeBtn.transform.GetComponentInChildren<Text>(true);
                 Title.text = nNeedRP.ToString();
                 UnLockPopupConsumeBtn.gameObject.SetActive(true);
                 UnLockPopupShopBtn.gameObject.SetActive(false);
@@ -350,7 +350,7 @@ namespace Assets.Script.UI
                 Image.sprite = relatedButton.transform.FindChild("scenario_image").GetComponent<Image>().sprite;
                 Text Title = UnLockPopup.transform.FindChild("Text_title").GetComponent<Text>();
                 Title.text = relatedButton.transform.FindChild("Text_title").GetComponent<Text>().text;
-                Title = UnLockPopupConsumeBtn.transform.GetComponentInChildren<Text>();
+                Title = UnLockPopupConsumeBtn.transform.GetComponentInChildren<Text>(true);
                 Title.text = LocalizationManager.Instance.GetText("LOC_IAP_Purchase_Page_Btn_Goto");
                 // When the player cannot afford the unlock, the consume button is hidden and the
                 // shop button is offered instead.

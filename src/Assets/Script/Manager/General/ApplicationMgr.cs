@@ -1,4 +1,5 @@
 using System.Collections;
+using Assets.Script.Cameras;
 using Assets.Script.Localization;
 using Assets.Script.UI;
 using Assets.ServiceSocial;
@@ -64,6 +65,15 @@ namespace Assets.Script.Manager.General
                 LocalizationManager.Instance.LoadData();
                 SceneManager.Instance.LoadScene(ESceneType.TITLE_SCREEN);
             });
+        }
+
+        /// <summary>The back key asks whether to quit (the prompt needs the scene's camera rig).</summary>
+        private void Update()
+        {
+            if (m_booted && Input.GetKeyDown(KeyCode.Escape) && CameraControl.Instance != null)
+            {
+                UIGeneralManager.Instance.ShowPanel(UIPanelType.AskQuit);
+            }
         }
 
         private T Add<T>() where T : Component
