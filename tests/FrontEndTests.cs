@@ -273,6 +273,48 @@ public class FrontEndTests
     }
 
     [Fact]
+    public void SaveAndQuitInAScenarioKeepsTheGameAndReturnsToTheMenu()
+    {
+        Harness.Boot(Saved("\"4\":true"));
+        Harness.Call("Panel_StartMenu.OnClickStart");
+        Harness.Call("Panel_ScenarioSelect.OnClickScenario", "1");
+        Harness.Call("Panel_DifficultySelect.OnClickEasy");
+        Assert.Equal("MainScene", LoadedScene());
+        Harness.Frames(150);
+        var time = (Panel_ShowTime)UIManager.Instance.ShowPanel(UIPanelType.InGame_ShowTime);
+        Assert.Equal(TimeManager.Instance.GameTime.ToShortDateString(), time.timeText.text);
+        Harness.Frames(160);
+        Assert.False(time.gameObject.activeSelf);
+
+        Harness.Call("Panel_InGameHUD.OnClickSettings");
+        var settings = Harness.Active<Panel_Settings>();
+        Assert.True(settings.ButtonSaveQuit.gameObject.activeSelf);
+        Assert.False(settings.QualitySettingObject.activeSelf);
+        Harness.Call("Panel_Settings.OnClickSaveAndQuiteGame");
+        Assert.Equal("StartScene", LoadedScene());
+        Harness.Frames(60);
+        Assert.True(Harness.Active<Panel_StartMenu>().LoadButton.interactable);
+        Assert.False(Shown(UIPanelType.PopUp_Scenario_Select));
+    }
+
+    [Fact]
+    public void SkippingTheTutorialEndsItAndOpensScenarioSelect()
+    {
+        string dir = Harness.Boot();
+        Harness.Call("Panel_StartMenu.OnClickStart");
+        Assert.Equal("TutorialScene", LoadedScene());
+        Harness.Frames(150);
+        Harness.Call("Panel_InGameHUD.OnClickSettings");
+        Harness.Call("Panel_Settings.SkipTutorial");
+        Harness.Tap("_btnOk");
+        Assert.Equal("StartScene", LoadedScene());
+        Harness.Frames(60);
+        Assert.True(ScenarioManager.Instance.IsTutorialFinished);
+        Assert.False(File.Exists(Path.Combine(dir, "save_game.json")));
+        Assert.True(Shown(UIPanelType.PopUp_Scenario_Select));
+    }
+
+    [Fact]
     public void LocalizationFollowsTheSystemLanguageOnTheFirstRunAndMarksUnknownKeys()
     {
         try
