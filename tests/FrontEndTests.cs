@@ -5,6 +5,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using Assets.Script.Cameras;
 using Assets.Script.Localization;
+using Assets.Script.Manager;
 using Assets.Script.Manager.General;
 using Assets.Script.UI;
 using UnityEngine;
