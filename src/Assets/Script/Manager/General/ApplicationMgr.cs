@@ -73,6 +73,15 @@ namespace Assets.Script.Manager.General
             });
         }
 
+        /// <summary>The back key asks whether to quit (the prompt needs the scene's camera rig).</summary>
+        private void Update()
+        {
+            if (m_booted && Input.GetKeyDown(KeyCode.Escape) && CameraControl.Instance != null)
+            {
+                UIGeneralManager.Instance.ShowPanel(UIPanelType.AskQuit);
+            }
+        }
+
         private T Add<T>() where T : Component
         {
             var go = new GameObject(typeof(T).Name);
