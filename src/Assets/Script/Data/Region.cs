@@ -86,9 +86,9 @@ namespace Assets.Script.Data
             foreach (var a in new[] { product, impExp })
             {
                 if (a == null) continue;
-                pollution += (float)a.pollutionIncrease + (float)a.pollutionPopulationModifier * WorldManager.Instance.PopulationGrowthTimes;
-                profit += (float)a.profitOneTurn;
-                awareness += (float)a.awarenessOneTurn;
+                pollution += a.pollutionIncrease + a.pollutionPopulationModifier * WorldManager.Instance.PopulationGrowthTimes;
+                profit += a.profitOneTurn;
+                awareness += a.awarenessOneTurn;
             }
             float reduce;
             if (WorldManager.Instance.currentWorldReaction.carbonReducePercentDic.TryGetValue(regionId, out reduce))
@@ -163,7 +163,7 @@ namespace Assets.Script.Data
         public float GetShelterModify()
         {
             LearntAbility ability;
-            return AbilityManager.Instance.LearntShelterModify.TryGetValue(regionId, out ability) ? (float)ability.shelterModify : 0;
+            return AbilityManager.Instance.LearntShelterModify.TryGetValue(regionId, out ability) ? ability.shelterModify : 0;
         }
 
         /// <summary>The starting percentages of the region's first skill (its first PRODUCT ability), for the start-region preview.</summary>
@@ -172,9 +172,9 @@ namespace Assets.Script.Data
             foreach (var ability in AbilityManager.Instance.AbilityDictionary.Values)
             {
                 if (ability.belongRegionId != regionId || ability.skillType != SkillType.PRODUCT) continue;
-                carbon = (float)ability.UICarbonShow / WorldManager.Instance.AbilityMenuBarMax;
-                profit = (float)ability.UIProfitShow / WorldManager.Instance.AbilityMenuBarMax;
-                awareness = (float)ability.awarenessTotal / WorldManager.Instance.MaxRegionAwareness;
+                carbon = ability.UICarbonShow / WorldManager.Instance.AbilityMenuBarMax;
+                profit = ability.UIProfitShow / WorldManager.Instance.AbilityMenuBarMax;
+                awareness = ability.awarenessTotal / WorldManager.Instance.MaxRegionAwareness;
                 return;
             }
         }

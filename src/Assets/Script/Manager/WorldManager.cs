@@ -171,7 +171,7 @@ namespace Assets.Script.Manager
             WorldTemperature = _lastTemperature = _upLimitTemperature = GlobalTable.InitialTempature;
             CurrentGamePhase = PrevGamePhase = GamePhase.Phase1;
             CurrentTemperaturePhase = TemperaturePhase.Phase1;
-            BioCCSResearchPoints = (float)GlobalTable.InitialBioccs;
+            BioCCSResearchPoints = GlobalTable.InitialBioccs;
             CopApproveTime = RRTime = EarthActionTotalTimes = EarthActionFailTimes = 0;
             IsSequenceStart = ChangingPhase = WaitRoundForCalcUpLimitTemperature = hasOpenedAbility = IsCCPStart = false;
             FobitDisasterButtonForTutorial = inAbilityTutorial = false;
@@ -381,7 +381,7 @@ namespace Assets.Script.Manager
             foreach (var city in m_sourceNodeDictionary.Values.ToList()) city.OnUpdate();
             _carbonAmount += m_sourceNodeDictionary.Values.Sum(s => s.PollutionPoints);
             _UpdateTemperature();
-            BioCCSResearchPoints = Mathf.Min(MaxBioCCSResearchPoints, (float)GlobalTable.InitialBioccs + m_regionDictionary.Values.Sum(r => r.RegionBioResearchPoints));
+            BioCCSResearchPoints = Mathf.Min(MaxBioCCSResearchPoints, GlobalTable.InitialBioccs + m_regionDictionary.Values.Sum(r => r.RegionBioResearchPoints));
             foreach (var region in m_regionDictionary.Values)
             {
                 LearntAbility ability;
@@ -436,7 +436,7 @@ namespace Assets.Script.Manager
         protected void _UpdateTemperature()
         {
             float initial = GlobalTable.InitialTempature;
-            WorldTemperature = initial + _carbonAmount / (float)GlobalTable.MaxCarbonAmount;
+            WorldTemperature = initial + _carbonAmount / GlobalTable.MaxCarbonAmount;
             var phase = GamePhase.Phase1 + phaseTemperatureRise.Count(t => WorldTemperature - initial >= t);
             if (phase > CurrentGamePhase)
             {
@@ -464,7 +464,7 @@ namespace Assets.Script.Manager
                 WaitRoundForCalcUpLimitTemperature = false;
                 return;
             }
-            _upLimitTemperature = WorldTemperature + m_sourceNodeDictionary.Values.Sum(s => s.PollutionPoints) / (float)GlobalTable.MaxCarbonAmount;
+            _upLimitTemperature = WorldTemperature + m_sourceNodeDictionary.Values.Sum(s => s.PollutionPoints) / GlobalTable.MaxCarbonAmount;
         }
 
         public float GetUpLimitTemperatureForHUD() { return _upLimitTemperature; }
@@ -637,7 +637,7 @@ namespace Assets.Script.Manager
             hasOpenedAbility = Convert.ToBoolean(data["15"]);
             _UpdateTemperature();
             _upLimitTemperature = Convert.ToSingle(data["16"]);
-            BioCCSResearchPoints = Mathf.Min(MaxBioCCSResearchPoints, (float)GlobalTable.InitialBioccs + m_regionDictionary.Values.Sum(r => r.RegionBioResearchPoints));
+            BioCCSResearchPoints = Mathf.Min(MaxBioCCSResearchPoints, GlobalTable.InitialBioccs + m_regionDictionary.Values.Sum(r => r.RegionBioResearchPoints));
             foreach (var city in m_sourceNodeDictionary.Values) city.pollutionBehaviour.SetPollutionFromDeserialze();
             _currentSelectRegion = -1;
             if (StartRegionChoosed) SetCurrentSelectRegion(_startRegionId);

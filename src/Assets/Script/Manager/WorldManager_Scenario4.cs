@@ -38,12 +38,12 @@ namespace Assets.Script.Manager
             switch (type)
             {
                 case Leo_Follower_Type.AWARENESS_FOLLOWER:
-                case Leo_Follower_Type.AWARENESS_FOLLOWER_CORRUPTED: strength = (float)table.AwarenessFollowerStrength; break;
+                case Leo_Follower_Type.AWARENESS_FOLLOWER_CORRUPTED: strength = table.AwarenessFollowerStrength; break;
                 case Leo_Follower_Type.CARBON_FOLLOWER:
-                case Leo_Follower_Type.CARBON_FOLLOWER_CORRUPTED: strength = (float)table.CarbonFollowerStrength; break;
+                case Leo_Follower_Type.CARBON_FOLLOWER_CORRUPTED: strength = table.CarbonFollowerStrength; break;
                 case Leo_Follower_Type.CCS_FOLLOWER:
-                case Leo_Follower_Type.CCS_FOLLOWER_CORRUPTED: strength = (float)table.CCSFollowerStrength; break;
-                default: strength = (float)table.SpecialFollowerStrength; break;
+                case Leo_Follower_Type.CCS_FOLLOWER_CORRUPTED: strength = table.CCSFollowerStrength; break;
+                default: strength = table.SpecialFollowerStrength; break;
             }
             PM_LeoFollower_List[type][cityId] = strength;
             if (!PM_LeoFollower_RecordList.Contains(cityId)) PM_LeoFollower_RecordList.Add(cityId);
