@@ -159,7 +159,7 @@ namespace Assets.Script.UI
 
         public void Initialize()
         {
-            var listener = _imgBg.GetComponent<InputListener>();
+            var listener = InputListener.Get(_imgBg.gameObject);
             listener.onPointerClick += OnClickBg;
 
             _btnEnhance.onClick.AddListener(OnClickEnhance);
