@@ -41,6 +41,38 @@ namespace Assets.Script.UI
             IsProcessing = false;
         }
 
+        /// <summary>The sprites the in-game panels' prefabs hold: the news pictures and host faces (blue and red, three
+        /// each); the city icon's three pollution tiers for each of three sizes, the destroyed one and three backs.</summary>
+        protected override UIPanelBase CreatePanel(UIPanelType type)
+        {
+            UIPanelBase panel = base.CreatePanel(type);
+            Panel_NewsHint newsHint = panel as Panel_NewsHint;
+            if (newsHint != null)
+            {
+                FillSprites(newsHint.backImages, 8, "News");
+                FillSprites(newsHint.expressionImages, 6, "Host");
+            }
+            Panel_NewsSmall newsSmall = panel as Panel_NewsSmall;
+            if (newsSmall != null)
+            {
+                FillSprites(newsSmall.backImages, 8, "News");
+            }
+            Panel_SourceBillboard billboard = panel as Panel_SourceBillboard;
+            if (billboard != null)
+            {
+                FillSprites(billboard.SourceIconPrefab.newSourceIconImg, 13, "SourceIcon");
+            }
+            return panel;
+        }
+
+        private static void FillSprites(List<Sprite> list, int count, string name)
+        {
+            for (int i = list.Count; i < count; i++)
+            {
+                list.Add(new Sprite { name = name + "_" + i });
+            }
+        }
+
         /// <summary>The scenario's variant of a panel class when there is one (Panel_NewsHint_Scenario1, ..._Tutorial).</summary>
         protected override Type GetPanelClass(UIPanelType type)
         {
