@@ -1,0 +1,130 @@
+using System.Linq;
+using Assets.Script.Cameras;
+using Assets.Script.Data;
+using Assets.Script.Manager;
+using Assets.Script.Manager.General;
+using Assets.Script.Plugin.Models;
+using Assets.Script.Plugin.StaticSync;
+using Assets.Script.UI;
+using UnityEngine;
+using Xunit;
+
+public class WorldTests
+{
+    /// <summary>Start menu, scenario select, Scenario 1 at a difficulty (the lower ones passed first), then the game scene.</summary>
+    static void NewScenario1(GameDifficulty difficulty = GameDifficulty.EASY, string dataFolder = null)
+    {
+        Harness.Boot(dataFolder);
+        ScenarioManager.Instance.IsTutorialFinished = true;
+        Harness.Call("Panel_StartMenu.OnClickStart");
+        Harness.Frames(10);
+        ScenarioManager.Instance.UnLockScenario(EScenarioType.SCENARIO1);
+        for (var d = GameDifficulty.EASY; d < difficulty; d++) ScenarioManager.Instance.GetPassDifficulty(EScenarioType.SCENARIO1).Add(d);
+        Harness.Call("Panel_ScenarioSelect.OnClickScenario", "1");
+        Harness.Frames(10);
+        Harness.Call("Panel_DifficultySelect.OnClick" + (difficulty == GameDifficulty.EASY ? "Easy" : difficulty == GameDifficulty.NORMAL ? "Normal" : "Hard"));
+        Harness.Frames(200);
+    }
+
+    /// <summary>The opening news' two clicks choose the start region, then the HUD's play button starts the clock.</summary>
+    static void StartAndPlay()
+    {
+        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
+        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
+        Harness.Frames(2);
+        Harness.Tap("playButton");
+    }
+
+    [Fact]
+    public void ScenarioBootsWithTheTablesOfItsDifficulty()
+    {
+        NewScenario1(GameDifficulty.HARD);
+        Assert.Equal("MainScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Equal(80, DarkForceManager.Instance.DarkForcePoints);
+        Assert.Equal(6, StaticDataManager.Instance.Filter<RegionTableStatic>(r => true).Count());
+        Assert.Equal("mus_phase1", SoundManager.Instance.currentConnection.level);
+        Assert.False(UIGeneralManager.Instance.GetPanel(UIPanelType.Loading_Page).gameObject.activeSelf);
+        Assert.Contains("[Panel_StartNews]", Harness.Show());
+    }
+
+    [Fact]
+    public void TheWorldStandsOnTheGlobeAndWarmsMonthByMonth()
+    {
+        NewScenario1();
+        var world = WorldManager.Instance;
+        Assert.Equal(6, world.GetRegionDictionary().Count);
+        Assert.All(world.GetRegionDictionary().Values, r => Assert.NotEmpty(r.sourceNodeDictionary));
+        Assert.Equal(6, world.harborDatas.Count);
+        StartAndPlay();
+        Block block = world.GetBlockDictionary()[2001];
+        Vector3 point = CameraControl.Instance.targetCamera.WorldToScreenPoint(block.transform.position);
+        Program.Run("tap " + point.x + " " + point.y);
+        Assert.Equal(2, world.GetCurrentSelectRegion());
+
+        GamePhase raised = GamePhase.Phase1;
+        EventManager.Instance.OnGamePhaseChange += (s, e) => raised = world.CurrentGamePhase;
+        float temperature = world.WorldTemperature;
+        Harness.Frames(700);
+        Assert.True(world.WorldTemperature > temperature);
+        Assert.Equal(GamePhase.Phase2, raised);
+    }
+
+    [Fact]
+    public void NewGameOpensWithTheNewsThenTheChosenStartRegion()
+    {
+        NewScenario1();
+        Assert.False(WorldManager.Instance.StartRegionChoosed);
+        Assert.Equal(TimeManager.EGameState.GAME_PAUSE, TimeManager.Instance.GetGameState());
+        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
+        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
+        Harness.Frames(2);
+        Assert.True(WorldManager.Instance.StartRegionChoosed);
+        Assert.Equal(WorldManager.Instance.StartRegion.regionId, WorldManager.Instance.GetCurrentSelectRegion());
+        Assert.DoesNotContain("[Panel_StartNews]", Harness.Show());
+        var billboard = (Panel_SourceBillboard)UIManager.Instance.GetPanel(UIPanelType.InGame_SourceBillboard);
+        Assert.Equal(30, billboard.GetSourceIconDic.Count);
+        Assert.Contains("populationText: 25,350,000", Harness.Show());
+    }
+
+    [Fact]
+    public void TheClockRunsAMonthEveryTwoSecondsUntilPausedOrStoppedByAPanel()
+    {
+        NewScenario1();
+        StartAndPlay();
+        Harness.Frames(305);
+        Assert.Equal(5, TimeManager.Instance.PassTurns);
+        Harness.Tap("pauseButton");
+        Harness.Frames(120);
+        Assert.Equal(5, TimeManager.Instance.PassTurns);
+        Harness.Tap("accelerateButton");
+        Harness.Frames(95);
+        Assert.Equal(8, TimeManager.Instance.PassTurns);
+        Harness.Call("Panel_InGameHUD.OnClickSettings");
+        Harness.Frames(120);
+        Assert.Equal(TimeManager.EGameState.GAME_PAUSE, TimeManager.Instance.GetGameState());
+        Assert.Equal(8, TimeManager.Instance.PassTurns);
+    }
+
+    [Fact]
+    public void SaveAndQuitReturnsToTheTitleAndLoadRestoresTheGame()
+    {
+        NewScenario1();
+        StartAndPlay();
+        Harness.Frames(250);
+        int turns = TimeManager.Instance.PassTurns;
+        float temperature = WorldManager.Instance.WorldTemperature;
+        int start = WorldManager.Instance.StartRegion.regionId;
+        Harness.Call("Panel_InGameHUD.OnClickSettings");
+        Harness.Call("Panel_Settings.OnClickSaveAndQuiteGame");
+        Harness.Frames(200);
+        Assert.Equal("StartScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.True(Harness.Active<Panel_StartMenu>().LoadButton.interactable);
+
+        Harness.Call("Panel_StartMenu.OnClickLoad");
+        for (int i = 0; i < 300 && !(WorldManager.Instance != null && WorldManager.Instance.StartRegionChoosed); i++) Harness.Frames(1);
+        Assert.Equal(turns, TimeManager.Instance.PassTurns);
+        Assert.Equal(temperature, WorldManager.Instance.WorldTemperature, 3);
+        Assert.Equal(start, WorldManager.Instance.StartRegion.regionId);
+        Assert.Equal(TimeManager.EGameState.GAME_ON, TimeManager.Instance.GetGameState());
+    }
+}
