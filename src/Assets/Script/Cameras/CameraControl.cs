@@ -48,7 +48,23 @@ namespace Assets.Script.Cameras
             cameraContainer.transform.SetParent(transform, false);
             targetCamera.transform.SetParent(cameraContainer.transform, false);
             earthUICamera.transform.SetParent(targetCamera.transform, false);
+            _NameForPrecast();
             Reset();
+        }
+
+        /// <summary>The scene's camera paths the disaster precast finds: CameraObject/CameraContainer/EarthCamera and SkyCamera, UI/UICamera/earthUICamera.</summary>
+        void _NameForPrecast()
+        {
+            name = "CameraObject";
+            transform.SetParent(null, false);
+            cameraContainer.name = "CameraContainer";
+            targetCamera.name = "EarthCamera";
+            new GameObject("SkyCamera", typeof(Camera)).transform.SetParent(cameraContainer.transform, false);
+            GameObject ui = GameObject.Find("UI/UICamera");
+            if (ui != null)
+            {
+                new GameObject("earthUICamera", typeof(Camera)).transform.SetParent(ui.transform, false);
+            }
         }
 
         public void Initialize()

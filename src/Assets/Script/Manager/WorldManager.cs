@@ -219,7 +219,8 @@ namespace Assets.Script.Manager
                     go.transform.LookAt(GameConstConfig.earthcenter);
                     go.layer = LayerMask.NameToLayer(row.Sea > 0 ? "Sea" : "MapRegion");
                     go.AddComponent<MeshRenderer>();
-                    go.AddComponent<SphereCollider>().radius = blockSpacing * 0.75f;
+                    // Under 10, the height from which a disaster casts down to find its block.
+                    go.AddComponent<SphereCollider>().radius = blockSpacing * 0.7f;
                     var block = go.AddComponent<Block>();
                     block.blockId = row.Id;
                     block.regionId = group.Key;
