@@ -116,4 +116,68 @@ public class DisasterTests
         Assert.Equal(EDisasterType.NONE, creator.activeType);
         Assert.False(hud.precastBarObj.activeSelf);
     }
+
+    /// <summary>A token, the disaster button, then a tap on the block: the placed HOTAIR.</summary>
+    static DisasterBase Place(int blockId)
+    {
+        Gauge.Increase(Gauge.GetMaxDisasterPoint());
+        Harness.Tap("_hurricaneIcon");
+        TapBlock(blockId);
+        return DisasterManager.Instance.activeDisasterList.First(d => d.type == EDisasterType.HOTAIR);
+    }
+
+    [Fact]
+    public void APlacedDisasterHurtsItsCityGrantsItsTokenFadesAndEnhanceLengthensAFollowOn()
+    {
+        NewGame();
+        UntilDisasterButton();
+        var tokens = new System.Collections.Generic.List<float>();
+        EventManager.Instance.OnDisasterPointIncreased += (s, e) => tokens.Add(e.points);
+        var city = World.GetSourceNode(101);
+        long health = city.CityHealthPoint;
+        float awareness = World[1].GetAwarenessPercent;
+        var hotAir = Place(1001);
+        float life = hotAir.lifeTime;
+        Months(1);
+        Assert.True(city.CityHealthPoint < health);
+        Assert.True(World[1].GetAwarenessPercent > awareness);
+        Assert.Equal(life - 1, hotAir.lifeTime);
+
+        var followOn = DisasterManager.Instance.activeDisasterList.First(d => !d.enhanced);
+        Click(followOn);
+        Assert.Contains("_txtCostValue: 20", Harness.Show());
+        float points = DarkForceManager.Instance.DarkForcePoints, followLife = followOn.lifeTime;
+        Harness.Tap("_btnEnhance");
+        Assert.Equal(followLife + 2, followOn.lifeTime);
+        Assert.Equal(points - 20, DarkForceManager.Instance.DarkForcePoints);
+        Assert.DoesNotContain("[Panel_DisasterInfo]", Harness.Show());
+
+        Months((int)life);
+        Assert.DoesNotContain(hotAir, DisasterManager.Instance.activeDisasterList);
+        Assert.Contains(1f, tokens);
+    }
+
+    [Fact]
+    public void ChainsFollowTheirTablesTheRisingSeaFamineAndHurricaneTracks()
+    {
+        NewGame();
+        var manager = DisasterManager.Instance;
+        var blocks = World.GetBlockDictionary();
+        var rising = CameraControl.Instance.StartSeaLevelRisingSequence1();
+        manager.CreateDisaster(EDisasterType.DROUGHT, blocks[1002].transform.position, 1, 1, -1, -1, 1002);
+        Assert.Equal(0f, blocks[1002].GetLandscape().GetLandscapeWeightByType(ELandscapeType.CROPS));
+        Months(1);
+        Assert.Contains(manager.activeDisasterList, d => d.type == EDisasterType.FAMINE && d.affectBlock.blockId == 1003);
+        Months((int)rising.lifeTime + 1);
+        Assert.DoesNotContain(rising, manager.activeDisasterList);
+        Assert.False(blocks[1006].GetComponent<MeshRenderer>().enabled);
+
+        UntilDisasterButton();
+        var hotAir = Place(1009);
+        Assert.Equal(1009, hotAir.affectBlock.blockId);
+        Months(1);
+        var hurricane = manager.activeDisasterList.First(d => d.type == EDisasterType.HURRICANE);
+        Months(3);
+        Assert.Contains(hurricane.affectBlock.blockId, new[] { 1001, 1002 });
+    }
 }

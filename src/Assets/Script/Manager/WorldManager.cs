@@ -209,13 +209,15 @@ namespace Assets.Script.Manager
             {
                 Region region;
                 m_regionDictionary.TryGetValue(group.Key, out region);
-                int k = 0, rows = (group.Count() + 3) / 4;
+                int k = 0, sea = 0, rows = (group.Count(b => b.Sea <= 0) + 3) / 4;
                 foreach (var row in group.OrderBy(b => b.Id))
                 {
                     var go = new GameObject("Block_" + row.Id);
                     go.transform.SetParent(region != null ? region.transform : m_planetEarth, false);
-                    float latitude = (region != null ? -(rows - 1) * blockAngle / 2 : 42f) + (k / 4) * blockAngle;
-                    go.transform.position = _SurfacePoint((group.Key - 1) * 60f + 6f + (k % 4) * blockAngle, latitude, radius);
+                    // Sea blocks take the row north of the land, so no land block lies opposite them through the globe.
+                    int slot = row.Sea > 0 ? rows * 4 + sea++ : k++;
+                    float latitude = (region != null ? -(rows - 1) * blockAngle / 2 : 42f) + (slot / 4) * blockAngle;
+                    go.transform.position = _SurfacePoint((group.Key - 1) * 60f + 6f + (slot % 4) * blockAngle, latitude, radius);
                     go.transform.LookAt(GameConstConfig.earthcenter);
                     go.layer = LayerMask.NameToLayer(row.Sea > 0 ? "Sea" : "MapRegion");
                     go.AddComponent<MeshRenderer>();
@@ -229,7 +231,6 @@ namespace Assets.Script.Manager
                     if (region != null) region.blockList.Add(block);
                     m_blockDictionary[row.Id] = block;
                     m_disasterStartPoints[row.Id] = go.transform;
-                    k++;
                 }
             }
 
