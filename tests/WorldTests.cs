@@ -26,13 +26,11 @@ public class WorldTests
         Harness.Frames(200);
     }
 
-    /// <summary>The opening news' two clicks choose the start region, then the HUD's play button starts the clock.</summary>
-    static void StartAndPlay()
+    /// <summary>The opening news' two clicks choose the start region, which starts the clock.</summary>
+    static void ChooseStartRegion()
     {
         Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
         Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
-        Harness.Frames(2);
-        Harness.Tap("playButton");
     }
 
     [Fact]
@@ -55,7 +53,7 @@ public class WorldTests
         Assert.Equal(6, world.GetRegionDictionary().Count);
         Assert.All(world.GetRegionDictionary().Values, r => Assert.NotEmpty(r.sourceNodeDictionary));
         Assert.Equal(6, world.harborDatas.Count);
-        StartAndPlay();
+        ChooseStartRegion();
         Block block = world.GetBlockDictionary()[2001];
         Vector3 point = CameraControl.Instance.targetCamera.WorldToScreenPoint(block.transform.position);
         Program.Run("tap " + point.x + " " + point.y);
@@ -75,10 +73,10 @@ public class WorldTests
         NewScenario1();
         Assert.False(WorldManager.Instance.StartRegionChoosed);
         Assert.Equal(TimeManager.EGameState.GAME_PAUSE, TimeManager.Instance.GetGameState());
-        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
-        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
+        ChooseStartRegion();
         Harness.Frames(2);
         Assert.True(WorldManager.Instance.StartRegionChoosed);
+        Assert.Equal(TimeManager.EGameState.GAME_ON, TimeManager.Instance.GetGameState());
         Assert.Equal(WorldManager.Instance.StartRegion.regionId, WorldManager.Instance.GetCurrentSelectRegion());
         Assert.DoesNotContain("[Panel_StartNews]", Harness.Show());
         var billboard = (Panel_SourceBillboard)UIManager.Instance.GetPanel(UIPanelType.InGame_SourceBillboard);
@@ -90,26 +88,31 @@ public class WorldTests
     public void TheClockRunsAMonthEveryTwoSecondsUntilPausedOrStoppedByAPanel()
     {
         NewScenario1();
-        StartAndPlay();
-        Harness.Frames(305);
-        Assert.Equal(5, TimeManager.Instance.PassTurns);
+        ChooseStartRegion();
+        Harness.Frames(247);
+        Assert.Equal(4, TimeManager.Instance.PassTurns);
         Harness.Tap("pauseButton");
         Harness.Frames(120);
-        Assert.Equal(5, TimeManager.Instance.PassTurns);
+        Assert.Equal(4, TimeManager.Instance.PassTurns);
         Harness.Tap("accelerateButton");
-        Harness.Frames(95);
-        Assert.Equal(8, TimeManager.Instance.PassTurns);
+        Harness.Frames(63);
+        Assert.Equal(6, TimeManager.Instance.PassTurns);
+        Harness.Tap("playButton");
+        Harness.Frames(61);
+        Assert.Equal(7, TimeManager.Instance.PassTurns);
         Harness.Call("Panel_InGameHUD.OnClickSettings");
+        UIManager.Instance.ShowPanel(UIPanelType.InGame_NewsHint);
+        UIManager.Instance.ShowPanel(UIPanelType.InGame_NewsHint, false);
         Harness.Frames(120);
         Assert.Equal(TimeManager.EGameState.GAME_PAUSE, TimeManager.Instance.GetGameState());
-        Assert.Equal(8, TimeManager.Instance.PassTurns);
+        Assert.Equal(7, TimeManager.Instance.PassTurns);
     }
 
     [Fact]
     public void SaveAndQuitReturnsToTheTitleAndLoadRestoresTheGame()
     {
         NewScenario1();
-        StartAndPlay();
+        ChooseStartRegion();
         Harness.Frames(250);
         int turns = TimeManager.Instance.PassTurns;
         float temperature = WorldManager.Instance.WorldTemperature;

@@ -126,6 +126,11 @@ namespace Assets.Script.UI
                 return;
             }
             RefreshTemperature();
+            // The clock started without a button (start region chosen, game loaded): show it running.
+            if (TimeManager.Instance.GetGameState() == TimeManager.EGameState.GAME_ON && !pauseButton.interactable)
+            {
+                SetTimeButtons(TimeManager.Instance.timeFactor > 1 ? accelerateButton : playButton);
+            }
             if (_lastGameTime != TimeManager.Instance.gameTime)
             {
                 _lastGameTime = TimeManager.Instance.gameTime;

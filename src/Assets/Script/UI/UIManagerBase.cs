@@ -90,10 +90,11 @@ namespace Assets.Script.UI
             }
         }
 
-        /// <summary>True while a shown panel wants the game paused.</summary>
+        /// <summary>True while a shown panel wants the game paused, the general manager's panels (settings) included.</summary>
         public bool NeedStopTime()
         {
-            return activedPanelList.Exists(p => p != null && p.GetTimeType() == UITimeType.StopGame);
+            return activedPanelList.Exists(p => p != null && p.GetTimeType() == UITimeType.StopGame)
+                || (this != UIGeneralManager.Instance && UIGeneralManager.Instance != null && UIGeneralManager.Instance.NeedStopTime());
         }
 
         protected virtual UIPanelBase CreatePanel(UIPanelType type)
