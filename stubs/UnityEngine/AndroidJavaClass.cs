@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.AndroidJavaClass (the Unity engine and Android's Java side are not available here): every
-// static call is recorded, and nothing runs.
+// static call is recorded and logged, and nothing runs.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -10,6 +10,10 @@ namespace UnityEngine
         public static readonly List<(string className, string method, object[] args)> Calls = new List<(string, string, object[])>();
         readonly string m_className;
         public AndroidJavaClass(string className) { m_className = className; }
-        public void CallStatic(string methodName, params object[] args) => Calls.Add((m_className, methodName, args));
+        public void CallStatic(string methodName, params object[] args)
+        {
+            Calls.Add((m_className, methodName, args));
+            Debug.Log("AndroidJavaClass " + m_className + "." + methodName + "(" + string.Join(", ", args) + ")");
+        }
     }
 }

@@ -1,0 +1,92 @@
+using System;
+using System.IO;
+using System.Linq;
+using Assets.Script.Plugin.Utilities;
+using Assets.Script.SaveLoad;
+using Assets.ServiceSocial;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class ServicesTests
+{
+    const string Plugin = "net.agasper.unitynotification.UnityNotificationManager";
+
+    static List<object[]> DeviceCalls(string method) =>
+        AndroidJavaClass.Calls.Where(c => c.className == Plugin && c.method == method).Select(c => c.args).ToList();
+
+    [Fact]
+    public void PauseSendsTheRemindersOnceAllowedResumeCancelsThemAndTheSetIsSaved()
+    {
+        string data = Harness.Boot();
+        AndroidJavaClass.Calls.Clear();
+        Program.Run("pause");
+        Program.Run("resume");
+        Assert.Empty(AndroidJavaClass.Calls);
+
+        Harness.Call("Panel_StartMenu.OnClickAllowNotify");
+        Program.Run("pause");
+        var sent = DeviceCalls("SetNotification");
+        Assert.Equal(6, sent.Count);
+        Assert.Equal("Your tutorial is waiting to be finished.", sent[0][3]);
+        // Delays in whole seconds as milliseconds: 1 hour, then 1, 2, 3, 6 and 14 days.
+        long[] hours = { 1, 24, 48, 72, 144, 336 };
+        for (int i = 0; i < 6; i++)
+        {
+            Assert.InRange((long)sent[i][1], hours[i] * 3600000 - 2000, hours[i] * 3600000);
+        }
+
+        Program.Run("resume");
+        Assert.Equal(sent.Select(a => a[0]), DeviceCalls("CancelNotification").Select(a => a[0]));
+
+        SaveLoadManager.Instance.Save();
+        var saved = (Dictionary<string, object>)Json.Deserialize(File.ReadAllText(Path.Combine(data, "save_global.json")));
+        var set = (List<object>)((Dictionary<string, object>)saved["LocalNotificationManager"])["0"];
+        Assert.Equal(sent.Select(a => a[3]), set.Select(e => ((Dictionary<string, object>)((Dictionary<string, object>)e)["V"])["1"]));
+    }
+
+    [Fact]
+    public void TitleEventsAreLoggedUnderPersistentDataPath()
+    {
+        string data = Harness.Boot();
+        Harness.Call("ScenarioManager.set_IsTutorialFinished", "true");
+        Harness.Call("Panel_StartMenu.OnClickStart");
+        Harness.Frames(5);
+        Harness.Call("Panel_ScenarioSelect.OnClickScenario", "1");
+        Harness.Frames(5);
+        Harness.Call("Panel_DifficultySelect.OnClickEasy");
+        Harness.Frames(60);
+        Program.Run("pause");
+        Program.Run("resume");
+
+        string[] log = File.ReadAllLines(Path.Combine(data, "datatrack.log")).Select(l => l.Split('\t')[1] + " " + l.Split('\t')[2]).ToArray();
+        Assert.Equal(new[]
+        {
+            "LoadingScene {\"TargetScene\":\"TITLE_SCREEN\"}",
+            "LoadingScene {\"LoadScene\":\"LoadingScene\"}",
+            "LoadingScene {\"LoadTargetScene\":\"TITLE_SCREEN\"}",
+            "LoadingScene {\"LoadScene\":\"EndLoad\"}",
+            "HardCurrency {\"hardCurrencies\":0}",
+            "ScenarioCurrency {\"scenarioCurrencyGain\":0}",
+            "StartNewScenario {\"startNewScenario_1\":1}",
+            "LoadingScene {\"TargetScene\":\"SCENARIO1\"}",
+        }, log.Take(8));
+        Assert.Equal(new[] { "Session {\"EndSession\":\"Pause\"}", "Session {\"StartSession\":\"Pause\"}" }, log.Skip(log.Length - 2));
+    }
+
+    [Fact]
+    public void SignInsAreRefusedAndShowTheirErrors()
+    {
+        string data = Harness.Boot();
+        bool? signedIn = null;
+        SocialManager.Instance.Authenticate(ok => signedIn = ok);
+        Assert.False(signedIn);
+        Assert.Contains("_txtMessage: Could not connect. Please check your network.", Harness.Show());
+
+        Harness.Call("Panel_StartMenu.OnClickFBConnect");
+        Assert.Contains("_txtMessage: Facebook error: Facebook is not available: not logged in", Harness.Show());
+        SocialManager.Instance.facebook.Share();
+        Assert.Contains("[Panel_SocialShare]", Harness.Show());
+        Assert.DoesNotContain("FacebookAction", File.ReadAllText(Path.Combine(data, "datatrack.log")));
+    }
+}
