@@ -45,17 +45,47 @@ public class ServicesTests
         Assert.Equal(sent.Select(a => a[3]), set.Select(e => ((Dictionary<string, object>)((Dictionary<string, object>)e)["V"])["1"]));
     }
 
-    [Fact]
-    public void TitleEventsAreLoggedUnderPersistentDataPath()
+    /// <summary>From a finished tutorial, scenario 1 on EASY through the menus, the start news closed.</summary>
+    static void EnterScenario1()
     {
-        string data = Harness.Boot();
         Harness.Call("ScenarioManager.set_IsTutorialFinished", "true");
         Harness.Call("Panel_StartMenu.OnClickStart");
         Harness.Frames(5);
         Harness.Call("Panel_ScenarioSelect.OnClickScenario", "1");
         Harness.Frames(5);
         Harness.Call("Panel_DifficultySelect.OnClickEasy");
-        Harness.Frames(60);
+        Harness.Frames(300);
+        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
+        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
+        Harness.Frames(5);
+    }
+
+    [Fact]
+    public void InAScenarioPauseSendsItsReminderAndTheGameSaveKeepsTheSetAndTheSummary()
+    {
+        string data = Harness.Boot();
+        Harness.Call("Panel_StartMenu.OnClickAllowNotify");
+        EnterScenario1();
+        AndroidJavaClass.Calls.Clear();
+        Program.Run("pause");
+        var sent = DeviceCalls("SetNotification");
+        Assert.Equal("Scenario 1 is waiting for your next move.", sent[0][3]);
+        Assert.InRange((long)sent[0][1], 12 * 3600000 - 2000, 12 * 3600000);
+
+        var global = (Dictionary<string, object>)Json.Deserialize(File.ReadAllText(Path.Combine(data, "save_global.json")));
+        Assert.Equal(6, ((List<object>)((Dictionary<string, object>)global["LocalNotificationManager"])["0"]).Count);
+        var game = (Dictionary<string, object>)Json.Deserialize(File.ReadAllText(Path.Combine(data, "save_game.json")));
+        var summary = (Dictionary<string, object>)((Dictionary<string, object>)game["GameSettings"])["8"];
+        Assert.True(summary.ContainsKey("GameStart"));
+        Assert.Equal(1L, summary["ScenarioB"]);
+        Assert.Contains("ScenarioB\t{\"ScenarioDifficulty\":\"EASY\",\"ScenarioEvent\":\"Start\"}", File.ReadAllText(Path.Combine(data, "datatrack.log")));
+    }
+
+    [Fact]
+    public void MenuSceneAndSessionEventsAreLoggedUnderPersistentDataPath()
+    {
+        string data = Harness.Boot();
+        EnterScenario1();
         Program.Run("pause");
         Program.Run("resume");
 
