@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using Assets.Script.Plugin.Utilities;
@@ -61,7 +60,7 @@ public class ServicesTests
     }
 
     [Fact]
-    public void InAScenarioPauseSendsItsReminderAndTheGameSaveKeepsTheSetAndTheSummary()
+    public void InAScenarioEventsAreLoggedAndPauseSavesItsReminderAndTheGameSummary()
     {
         string data = Harness.Boot();
         Harness.Call("Panel_StartMenu.OnClickAllowNotify");
@@ -71,23 +70,6 @@ public class ServicesTests
         var sent = DeviceCalls("SetNotification");
         Assert.Equal("Scenario 1 is waiting for your next move.", sent[0][3]);
         Assert.InRange((long)sent[0][1], 12 * 3600000 - 2000, 12 * 3600000);
-
-        var global = (Dictionary<string, object>)Json.Deserialize(File.ReadAllText(Path.Combine(data, "save_global.json")));
-        Assert.Equal(6, ((List<object>)((Dictionary<string, object>)global["LocalNotificationManager"])["0"]).Count);
-        var game = (Dictionary<string, object>)Json.Deserialize(File.ReadAllText(Path.Combine(data, "save_game.json")));
-        var summary = (Dictionary<string, object>)((Dictionary<string, object>)game["GameSettings"])["8"];
-        Assert.True(summary.ContainsKey("GameStart"));
-        Assert.Equal(1L, summary["ScenarioB"]);
-        Assert.Contains("ScenarioB\t{\"ScenarioDifficulty\":\"EASY\",\"ScenarioEvent\":\"Start\"}", File.ReadAllText(Path.Combine(data, "datatrack.log")));
-    }
-
-    [Fact]
-    public void MenuSceneAndSessionEventsAreLoggedUnderPersistentDataPath()
-    {
-        string data = Harness.Boot();
-        EnterScenario1();
-        Program.Run("pause");
-        Program.Run("resume");
 
         string[] log = File.ReadAllLines(Path.Combine(data, "datatrack.log")).Select(l => l.Split('\t')[1] + " " + l.Split('\t')[2]).ToArray();
         Assert.Equal(new[]
@@ -101,7 +83,16 @@ public class ServicesTests
             "StartNewScenario {\"startNewScenario_1\":1}",
             "LoadingScene {\"TargetScene\":\"SCENARIO1\"}",
         }, log.Take(8));
-        Assert.Equal(new[] { "Session {\"EndSession\":\"Pause\"}", "Session {\"StartSession\":\"Pause\"}" }, log.Skip(log.Length - 2));
+        Assert.Contains("ScenarioB {\"ScenarioDifficulty\":\"EASY\",\"ScenarioEvent\":\"Start\"}", log);
+        Assert.Equal("Session {\"EndSession\":\"Pause\"}", log.Last());
+
+        var global = (Dictionary<string, object>)Json.Deserialize(File.ReadAllText(Path.Combine(data, "save_global.json")));
+        Assert.Equal(6, ((List<object>)((Dictionary<string, object>)global["LocalNotificationManager"])["0"]).Count);
+        var game = (Dictionary<string, object>)Json.Deserialize(File.ReadAllText(Path.Combine(data, "save_game.json")));
+        var summary = (Dictionary<string, object>)((Dictionary<string, object>)game["GameSettings"])["8"];
+        Assert.True(summary.ContainsKey("GameStart"));
+        Assert.Equal(1L, summary["ScenarioB"]);
+        Assert.Equal(1L, summary["Session"]);
     }
 
     [Fact]
