@@ -15,7 +15,9 @@ namespace Assets.Script.UI
     public class AbilityIcon : MonoBehaviour, IPointerClickHandler
     {
         public int ID;
+        [HideInInspector]
         public Panel_AbilityMap Parent;
+        [HideInInspector]
         public Panel_Leo ParentLeo;
         public Image SelectedImg;
         public Animation ShowPopup;

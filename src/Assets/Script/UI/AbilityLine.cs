@@ -11,7 +11,9 @@ namespace Assets.Script.UI
     public class AbilityLine : MonoBehaviour
     {
         public int ID;
+        [HideInInspector]
         public Panel_AbilityMap Parent;
+        [HideInInspector]
         public Panel_Leo ParentLeo;
         public List<int> Prerequisites = new List<int>();
         public bool IsLit { get; private set; }

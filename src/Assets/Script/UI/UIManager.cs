@@ -41,6 +41,16 @@ namespace Assets.Script.UI
             IsProcessing = false;
         }
 
+        protected override UIPanelBase CreatePanel(UIPanelType type)
+        {
+            UIPanelBase panel = base.CreatePanel(type);
+            if (panel is Panel_AbilityMap)
+            {
+                AbilityMapPrefab.Fill((Panel_AbilityMap)panel);
+            }
+            return panel;
+        }
+
         /// <summary>The scenario's variant of a panel class when there is one (Panel_NewsHint_Scenario1, ..._Tutorial).</summary>
         protected override Type GetPanelClass(UIPanelType type)
         {

@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+using System.Reflection;
+using Assets.Script.Plugin.Models;
+using Assets.Script.Plugin.StaticSync;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Assets.Script.UI
+{
+    /// <summary>What the ability map's prefab holds: six tab positions and one icon slot per ability of the tables.</summary>
+    public static class AbilityMapPrefab
+    {
+        public const float TabWidth = 1000f;
+
+        public static void Fill(Panel_AbilityMap panel)
+        {
+            var positions = new List<Vector3>();
+            var sprites = new List<Sprite>();
+            panel.tab_center_points = new List<GameObject>();
+            for (int i = 0; i < 6; i++)
+            {
+                positions.Add(new Vector3(-i * TabWidth, 0f, 0f));
+                sprites.Add(new Sprite { name = "continent_" + (i + 1) });
+                var center = new GameObject("tab_center_" + (i + 1));
+                center.transform.SetParent(panel.transform, false);
+                center.transform.localPosition = new Vector3(i * TabWidth, 0f, 0f);
+                panel.tab_center_points.Add(center);
+            }
+            Object.Destroy(panel.ActiveButton.gameObject);
+            var button = new GameObject("ActiveButton");
+            button.transform.SetParent(panel.transform, false);
+            panel.ActiveButton = button.AddComponent<UIActiveButton>();
+            SetField(panel, "PanelPositions", positions);
+            SetField(panel, "ContinentSprites", sprites);
+            foreach (AbilityUIStatic row in StaticDataManager.Instance.Filter<AbilityUIStatic>(r => true))
+            {
+                var slot = new GameObject("slot_" + row.UiPosition);
+                slot.transform.SetParent(panel.IconNode.transform, false);
+                slot.transform.localPosition = new Vector3((row.Id / 1000 - 1) * TabWidth + row.UiPosition % 4 * 200f, row.UiPosition / 4 * -150f, 0f);
+                var text = new GameObject("text");
+                text.transform.SetParent(slot.transform, false);
+                text.AddComponent<Text>().text = row.Id.ToString();
+            }
+        }
+
+        private static void SetField(Panel_AbilityMap target, string name, object value)
+        {
+            typeof(Panel_AbilityMap).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+        }
+    }
+}
