@@ -44,10 +44,7 @@ namespace Assets.Script.UI
         protected override UIPanelBase CreatePanel(UIPanelType type)
         {
             UIPanelBase panel = base.CreatePanel(type);
-            if (panel is Panel_AbilityMap)
-            {
-                AbilityMapPrefab.Fill((Panel_AbilityMap)panel);
-            }
+            InGamePanelPrefabs.Fill(panel);
             return panel;
         }
 
