@@ -32,6 +32,26 @@ namespace Assets.Script.UI
             {
                 FillAbilityMap((Panel_AbilityMap)panel);
             }
+            else if (panel is Panel_Info)
+            {
+                FillInfo((Panel_Info)panel);
+            }
+        }
+
+        /// <summary>The info pages: a tab for the world and one per region, four page marks.</summary>
+        private static void FillInfo(Panel_Info panel)
+        {
+            panel.btn_tabs = new Button[7];
+            for (int i = 0; i < panel.btn_tabs.Length; i++)
+            {
+                var tab = new GameObject("btn_tab_" + i);
+                tab.transform.SetParent(panel.topContainer.transform, false);
+                panel.btn_tabs[i] = tab.AddComponent<Button>();
+            }
+            for (int i = 0; i < 4; i++)
+            {
+                new GameObject("page_" + i).transform.SetParent(panel.bottomContainer.transform, false);
+            }
         }
 
         private static void FillAbilityMap(Panel_AbilityMap panel)
