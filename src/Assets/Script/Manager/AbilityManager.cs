@@ -701,12 +701,13 @@ namespace Assets.Script.Manager
             }
             else if (ability.skillType == SkillType.IMPORT_EXPORT)
             {
-                LearntImpExpAbilities.Remove(abilityId);
+                LearntImpExpAbilities.Remove(ability.ImportRegionId);
             }
             else if (ability.skillType == SkillType.RUMOR_LEO)
             {
                 LearntRumorLeoAbilities[ability.belongRegionId].leoReduce -= ability.leoReduce;
             }
+            LearntAbilityDictionary[ability.belongRegionId].Remove(abilityId);
         }
 
         private void _InitLearntAbilities()

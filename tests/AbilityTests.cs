@@ -1,0 +1,83 @@
+using System.Collections.Generic;
+using Assets.Script.Manager;
+using Assets.Script.Manager.General;
+using Assets.Script.SaveLoad;
+using Assets.Script.UI;
+using Xunit;
+
+public class AbilityTests
+{
+    /// <summary>A new Scenario 1 game on EASY, its start region taken and the clock running.</summary>
+    static void StartScenario1(string data = null)
+    {
+        Harness.Boot(data);
+        ScenarioManager.Instance.IsTutorialFinished = true;
+        Harness.Call("Panel_StartMenu.OnClickStart");
+        Harness.Frames(10);
+        Harness.Call("Panel_ScenarioSelect.OnClickScenario", "1");
+        Harness.Frames(10);
+        Harness.Call("Panel_DifficultySelect.OnClickEasy");
+        Harness.Frames(300);
+        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
+        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
+        Harness.Frames(5);
+        Harness.Call("Panel_InGameHUD.OnClickPlay");
+    }
+
+    static TimeManager.EGameState State => TimeManager.Instance.GetGameState();
+
+    [Fact]
+    public void AbilityMapInvestsDivestsAndUnlocksFurtherAbilities()
+    {
+        StartScenario1();
+        Harness.Call("Panel_InGameHUD.OnClickAbility");
+        Assert.Equal(TimeManager.EGameState.GAME_PAUSE, State);
+        Harness.Call("Panel_AbilityMap.OnClickTab", "1");
+        Harness.Frames(30);
+        Harness.Tap("AbilityIcon_1101");
+        Assert.Contains("CostText: 20", Harness.Show());
+        var abilities = AbilityManager.Instance;
+        Assert.DoesNotContain(1102, abilities.UnlockedAbilities);
+        int points = DarkForceManager.Instance.DarkForcePoints;
+        Harness.Call("Panel_AbilityMap.OnClickActiveButton");
+        Assert.Contains(1101, abilities.LearntAbilities);
+        Assert.Equal(points - 20, DarkForceManager.Instance.DarkForcePoints);
+        Assert.Contains(1102, abilities.UnlockedAbilities);
+        // The second learn in a region costs its price plus the region's rise.
+        Assert.Equal(40 + abilities.GenerateIncrease, abilities.GetCost(1102));
+        Harness.Call("Panel_AbilityMap.OnClickActiveButton");
+        Assert.DoesNotContain(1101, abilities.LearntAbilities);
+        Assert.Equal(points - 20 + abilities.DegenerateDFP, DarkForceManager.Instance.DarkForcePoints);
+        Harness.Call("Panel_AbilityMap.OnClickClose");
+        Assert.Equal(TimeManager.EGameState.GAME_ON, State);
+    }
+
+    [Fact]
+    public void LearntAbilitiesPolluteAndPayTheirRegionAndAreSaved()
+    {
+        string data = Harness.NewDataFolder();
+        StartScenario1(data);
+        var abilities = AbilityManager.Instance;
+        abilities.GenerateAbility(1101);
+        abilities.GenerateAbility(1201);
+        var region1 = WorldManager.Instance.GetRegionDictionary()[1];
+        var region2 = WorldManager.Instance.GetRegionDictionary()[2];
+        float before = region1.GetRegionPollutionPoints();
+        Harness.Frames(120);
+        Assert.True(region1.GetRegionPollutionPoints() > before);
+        Assert.True(region1.GetRegionResearchAwarenessPoints() > 0f);
+        Assert.True(region1.CoinPopupTurns > 0);
+        Assert.NotNull(abilities.LearntImpExpAbilities[2]);
+        // Divesting the export takes its effect off the importing region.
+        abilities.DegenerateAbility(1201);
+        Assert.False(abilities.LearntImpExpAbilities.ContainsKey(2));
+        Assert.Equal(new List<int> { 1101 }, abilities.LearntAbilityDictionary[1]);
+        SaveLoadManager.Instance.Save();
+        Harness.Boot(data);
+        ScenarioManager.Instance.IsStartNewGame = false;
+        Harness.Call("Panel_StartMenu.OnClickLoad");
+        Harness.Frames(300);
+        Assert.Equal(new List<int> { 1101 }, AbilityManager.Instance.LearntAbilities);
+        Assert.True(AbilityManager.Instance.LearntProductAbilities.ContainsKey(1));
+    }
+}
