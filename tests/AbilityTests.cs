@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Assets.Script.Data;
 using Assets.Script.Manager;
 using Assets.Script.Manager.General;
 using Assets.Script.SaveLoad;
@@ -79,5 +80,36 @@ public class AbilityTests
         Harness.Frames(300);
         Assert.Equal(new List<int> { 1101 }, AbilityManager.Instance.LearntAbilities);
         Assert.True(AbilityManager.Instance.LearntProductAbilities.ContainsKey(1));
+    }
+
+    [Fact]
+    public void CopVoteCountsDownResolvesByRegionAwarenessAndPostsItsNews()
+    {
+        StartScenario1();
+        var world = WorldManager.Instance;
+        foreach (int id in new[] { 1, 2, 3 })
+        {
+            world.GetRegionDictionary()[id].UpdateDisasterAwarenessPoints(60f);
+        }
+        int month = TimeManager.Instance.gameTime;
+        while (TimeManager.Instance.gameTime == month) Harness.Frames(10);
+        WorldReactionData cop = world.activeReactionList.Find(r => r.type == WorldReactionType.COP_VOTE);
+        Assert.NotNull(cop);
+        Assert.Equal(1, cop.affectRegionId);
+        int countdown = cop.countdownTurn;
+        var icon = ((Panel_SourceBillboard)UIManager.Instance.GetPanel(UIPanelType.InGame_SourceBillboard)).GetSourceIconDic[cop.holdCityId];
+        icon.OnClickCOP();
+        Harness.Frames(2);
+        Assert.True(icon.copContainer.GetComponent<Panel_COP>().isActiveAndEnabled);
+        for (int i = 0; i <= countdown && world.activeReactionList.Contains(cop); i++)
+        {
+            month = TimeManager.Instance.gameTime;
+            while (TimeManager.Instance.gameTime == month) Harness.Frames(10);
+        }
+        Assert.Equal(WorldReactionData.ResultType.SUCCESS, cop.result);
+        Assert.Equal(1, world.CopApproveTime);
+        Assert.Contains(world.topNewsList, n => n.locType == ELocType.COP_BAN);
+        Harness.Frames(10);
+        Assert.Contains("[Panel_NewsHint_Scenario1]", Harness.Show());
     }
 }

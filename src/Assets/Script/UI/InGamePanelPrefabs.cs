@@ -36,6 +36,14 @@ namespace Assets.Script.UI
             {
                 FillInfo((Panel_Info)panel);
             }
+            else if (panel is Panel_SourceBillboard)
+            {
+                GameObject cop = ((Panel_SourceBillboard)panel).SourceIconPrefab.copContainer;
+                if (cop.GetComponent<Panel_COP>() == null)
+                {
+                    cop.AddComponent<Panel_COP>();
+                }
+            }
         }
 
         /// <summary>The info pages: a tab for the world and one per region, four page marks.</summary>
