@@ -7,27 +7,14 @@ using UnityEngine.UI;
 
 namespace Assets.Script.UI
 {
-    /// <summary>What the in-game panels' prefabs hold beyond their plain slots: news pictures and host faces, the
-    /// ability map's six tab positions, one icon slot per ability of the tables and its learn button.</summary>
+    /// <summary>What the in-game panels' prefabs hold beyond their plain slots: the city marker's summit panel, the info
+    /// pages' tabs, the ability map's six tab positions, one icon slot per ability of the tables and its learn button.</summary>
     public static class InGamePanelPrefabs
     {
         public const float TabWidth = 1000f;
-        public const int NewsPictureCount = 8;
 
         public static void Fill(UIPanelBase panel)
         {
-            foreach (FieldInfo f in panel.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
-            {
-                if ((f.Name == "backImages" || f.Name == "expressionImages") && f.FieldType == typeof(List<Sprite>))
-                {
-                    var sprites = new List<Sprite>();
-                    for (int i = 0; i < (f.Name == "backImages" ? NewsPictureCount : 6); i++)
-                    {
-                        sprites.Add(new Sprite { name = f.Name + "_" + i });
-                    }
-                    f.SetValue(panel, sprites);
-                }
-            }
             if (panel is Panel_AbilityMap)
             {
                 FillAbilityMap((Panel_AbilityMap)panel);
