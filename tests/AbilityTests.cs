@@ -112,4 +112,35 @@ public class AbilityTests
         Harness.Frames(10);
         Assert.Contains("[Panel_NewsHint_Scenario1]", Harness.Show());
     }
+
+    static NewsPopup News(string title, SequencePriorityType priority)
+    {
+        return new NewsPopup { title = title, content = title + " text", priorityType = priority, lastTime = 2, panelStyle = 1, objNames = new List<string>() };
+    }
+
+    [Fact]
+    public void NewsHintPagesMustShowNewsThenSmallNewsClosesByItself()
+    {
+        StartScenario1();
+        var news = NewsManager.Instance;
+        news.PanelNewsList.Add(News("First", SequencePriorityType.MUST_SHOW));
+        news.PanelNewsList.Add(News("Second", SequencePriorityType.MUST_SHOW));
+        news.PanelNewsList.Add(News("Small", SequencePriorityType.NORMAL));
+        Harness.Frames(2);
+        Assert.Contains("TitleText: First", Harness.Show());
+        Assert.Equal(TimeManager.EGameState.GAME_PAUSE, State);
+        Harness.Call("Panel_NewsHint_Scenario1.OnClickOk");
+        Harness.Frames(15);
+        Assert.Contains("TitleText: Second", Harness.Show());
+        Harness.Call("Panel_NewsHint_Scenario1.OnClickOk");
+        Harness.Frames(2);
+        Assert.DoesNotContain("[Panel_NewsHint_Scenario1]", Harness.Show());
+        Assert.Equal(TimeManager.EGameState.GAME_ON, State);
+        Assert.Contains("Small text", Harness.Show());
+        int month = TimeManager.Instance.gameTime;
+        while (TimeManager.Instance.gameTime < month + 3) Harness.Frames(10);
+        Harness.Frames(40);
+        Assert.DoesNotContain("[Panel_NewsSmall]", Harness.Show());
+        Assert.Empty(news.PanelNewsList);
+    }
 }
