@@ -143,4 +143,35 @@ public class AbilityTests
         Assert.DoesNotContain("[Panel_NewsSmall]", Harness.Show());
         Assert.Empty(news.PanelNewsList);
     }
+
+    [Fact]
+    public void InfoPagesShowTheWorldAndEachRegionAndPageRound()
+    {
+        StartScenario1();
+        AbilityManager.Instance.GenerateAbility(1101);
+        Harness.Call("Panel_InGameHUD.OnClickInfo");
+        Harness.Frames(2);
+        var info = Harness.Active<Panel_Info>();
+        Assert.Equal(TimeManager.EGameState.GAME_PAUSE, State);
+        Assert.Equal(WorldManager.Instance.StartRegion, info.currentRegion);
+        Harness.Call("Panel_Info.OnClickTab", "0");
+        Harness.Frames(2);
+        Assert.True(info.isWorld);
+        Assert.Contains("25,350,000\n30/30", info.panel1.contentText.text);
+        Assert.Contains("* ", info.panel2.contentText.text);
+        Harness.Call("Panel_Info.OnClickTab", "2");
+        Harness.Frames(2);
+        Assert.Equal(5, info.panel3.contentText.text.Split('\n', System.StringSplitOptions.RemoveEmptyEntries).Length);
+        Assert.Equal("", info.panel2.contentText.text);
+        Harness.Call("Panel_Info.OnClickRight");
+        Harness.Frames(30);
+        Assert.Equal(1, info.m_nCurrentPageNum);
+        Harness.Call("Panel_Info.OnClickLeft");
+        Harness.Call("Panel_Info.OnClickLeft");
+        Harness.Frames(30);
+        Assert.Equal(2, info.m_nCurrentPageNum);
+        Harness.Call("Panel_Info.OnClickClose");
+        Assert.False(info.gameObject.activeSelf);
+        Assert.Equal(TimeManager.EGameState.GAME_ON, State);
+    }
 }
