@@ -174,4 +174,28 @@ public class AbilityTests
         Assert.False(info.gameObject.activeSelf);
         Assert.Equal(TimeManager.EGameState.GAME_ON, State);
     }
+
+    [Fact]
+    public void LeoPageLearnsLeoAbilitiesInTurn()
+    {
+        StartScenario1();
+        var leo = (Panel_Leo)UIManager.Instance.ShowPanel(UIPanelType.InGame_Leo);
+        Harness.Frames(30);
+        Assert.Equal(TimeManager.EGameState.GAME_PAUSE, State);
+        Assert.Equal(new[] { 7101, 7102 }, leo.behaviourAbilityButtons.Keys);
+        var abilities = AbilityManager.Instance;
+        Assert.DoesNotContain(7102, abilities.UnlockedAbilities);
+        int points = DarkForceManager.Instance.DarkForcePoints;
+        leo.behaviourAbilityButtons[7101].OnPointerClick(null);
+        Assert.True(leo.ActiveButton.gameObject.activeSelf);
+        Harness.Call("Panel_Leo.OnClickActiveButton");
+        Assert.Equal(points - 30, DarkForceManager.Instance.DarkForcePoints);
+        Assert.Equal(0.2f, abilities.LearntRumorLeoAbilities[1].leoReduce);
+        Assert.Contains(7102, abilities.UnlockedAbilities);
+        Assert.False(leo.ActiveButton.gameObject.activeSelf);
+        Harness.Call("Panel_Leo.OnClickClose");
+        Harness.Frames(60);
+        Assert.False(leo.gameObject.activeSelf);
+        Assert.Equal(TimeManager.EGameState.GAME_ON, State);
+    }
 }

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 namespace Assets.Script.UI
 {
     /// <summary>What the in-game panels' prefabs hold beyond their plain slots: the city marker's summit panel, the info
-    /// pages' tabs, the ability map's six tab positions, one icon slot per ability of the tables and its learn button.</summary>
+    /// pages' tabs, the ability map's six tab positions, one icon slot per ability of the tables and its learn button; the Leo page's icon anchors.</summary>
     public static class InGamePanelPrefabs
     {
         public const float TabWidth = 1000f;
@@ -22,6 +22,10 @@ namespace Assets.Script.UI
             else if (panel is Panel_Info)
             {
                 FillInfo((Panel_Info)panel);
+            }
+            else if (panel is Panel_Leo)
+            {
+                ((Panel_Leo)panel).IconTrans = Anchors(((Panel_Leo)panel).BehaviourPanel.transform);
             }
             else if (panel is Panel_SourceBillboard)
             {
@@ -69,15 +73,36 @@ namespace Assets.Script.UI
             panel.ActiveButton = button.AddComponent<UIActiveButton>();
             SetField(panel, "PanelPositions", positions);
             SetField(panel, "ContinentSprites", sprites);
-            foreach (AbilityUIStatic row in StaticDataManager.Instance.Filter<AbilityUIStatic>(r => true))
+            panel.IconTrans = Anchors(panel.IconNode.transform);
+            foreach (AbilityUIStatic row in StaticDataManager.Instance.Filter<AbilityUIStatic>(r => r.LabelId == 0))
             {
-                var slot = new GameObject("slot_" + row.UiPosition);
+                var slot = new GameObject("slot_" + row.Id);
                 slot.transform.SetParent(panel.IconNode.transform, false);
-                slot.transform.localPosition = new Vector3((row.Id / 1000 - 1) * TabWidth + row.UiPosition % 4 * 200f, row.UiPosition / 4 * -150f, 0f);
+                int region = StaticDataManager.Instance.Get<AbilityCollectionStatic>(row.Id).BelongRegion;
+                slot.transform.localPosition = new Vector3((region - 1) * TabWidth + row.UiPosition % 4 * 200f, row.UiPosition / 4 * -150f, 0f);
                 var text = new GameObject("text");
                 text.transform.SetParent(slot.transform, false);
                 text.AddComponent<Text>().text = row.Id.ToString();
             }
+        }
+
+        /// <summary>One anchor per icon position of the tables, in a row.</summary>
+        private static List<Transform> Anchors(Transform parent)
+        {
+            var anchors = new List<Transform>();
+            int count = 0;
+            foreach (AbilityUIStatic row in StaticDataManager.Instance.Filter<AbilityUIStatic>(r => true))
+            {
+                count = Mathf.Max(count, row.UiPosition + 1);
+            }
+            for (int i = 0; i < count; i++)
+            {
+                var anchor = new GameObject("anchor_" + i);
+                anchor.transform.SetParent(parent, false);
+                anchor.transform.localPosition = new Vector3(i * 200f, 0f, 0f);
+                anchors.Add(anchor.transform);
+            }
+            return anchors;
         }
 
         private static void SetField(Panel_AbilityMap target, string name, object value)
