@@ -100,6 +100,8 @@ public class AI_Leo : Agent {
 		SourceNode startSource = null;
 		if(startSourceId != -1) {
 			startSource = WorldManager.Instance.GetSourceNode(startSourceId);
+			m_startRegionId_Leo = startSource.BelongedRegion.regionId;
+			m_isLeoStartRegionSelected = true;
 		}
 	}
 
@@ -201,7 +203,13 @@ public class AI_Leo : Agent {
 	public EBTStatus IsLeoNeedAbility() {
 		EBTStatus status = EBTStatus.BT_FAILURE;
 
-
+		// Once per learning interval of the active phases, the first unlocked ability not yet learnt.
+		if(CharacterManager.Instance.LeoShouldActive && TimeManager.Instance.gameTime % (int)CharacterManager.Instance.LeoLearningInterval == 0) {
+			needLearnAbilityId = AbilityManager.Instance.UnlockedAbilities.Find(id => !AbilityManager.Instance.LearntAbilities.Contains(id));
+			if(needLearnAbilityId != 0) {
+				status = EBTStatus.BT_SUCCESS;
+			}
+		}
 		return status;
 	}
 

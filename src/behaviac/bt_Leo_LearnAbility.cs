@@ -2,8 +2,7 @@ using System;
 namespace behaviac
 {
 /// <summary>
-/// Action node that calls GetAffectedRegions on the agent and always reports failure, whatever the
-/// call does.
+/// Action node that reports whether Leo needs to learn an ability.
 /// </summary>
 [GeneratedTypeMetaInfoAttribute()]
 class Action_bt_Leo_LearnAbility_node1 : behaviac.Action
@@ -19,9 +18,7 @@ class Action_bt_Leo_LearnAbility_node1 : behaviac.Action
     /// </summary>
     protected override behaviac.EBTStatus update_impl(behaviac.Agent pAgent, behaviac.EBTStatus childStatus)
     {
-        ((AI_Leo)pAgent).GetAffectedRegions();
-        
-        return behaviac.EBTStatus.BT_FAILURE;
+        return ((AI_Leo)pAgent).IsLeoNeedAbility();
     }
 
 }
@@ -35,9 +32,7 @@ class Action_bt_Leo_LearnAbility_node2 : behaviac.Action
     
     protected override behaviac.EBTStatus update_impl(behaviac.Agent pAgent, behaviac.EBTStatus childStatus)
     {
-        ((AI_Leo)pAgent).SelectStartRegionForLeo();
-        
-        return behaviac.EBTStatus.BT_FAILURE;
+        return ((AI_Leo)pAgent).LeoLearnAbility();
     }
 
 }

@@ -2,8 +2,7 @@ using System;
 namespace behaviac
 {
 /// <summary>
-/// Calls GetAffectedRegions and always reports failure to the sequence, regardless of what the call
-/// does.
+/// Reports to the sequence whether Leo needs to travel.
 /// </summary>
 [GeneratedTypeMetaInfoAttribute()]
 class Action_bt_Leo_Travel_node1 : behaviac.Action
@@ -15,9 +14,7 @@ class Action_bt_Leo_Travel_node1 : behaviac.Action
     
     protected override behaviac.EBTStatus update_impl(behaviac.Agent pAgent, behaviac.EBTStatus childStatus)
     {
-        ((AI_Leo)pAgent).GetAffectedRegions();
-        
-        return behaviac.EBTStatus.BT_FAILURE;
+        return ((AI_Leo)pAgent).IsLeoNeedTravel();
     }
 
 }
@@ -34,9 +31,7 @@ class Action_bt_Leo_Travel_node2 : behaviac.Action
     /// </summary>
     protected override behaviac.EBTStatus update_impl(behaviac.Agent pAgent, behaviac.EBTStatus childStatus)
     {
-        ((AI_Leo)pAgent).SelectStartRegionForLeo();
-        
-        return behaviac.EBTStatus.BT_FAILURE;
+        return ((AI_Leo)pAgent).LeoTravel();
     }
 
 }

@@ -415,6 +415,7 @@ public class TimeManager : MonoBehaviour, ISerializableData
 
         {
             CharacterManager.Instance.OnUpdatePerPeriod();
+            Assets.Script.AI.AIManager.Instance.GetLeoAI().Tick();
             DisasterManager.Instance.disasterPointManager.OnUpdatePerPeriod();
 
             DarkForceManager.Instance.OnUpdatePerPeriod();
