@@ -98,7 +98,7 @@ public class AI_Leo : Agent {
 		}
 
 		SourceNode startSource = null;
-		if(startSourceId != -1) {
+		if(startSourceId != -1 && !m_isLeoStartRegionSelected) {
 			startSource = WorldManager.Instance.GetSourceNode(startSourceId);
 			m_startRegionId_Leo = startSource.BelongedRegion.regionId;
 			m_isLeoStartRegionSelected = true;

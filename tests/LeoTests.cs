@@ -68,4 +68,81 @@ public class LeoTests
         Assert.True(Month - hidden >= Leo.ReBirthTime);
         Assert.DoesNotContain(Leo.StaySourceId, ruined);
     }
+
+    [Fact]
+    public void TheAiPicksAStartRegionOnceThenTravelsAndLearnsAbilities()
+    {
+        StartGame();
+        AI_Leo ai = AIManager.Instance.GetLeoAI();
+        PlayUntil(() => Leo.ActiveState != CharacterState.Hide);
+        SourceNode first = World.GetSourceNode(Leo.StaySourceId);
+        Assert.True(ai.m_isLeoStartRegionSelected);
+        Assert.Equal(first.BelongedRegion.regionId, ai.m_startRegionId_Leo);
+
+        int appeared = Month;
+        PlayUntil(() => AbilityManager.Instance.LearntAbilities.Count > 0);
+        Assert.Equal(0, Month % (int)CharacterManager.Instance.LeoLearningInterval);
+        Assert.Single(AbilityManager.Instance.LearntAbilities);
+
+        PlayUntil(() => Leo.StaySourceId != first.m_sourceId);
+        Assert.True(first.LeoDecreasePollutionNumber >= first.LeoCanDecreasePollutionPoints);
+        Assert.True(Month - appeared >= CharacterManager.Instance.LeoTravelInterval);
+        Assert.Equal(CharacterManager.Instance.LeoMovingLimit - 2, Leo.MovingTimeLeft);
+    }
+
+    [Fact]
+    public void LeoActsByItsModeAndItsMarkerShowsItAndLeadsTheCameraToIt()
+    {
+        StartGame();
+        PlayUntil(() => Leo.ActiveState == CharacterState.Active);
+        SourceNode city = World.GetSourceNode(Leo.StaySourceId);
+        float awareness = city.BelongedRegion.GetRegionResearchAwarenessPoints();
+        PlayUntil(() => city.LeoDecreasePollutionNumber > 0);
+        World.PM_LeoActionMode = LeoActionMode.Awareness;
+        PlayUntil(() => city.BelongedRegion.GetRegionResearchAwarenessPoints() > awareness);
+        World.PM_LeoActionMode = LeoActionMode.Lab;
+        PlayUntil(() => World.PM_GetLeoLabList().Contains(city.m_sourceId));
+
+        LeoIcon icon = Harness.Active<LeoIcon>();
+        World.PM_LeoActionMode = LeoActionMode.CleanCarbon;
+        Harness.Frames(2);
+        Assert.True(icon.iconContainer.activeSelf && icon.LeoActive.activeSelf && icon.carbonImage.activeSelf);
+        Assert.False(icon.labImage.activeSelf);
+        Assert.Equal(1f - (float)World.PM_LeoCurrentActionInterval / World.PM_LeoCurrentActionInterval_Max, icon.leoLeaveProgress.fillAmount);
+        icon.OnClick();
+        Assert.True(icon.panelContainer.activeSelf);
+        Assert.Equal(Leo.Influence, icon.panelBarProgress.fillAmount);
+
+        CameraControl.Instance.SetCameraLookEarthPosition(-Leo.transform.position, CameraControl.Instance.targetCamera.fieldOfView);
+        Harness.Frames(120);
+        Assert.True(icon.hintContainer.activeSelf);
+        Assert.False(icon.iconContainer.activeSelf);
+        icon.OnClickShortcut();
+        Harness.Frames(120);
+        Assert.True(Vector3.Angle(CameraControl.Instance.vectorEarthToCamera, Leo.transform.position - CameraControl.Instance.EarthCenterPosition) < 1f);
+        Assert.False(icon.hintContainer.activeSelf);
+        Assert.True(icon.iconContainer.activeSelf);
+    }
+
+    [Fact]
+    public void SaveAndLoadKeepLeoAndItsAi()
+    {
+        string data = StartGame();
+        PlayUntil(() => Leo.ActiveState == CharacterState.Active && Leo.MovingTimeLeft < CharacterManager.Instance.LeoMovingLimit - 1);
+        var saved = (Leo.StaySourceId, Leo.MovingTimeLeft, Leo.currentState, Leo.transform.position, World.PM_LeoActionMode, World.PM_LeoCurrentActionInterval, Month);
+        int region = AIManager.Instance.GetLeoAI().m_startRegionId_Leo;
+        Engine.Pause(true);
+
+        Harness.Boot(data);
+        Harness.Call("Panel_StartMenu.OnClickLoad");
+        Harness.Frames(60);
+        Assert.Equal(CharacterState.Active, Leo.ActiveState);
+        Assert.Equal(saved, (Leo.StaySourceId, Leo.MovingTimeLeft, Leo.currentState, Leo.transform.position, World.PM_LeoActionMode, World.PM_LeoCurrentActionInterval, Month));
+        Assert.True(AIManager.Instance.GetLeoAI().m_isLeoStartRegionSelected);
+        Assert.Equal(region, AIManager.Instance.GetLeoAI().m_startRegionId_Leo);
+        Assert.True(Harness.Active<LeoIcon>().iconContainer.activeSelf);
+        PlayUntil(() => Month > saved.Item7);
+        Assert.Equal(region, AIManager.Instance.GetLeoAI().m_startRegionId_Leo);
+        Assert.Equal(saved.Item6 > 1 ? saved.Item6 - 1 : Leo.ActionInterval, World.PM_LeoCurrentActionInterval);
+    }
 }

@@ -203,6 +203,7 @@ namespace Assets.Script.Data
             POSITION,
             TARGETPOSITION,
             ISTRAVELING,
+            ACTION,
         }
 
         private string T(SaveLoadItem item) { return ((int)item).ToString(); }
@@ -218,6 +219,8 @@ namespace Assets.Script.Data
             dict[T(SaveLoadItem.POSITION)] = JsonUtility.ToJson(transform.position);
             dict[T(SaveLoadItem.TARGETPOSITION)] = JsonUtility.ToJson(TargetPosition);
             dict[T(SaveLoadItem.ISTRAVELING)] = IsTraveling;
+            WorldManager w = WorldManager.Instance;
+            dict[T(SaveLoadItem.ACTION)] = new List<object> { w.PM_LeoActionMode, w.PM_LeoCurrentActionInterval, w.PM_LeoCurrentActionInterval_Max, w.PM_LeoCurrentDisappearWait, w.PM_LeoCurrentDisappearWait_Max };
             return dict;
         }
 
@@ -231,7 +234,15 @@ namespace Assets.Script.Data
             transform.position = (Vector3)JsonUtility.FromJson(data[T(SaveLoadItem.POSITION)] as string, typeof(Vector3));
             TargetPosition = (Vector3)JsonUtility.FromJson(data[T(SaveLoadItem.TARGETPOSITION)] as string, typeof(Vector3));
             IsTraveling = Convert.ToBoolean(data[T(SaveLoadItem.ISTRAVELING)]);
+            var action = ((List<object>)data[T(SaveLoadItem.ACTION)]).ConvertAll(Convert.ToInt32);
+            WorldManager w = WorldManager.Instance;
+            w.PM_LeoActionMode = action[0];
+            w.PM_LeoCurrentActionInterval = action[1];
+            w.PM_LeoCurrentActionInterval_Max = action[2];
+            w.PM_LeoCurrentDisappearWait = action[3];
+            w.PM_LeoCurrentDisappearWait_Max = action[4];
             cityObj = WorldManager.Instance.GetSourceNode(StaySourceId);
+            _lastTurn = TimeManager.Instance.gameTime;
             model.SetActive(ActiveState != CharacterState.Hide);
         }
     }
