@@ -16,10 +16,11 @@ namespace Assets.Script.UI
     public class UIManagerBase : MonoBehaviour
     {
         private static Dictionary<UIPanelType, Type> s_panelClasses;
-        /// <summary>Prefab values: slot lists of buttons (field name, count) and plain values by field name.</summary>
-        private static readonly Dictionary<string, int> s_buttonLists = new Dictionary<string, int>
+        /// <summary>Prefab values: slot lists of buttons or texts, or an object's children (field name, count), and plain values by field name.</summary>
+        private static readonly Dictionary<string, int> s_slotLists = new Dictionary<string, int>
         {
             { "scenarioButtonList", 8 }, { "DifficultyButtonList", 3 },
+            { "btn_tabs", 7 }, { "bottomContainer", 4 }, { "win_title_box_list", 3 }, { "lose_title_box_list", 3 }, { "win_content_box_list", 3 }, { "lose_content_box_list", 3 },
         };
         private static readonly Dictionary<string, object> s_prefabValues = new Dictionary<string, object>
         {
@@ -110,16 +111,24 @@ namespace Assets.Script.UI
             {
                 int count;
                 object value;
-                if (s_buttonLists.TryGetValue(f.Name, out count) && f.FieldType == typeof(List<Button>))
+                if (s_slotLists.TryGetValue(f.Name, out count) && f.GetValue(panel) is GameObject)
                 {
-                    var buttons = new List<Button>();
+                    for (int i = 0; i < count; i++)
+                    {
+                        new GameObject(f.Name + "_" + i).transform.SetParent(((GameObject)f.GetValue(panel)).transform, false);
+                    }
+                }
+                else if (s_slotLists.TryGetValue(f.Name, out count))
+                {
+                    Type element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
+                    Array slots = Array.CreateInstance(element, count);
                     for (int i = 0; i < count; i++)
                     {
                         var slot = new GameObject(f.Name + "_" + i);
                         slot.transform.SetParent(go.transform, false);
-                        buttons.Add(slot.AddComponent<Button>());
+                        slots.SetValue(slot.AddComponent(element), i);
                     }
-                    f.SetValue(panel, buttons);
+                    f.SetValue(panel, f.FieldType.IsArray ? slots : Activator.CreateInstance(f.FieldType, slots));
                 }
                 else if (s_prefabValues.TryGetValue(f.Name, out value) && f.FieldType == value.GetType())
                 {
