@@ -227,11 +227,11 @@ public class WinLoseManager : MonoBehaviour
         }
         else if (triggerOp == "LESS")
         {
-            return trigger > value;
+            return trigger < value;
         }
         else if (triggerOp == "MORE")
         {
-            return trigger < value;
+            return trigger > value;
         }
         else if (triggerOp == "NULL")
         {
