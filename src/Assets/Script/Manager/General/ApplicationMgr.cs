@@ -138,7 +138,11 @@ namespace Assets.Script.Manager.General
 
             Add(scene, typeof(EventManager));
             Add(scene, typeof(GameDBViewer));
-            Add(scene, typeof(LandscapeManager));
+            var landscapes = (LandscapeManager)Add(scene, typeof(LandscapeManager));
+            foreach (var list in new[] { landscapes.m_block_grayscale_list, landscapes.m_block_normal_list, landscapes.m_block_desert_list })
+            {
+                list.Add(new Material());
+            }
             Add(scene, typeof(UIManager));
             Add(scene, tutorial ? typeof(WorldManager_Tutorial) : scenario == 4 ? typeof(WorldManager_Scenario4) : typeof(WorldManager));
             Add(scene, scenario == 2 ? typeof(AbilityManager_Scenario2) : typeof(AbilityManager));
