@@ -545,10 +545,11 @@ namespace Assets.Script.Manager
             GetSourceNode(cityId).CO2EffectBehaviour.OnUpdateBubbleCloud(token);
         }
 
-        /// <summary>Coins for the first skill learnt: one coin in its region.</summary>
+        /// <summary>Coins for the first skill learnt: one coin in its region (Scenario2's disaster skills have none).</summary>
         public virtual void DealWithCoinForFirstSkill(int regionId)
         {
-            m_regionDictionary[regionId].CreateCoin(0);
+            Region region;
+            if (m_regionDictionary.TryGetValue(regionId, out region)) region.CreateCoin(0);
         }
 
         public void AddToTopNewsList(int regionId, List<string> locParams, ENewsType newsType, ENamePosition namePosition, ELocType locType, ENewsArea newsArea, DateTime time)
