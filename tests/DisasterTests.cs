@@ -180,4 +180,60 @@ public class DisasterTests
         Months(3);
         Assert.Contains(hurricane.affectBlock.blockId, new[] { 1001, 1002 });
     }
+
+    [Fact]
+    public void CitiesTakeShelterRiotForTheirCostAndFallWithNewsCoinsAndTokens()
+    {
+        NewGame();
+        var region = World[1];
+        region.BuildShelterInCities();
+        var sheltered = World.GetSourceNode(region.NewShelterCityList[0]);
+        Assert.Equal(World.GlobalTable.ShelterBuildTime, sheltered.ShelterCountDown);
+        Months(World.GlobalTable.ShelterBuildTime);
+        Assert.True(sheltered.IsShelterBuilt);
+        Assert.Equal(500, sheltered.GetRealDamage(1000, EDisasterType.FLOOD));
+        Assert.Equal(1000, sheltered.GetRealDamage(1000, EDisasterType.WAR));
+
+        var billboard = (Panel_SourceBillboard)UIManager.Instance.GetPanel(UIPanelType.InGame_SourceBillboard);
+        var icon = billboard.GetSourceIcon(103);
+        icon.ShowDisasterButton();
+        float points = DarkForceManager.Instance.DarkForcePoints;
+        icon.OnClickDisasterButton();
+        Assert.Contains(DisasterManager.Instance.activeDisasterList, d => d.type == EDisasterType.RIOT && d.InfluencedSourceId == 103);
+        Assert.Equal(points - 15, DarkForceManager.Instance.DarkForcePoints);
+
+        UntilDisasterButton();
+        var city = World.GetSourceNode(104);
+        city.ApplyDisasterDamage(city.CityHealthPoint, EDisasterType.WAR);
+        Months(1);
+        Assert.True(city.GetIsDestroyed());
+        Assert.Contains(World.topNewsList, n => n.locType == ELocType.CITY_DESTROYED);
+        Assert.Contains(Object.FindObjectsOfType<CurrencyCoin>(), c => c.comboProfit == 5 && c.ParentRegion == World[1]);
+        Assert.True(city.CO2EffectBehaviour.OnCollectPollutionPoints >= World.GlobalTable.Lv1PollutionBubble);
+    }
+
+    [Fact]
+    public void CoinsAndReliefFundsPayDarkForcePointsThatAbilitiesAndEnhancesSpend()
+    {
+        NewGame();
+        var gains = new System.Collections.Generic.List<float>();
+        EventManager.Instance.OnDarkForcePointIncreased += (s, e) => gains.Add(e.points);
+        Months(1);
+        Assert.Contains((float)World.GlobalTable.ReliefFundPhase1, gains);
+
+        var coin = World[1].CreateCoin(0);
+        Harness.Frames(2);
+        float points = DarkForceManager.Instance.DarkForcePoints;
+        Click(coin);
+        Assert.Equal(points + World.OneCoinValue, DarkForceManager.Instance.DarkForcePoints);
+
+        var late = World[1].CreateCoin(7);
+        gains.Clear();
+        Months(late.DestroyTime + 2);
+        Assert.Contains(7f, gains);
+
+        points = DarkForceManager.Instance.DarkForcePoints;
+        AbilityManager.Instance.GenerateAbility(1102);
+        Assert.True(DarkForceManager.Instance.DarkForcePoints < points);
+    }
 }

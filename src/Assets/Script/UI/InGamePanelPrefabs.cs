@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 namespace Assets.Script.UI
 {
-    /// <summary>What the in-game panels' prefabs hold beyond their plain slots: the city marker's summit panel, the info
+    /// <summary>What the in-game panels' prefabs hold beyond their plain slots: the city marker's summit panel and riot button, the info
     /// pages' tabs, the ability map's six tab positions, one icon slot per ability of the tables and its learn button; the Leo page's icon anchors.</summary>
     public static class InGamePanelPrefabs
     {
@@ -33,6 +33,12 @@ namespace Assets.Script.UI
                 if (cop.GetComponent<Panel_COP>() == null)
                 {
                     cop.AddComponent<Panel_COP>();
+                }
+                GameObject riot = ((Panel_SourceBillboard)panel).SourceIconPrefab.buttonContainer2;
+                if (riot.GetComponentInChildren<Button>(true) == null)
+                {
+                    new GameObject("riotButton", typeof(Button)).transform.SetParent(riot.transform, false);
+                    new GameObject("costText", typeof(Text)).transform.SetParent(riot.transform, false);
                 }
             }
         }
