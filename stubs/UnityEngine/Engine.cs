@@ -18,6 +18,7 @@ namespace UnityEngine
         static readonly List<Invocation> s_invokes = new List<Invocation>();
         static readonly Dictionary<(Type, string), MethodInfo> s_methods = new Dictionary<(Type, string), MethodInfo>();
         internal static readonly List<Action> s_endOfFrame = new List<Action>();
+        static readonly HashSet<MonoBehaviour> s_coroutineOwners = new HashSet<MonoBehaviour>();
 
         class Invocation { public MonoBehaviour mb; public string method; public float at; public float repeat; }
 
@@ -261,6 +262,7 @@ namespace UnityEngine
         {
             var co = new Coroutine(mb, routine);
             mb.m_coroutines.Add(co);
+            s_coroutineOwners.Add(mb);
             Advance(co);
             return co;
         }
@@ -302,18 +304,18 @@ namespace UnityEngine
         }
         static void RunCoroutines(bool endOfFrame)
         {
-            foreach (var go in AllObjects().ToList())
-                foreach (var mb in go.m_components.OfType<MonoBehaviour>().ToList())
+            foreach (var mb in s_coroutineOwners.ToList())
+            {
+                foreach (var co in mb.m_coroutines.ToList())
                 {
-                    foreach (var co in mb.m_coroutines.ToList())
-                    {
-                        if (co.m_done) continue;
-                        if (endOfFrame != co.m_waitingOn is WaitForEndOfFrame) continue;
-                        if (!endOfFrame && Waiting(co)) continue;
-                        Advance(co);
-                    }
-                    mb.m_coroutines.RemoveAll(c => c.m_done);
+                    if (co.m_done) continue;
+                    if (endOfFrame != co.m_waitingOn is WaitForEndOfFrame) continue;
+                    if (!endOfFrame && Waiting(co)) continue;
+                    Advance(co);
                 }
+                mb.m_coroutines.RemoveAll(c => c.m_done);
+                if (mb.m_coroutines.Count == 0 || mb.m_destroyed) s_coroutineOwners.Remove(mb);
+            }
         }
 
         // ---- invoke ----
@@ -331,11 +333,27 @@ namespace UnityEngine
         }
 
         // ---- the frame ----
-        static IEnumerable<MonoBehaviour> Live() => AllObjects().Where(g => g.activeInHierarchy)
-            .SelectMany(g => g.m_components.OfType<MonoBehaviour>()).Where(m => m.enabled && !m.m_destroyed).ToList();
-        static void Each(string message)
+        /// <summary>The enabled scripts on active objects, walking the hierarchy from the roots.</summary>
+        static List<MonoBehaviour> Live()
         {
-            foreach (var mb in Live()) if (mb.isActiveAndEnabled && mb.m_started) Send(mb, message);
+            var list = new List<MonoBehaviour>();
+            foreach (var go in s_objects.ToList())
+                if (go.transform.m_parent == null && !go.m_isPrefabAsset) Collect(go, list);
+            return list;
+        }
+        static void Collect(GameObject go, List<MonoBehaviour> list)
+        {
+            if (!go.m_activeSelf || go.m_destroyed) return;
+            foreach (var c in go.m_components)
+                if (c is MonoBehaviour mb && mb.m_enabled && !mb.m_destroyed && (!mb.m_started || Ticks(mb.GetType()))) list.Add(mb);
+            foreach (var child in go.transform.m_children) Collect(child.gameObject, list);
+        }
+        static readonly Dictionary<Type, bool> s_ticks = new Dictionary<Type, bool>();
+        static bool Ticks(Type t) => s_ticks.TryGetValue(t, out var b) ? b
+            : s_ticks[t] = Method(t, "Update") != null || Method(t, "FixedUpdate") != null || Method(t, "LateUpdate") != null;
+        static void Each(List<MonoBehaviour> live, string message)
+        {
+            foreach (var mb in live) if (mb.m_started && mb.isActiveAndEnabled && Method(mb.GetType(), message) != null) Send(mb, message);
         }
 
         /// <summary>Runs one frame of dt seconds: Start, FixedUpdate, Update, coroutines, Invoke, LateUpdate, then the end
@@ -343,12 +361,13 @@ namespace UnityEngine
         public static void Step(float dt)
         {
             Time.Advance(dt);
-            foreach (var mb in Live()) if (!mb.m_started && mb.isActiveAndEnabled) { mb.m_started = true; Send(mb, "Start"); }
-            Each("FixedUpdate");
-            Each("Update");
+            var live = Live();
+            foreach (var mb in live) if (!mb.m_started && mb.isActiveAndEnabled) { mb.m_started = true; Send(mb, "Start"); }
+            Each(live, "FixedUpdate");
+            Each(live, "Update");
             RunCoroutines(false);
             RunInvokes();
-            Each("LateUpdate");
+            Each(live, "LateUpdate");
             OnFrame?.Invoke();
             RunCoroutines(true);
             foreach (var a in s_endOfFrame.ToList()) { s_endOfFrame.Remove(a); a(); }
@@ -357,14 +376,15 @@ namespace UnityEngine
         }
 
         /// <summary>Sends OnApplicationPause(paused) to every live script.</summary>
-        public static void Pause(bool paused) { foreach (var mb in Live()) Send(mb, "OnApplicationPause", paused); }
-        public static void Quit() { foreach (var mb in Live()) Send(mb, "OnApplicationQuit"); }
+        static IEnumerable<MonoBehaviour> All() => AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.m_components.OfType<MonoBehaviour>()).Where(m => m.m_enabled && !m.m_destroyed).ToList();
+        public static void Pause(bool paused) { foreach (var mb in All()) Send(mb, "OnApplicationPause", paused); }
+        public static void Quit() { foreach (var mb in All()) Send(mb, "OnApplicationQuit"); }
 
         /// <summary>Destroys every object and clears all queues (a fresh start, for tests).</summary>
         public static void Reset()
         {
             foreach (var go in s_objects.ToList()) if (!go.m_destroyed && go.transform.parent == null) DestroyNow(go);
-            s_objects.Clear(); s_destroyQueue.Clear(); s_invokes.Clear(); s_endOfFrame.Clear();
+            s_objects.Clear(); s_destroyQueue.Clear(); s_invokes.Clear(); s_endOfFrame.Clear(); s_coroutineOwners.Clear();
             Time.Reset();
         }
 
