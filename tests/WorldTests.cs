@@ -128,6 +128,8 @@ public class WorldTests
         Assert.Equal(turns, TimeManager.Instance.PassTurns);
         Assert.Equal(temperature, WorldManager.Instance.WorldTemperature, 3);
         Assert.Equal(start, WorldManager.Instance.StartRegion.regionId);
+        Harness.Frames(1);
+        Assert.Contains("regionNameText: Region " + start, Harness.Show());
         Assert.Equal(TimeManager.EGameState.GAME_ON, TimeManager.Instance.GetGameState());
     }
 }

@@ -113,6 +113,7 @@ namespace Assets.Script.UI
             uiDisaterCreator.gameObject.SetActive(SequenceManager.Instance.IsDisasterButtonShow);
             _lastGameTime = -1;
             ResetTimeButtonVisualState();
+            DisplayRegionInform(WorldManager.Instance.GetCurrentSelectRegion());
         }
 
         public override void OnHidePanel()
