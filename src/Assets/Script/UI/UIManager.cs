@@ -62,6 +62,7 @@ namespace Assets.Script.UI
             {
                 FillSprites(billboard.SourceIconPrefab.newSourceIconImg, 13, "SourceIcon");
             }
+            InGamePanelPrefabs.Fill(panel);
             return panel;
         }
 
