@@ -81,7 +81,7 @@ namespace Assets.Script.UI
             EScenarioType scenario = ScenarioManager.Instance.CurrentScenarioType;
             string suffix = scenario == EScenarioType.TUTORIAL ? "_Tutorial" : "_Scenario" + (int)scenario;
             Type variant = panel.Assembly.GetType(panel.FullName + suffix);
-            return variant != null && typeof(UIPanelBase).IsAssignableFrom(variant) ? variant : panel;
+            return variant != null && panel.IsAssignableFrom(variant) ? variant : panel;
         }
 
         /// <summary>The in-game music of the current game phase.</summary>
