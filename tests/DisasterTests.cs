@@ -79,6 +79,13 @@ public class DisasterTests
         Assert.False(bubble.CO2VFX.IsBubbleCloudOn);
         Assert.Equal(before + collected, Gauge.userDisasterPointProgress * max, 3);
 
+        var left = World.GetSourceNode(102).CO2EffectBehaviour;
+        Assert.True(left.CO2VFX.IsBubbleCloudOn);
+        float progress = Gauge.userDisasterPointProgress;
+        Months(World.co2BubbleCollectTime + 1);
+        Assert.False(left.CO2VFX.IsBubbleCloudOn);
+        Assert.True(Gauge.userDisasterPointProgress > progress);
+
         Gauge.Increase(max);
         Harness.Frames(2);
         Assert.Equal(1, Gauge.userAvailableDisasterCount);
