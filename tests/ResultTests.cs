@@ -157,7 +157,7 @@ public class ResultTests
 
         Harness.Call("Panel_SocialShare.OnClickShare");
         Assert.Null(Harness.Active<Panel_SocialShare>());
-        Assert.Contains("Facebook error", Harness.Active<Panel_PopUpMessageBox>().GetComponentsInChildren<UnityEngine.UI.Text>().First(t => t.text.Length > 0 && t.text.Contains("Facebook")).text);
+        Assert.Contains("_txtMessage: Facebook error: Facebook is not available: not logged in", Harness.Show());
     }
 
     [Fact]
