@@ -153,6 +153,7 @@ public class DisasterTests
         var followOn = DisasterManager.Instance.activeDisasterList.First(d => !d.enhanced);
         Click(followOn);
         Assert.Contains("_txtCostValue: 20", Harness.Show());
+        Assert.Contains("_txtLeftTime: " + followOn.lifeTime + " months left", Harness.Show());
         float points = DarkForceManager.Instance.DarkForcePoints, followLife = followOn.lifeTime;
         Harness.Tap("_btnEnhance");
         Assert.Equal(followLife + 2, followOn.lifeTime);
