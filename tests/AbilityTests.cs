@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Assets.Script.Cameras;
 using Assets.Script.Data;
 using Assets.Script.Manager;
 using Assets.Script.Manager.General;
@@ -197,5 +198,47 @@ public class AbilityTests
         Harness.Frames(60);
         Assert.False(leo.gameObject.activeSelf);
         Assert.Equal(TimeManager.EGameState.GAME_ON, State);
+    }
+
+    static void NextMonth()
+    {
+        int month = TimeManager.Instance.gameTime;
+        while (TimeManager.Instance.gameTime == month) Harness.Frames(10);
+    }
+
+    [Fact]
+    public void RequirementMarkerShortcutOpensTheAbilityMapOnItsRegion()
+    {
+        StartScenario1();
+        var region3 = WorldManager.Instance.GetRegionDictionary()[3];
+        region3.UpdateDisasterAwarenessPoints(20f);
+        NextMonth();
+        CameraControl.Instance.SetCameraLookEarthPosition(region3.linkPointObject.transform.position, CameraControl.Instance.targetCamera.fieldOfView);
+        Harness.Frames(30);
+        var marker = UnityEngine.GameObject.Find("Requirement_3_Icon").GetComponent<RequirementIcon>();
+        Assert.True(marker.iconContainer.activeSelf);
+        marker.OnClickShortcutButton();
+        var map = Harness.Active<Panel_AbilityMap>();
+        Assert.True(map.ThirdSelected.gameObject.activeSelf);
+        Assert.Equal(TimeManager.EGameState.GAME_PAUSE, State);
+    }
+
+    [Fact]
+    public void ShelterReactionRunsItsCountdownThenBuildsShelters()
+    {
+        StartScenario1();
+        foreach (var region in WorldManager.Instance.GetRegionDictionary().Values) region.UpdateDisasterAwarenessPoints(45f);
+        NextMonth();
+        WorldReactionData shelter = WorldManager.Instance.activeReactionList.Find(r => r.type == WorldReactionType.BUILD_SHELTER);
+        Assert.NotNull(shelter);
+        var region6 = WorldManager.Instance.GetRegionDictionary()[6];
+        Assert.NotEmpty(region6.NewShelterCityList);
+        while (WorldManager.Instance.activeReactionList.Contains(shelter))
+        {
+            NextMonth();
+            if (UIManager.Instance.GetPanel(UIPanelType.InGame_NewsHint)?.gameObject.activeSelf == true) Harness.Call("Panel_NewsHint_Scenario1.OnClickOk");
+        }
+        Assert.Equal(WorldReactionData.ResultType.SUCCESS, shelter.result);
+        Assert.All(region6.NewShelterCityList, id => Assert.True(WorldManager.Instance.GetSourceNode(id).ShelterCountDown > 0));
     }
 }

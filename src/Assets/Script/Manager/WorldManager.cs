@@ -425,6 +425,9 @@ namespace Assets.Script.Manager
                             if (counters.regionRequirementTimes == 0) counters.regionRequirementTimes = 1;
                             break;
                         case WorldReactionType.BUILD_SHELTER:
+                            Region shelter = TryGetRegionByRegionId(reaction.shelterRegionId);
+                            shelter.NewShelterCityList = shelter.sourceNodeDictionary.Values.Where(s => !s.GetIsDestroyed())
+                                .OrderByDescending(s => s.GetShelterWeightPoints()).Take(Math.Max(1, reaction.shelterNumber)).Select(s => s.m_sourceId).ToList();
                             if (counters.shelterBuildTimes == 0) counters.shelterBuildTimes = 1;
                             break;
                     }
