@@ -29,7 +29,7 @@ public class AbilityTests
     static TimeManager.EGameState State => TimeManager.Instance.GetGameState();
 
     [Fact]
-    public void AbilityMapInvestsDivestsAndUnlocksFurtherAbilities()
+    public void AbilityMapShowsPricesInvestsAndUnlocksFurtherAbilities()
     {
         StartScenario1();
         Harness.Call("Panel_InGameHUD.OnClickAbility");
@@ -45,17 +45,18 @@ public class AbilityTests
         Assert.Contains(1101, abilities.LearntAbilities);
         Assert.Equal(points - 20, DarkForceManager.Instance.DarkForcePoints);
         Assert.Contains(1102, abilities.UnlockedAbilities);
+        Assert.Contains("MediaWarningText: Already invested", Harness.Show());
+        Assert.DoesNotContain("CostText", Harness.Show());
         // The second learn in a region costs its price plus the region's rise.
-        Assert.Equal(40 + abilities.GenerateIncrease, abilities.GetCost(1102));
-        Harness.Call("Panel_AbilityMap.OnClickActiveButton");
-        Assert.DoesNotContain(1101, abilities.LearntAbilities);
-        Assert.Equal(points - 20 + abilities.DegenerateDFP, DarkForceManager.Instance.DarkForcePoints);
+        Harness.Tap("AbilityIcon_1102");
+        Assert.Contains("CostText: " + (40 + abilities.GenerateIncrease), Harness.Show());
+        Assert.Contains("TitleText: Industry 1102", Harness.Show());
         Harness.Call("Panel_AbilityMap.OnClickClose");
         Assert.Equal(TimeManager.EGameState.GAME_ON, State);
     }
 
     [Fact]
-    public void LearntAbilitiesPolluteAndPayTheirRegionAndAreSaved()
+    public void LearntAbilitiesPolluteAndPayTheirRegionDivestRefundsAndAreSaved()
     {
         string data = Harness.NewDataFolder();
         StartScenario1(data);
@@ -71,7 +72,9 @@ public class AbilityTests
         Assert.True(region1.CoinPopupTurns > 0);
         Assert.NotNull(abilities.LearntImpExpAbilities[2]);
         // Divesting the export takes its effect off the importing region.
+        int points = DarkForceManager.Instance.DarkForcePoints;
         abilities.DegenerateAbility(1201);
+        Assert.Equal(points + abilities.DegenerateDFP, DarkForceManager.Instance.DarkForcePoints);
         Assert.False(abilities.LearntImpExpAbilities.ContainsKey(2));
         Assert.Equal(new List<int> { 1101 }, abilities.LearntAbilityDictionary[1]);
         SaveLoadManager.Instance.Save();
