@@ -112,9 +112,15 @@ public class AbilityTests
         }
         Assert.Equal(WorldReactionData.ResultType.SUCCESS, cop.result);
         Assert.Equal(1, world.CopApproveTime);
+
         Assert.Contains(world.topNewsList, n => n.locType == ELocType.COP_BAN);
         Harness.Frames(10);
         Assert.Contains("[Panel_NewsHint_Scenario1]", Harness.Show());
+        // The passed ban closes the region's investments on the ability map.
+        Harness.Call("Panel_InGameHUD.OnClickAbility");
+        Harness.Call("Panel_AbilityMap.OnClickTab", "1");
+        Harness.Tap("AbilityIcon_1101");
+        Assert.Contains("MediaWarningText: Banned by the summit", Harness.Show());
     }
 
     static NewsPopup News(string title, SequencePriorityType priority)

@@ -378,6 +378,7 @@ namespace Assets.Script.Manager
             _lastTemperature = WorldTemperature;
             _StartWorldReactions();
             _worldReactionManager.UpdatePerPeriod();
+            _ApplyReactionModifiers();
             foreach (var turns in _awarenessPreventTurns.Values) if (turns[0] > 0) turns[0]--;
             foreach (var city in m_sourceNodeDictionary.Values.ToList()) city.OnUpdate();
             _carbonAmount += m_sourceNodeDictionary.Values.Sum(s => s.PollutionPoints);
@@ -433,6 +434,22 @@ namespace Assets.Script.Manager
                     }
                     break;
                 }
+            }
+        }
+
+        /// <summary>The price, carbon and ban modifiers the passed reactions put on each ability.</summary>
+        protected void _ApplyReactionModifiers()
+        {
+            var r = currentWorldReaction;
+            foreach (var ability in AbilityManager.Instance.AbilityDictionary.Values)
+            {
+                short price;
+                float percent, carbon;
+                bool ban;
+                ability.costModify = r.abilityPriceModifierDic.TryGetValue(ability.ID, out price) ? price : 0;
+                ability.costPercent = r.abilityPricePercentDic.TryGetValue(ability.ID, out percent) ? percent : 0f;
+                ability.carbonModify = r.abilityCarbonModifierDic.TryGetValue(ability.ID, out carbon) ? carbon : 0f;
+                ability.IsBan = r.banAbilityDic.TryGetValue(ability.ID, out ban) && ban;
             }
         }
 
