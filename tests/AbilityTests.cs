@@ -100,6 +100,8 @@ public class AbilityTests
         WorldReactionData cop = world.activeReactionList.Find(r => r.type == WorldReactionType.COP_VOTE);
         Assert.NotNull(cop);
         Assert.Equal(1, cop.affectRegionId);
+        Harness.Frames(2);
+        Assert.Contains("Climate summit begins", Harness.Show());
         int countdown = cop.countdownTurn;
         var icon = ((Panel_SourceBillboard)UIManager.Instance.GetPanel(UIPanelType.InGame_SourceBillboard)).GetSourceIconDic[cop.holdCityId];
         icon.OnClickCOP();

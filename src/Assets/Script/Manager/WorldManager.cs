@@ -393,7 +393,8 @@ namespace Assets.Script.Manager
             }
         }
 
-        /// <summary>Starts each reaction of the table, once, when the awareness reaches its trigger; one of each kind at a time.</summary>
+        /// <summary>Starts each reaction of the table, once, when the awareness reaches its trigger; one of each kind at a time;
+        /// each start is posted as small news.</summary>
         protected void _StartWorldReactions()
         {
             foreach (var list in _worldReactionManager.reactionDictionaryByType.Values)
@@ -410,6 +411,14 @@ namespace Assets.Script.Manager
                     reaction.initializeStaticProperty(data);
                     reaction.holdCityId = cities[UnityEngine.Random.Range(0, cities.Count)].m_sourceId;
                     activeReactionList.Add(reaction);
+                    NewsManager.Instance.PanelNewsList.Add(new NewsPopup
+                    {
+                        ID = reaction.Id, priorityType = SequencePriorityType.NORMAL, tutorialType = TutorialType.NONE,
+                        title = Assets.Script.Localization.LocalizationManager.Instance.GetText(reaction.locTitleStart),
+                        content = Assets.Script.Localization.LocalizationManager.Instance.GetText(reaction.locContentStart),
+                        lastTime = 5, objNames = new List<string>(), imgIndex = reaction.pictureStartSmall,
+                        hostExpression = reaction.hostExpressionStart, panelStyle = 1,
+                    });
                     var counters = currentWorldReaction;
                     switch (reaction.type)
                     {
