@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Assets.Script.Cameras;
 using Assets.Script.Data;
 using Assets.Script.Manager;
 using Assets.Script.Manager.General;
@@ -28,7 +29,7 @@ public class AbilityTests
     static TimeManager.EGameState State => TimeManager.Instance.GetGameState();
 
     [Fact]
-    public void AbilityMapInvestsDivestsAndUnlocksFurtherAbilities()
+    public void AbilityMapShowsPricesInvestsAndUnlocksFurtherAbilities()
     {
         StartScenario1();
         Harness.Call("Panel_InGameHUD.OnClickAbility");
@@ -44,17 +45,18 @@ public class AbilityTests
         Assert.Contains(1101, abilities.LearntAbilities);
         Assert.Equal(points - 20, DarkForceManager.Instance.DarkForcePoints);
         Assert.Contains(1102, abilities.UnlockedAbilities);
+        Assert.Contains("MediaWarningText: Already invested", Harness.Show());
+        Assert.DoesNotContain("CostText", Harness.Show());
         // The second learn in a region costs its price plus the region's rise.
-        Assert.Equal(40 + abilities.GenerateIncrease, abilities.GetCost(1102));
-        Harness.Call("Panel_AbilityMap.OnClickActiveButton");
-        Assert.DoesNotContain(1101, abilities.LearntAbilities);
-        Assert.Equal(points - 20 + abilities.DegenerateDFP, DarkForceManager.Instance.DarkForcePoints);
+        Harness.Tap("AbilityIcon_1102");
+        Assert.Contains("CostText: " + (40 + abilities.GenerateIncrease), Harness.Show());
+        Assert.Contains("TitleText: Industry 1102", Harness.Show());
         Harness.Call("Panel_AbilityMap.OnClickClose");
         Assert.Equal(TimeManager.EGameState.GAME_ON, State);
     }
 
     [Fact]
-    public void LearntAbilitiesPolluteAndPayTheirRegionAndAreSaved()
+    public void LearntAbilitiesPolluteAndPayTheirRegionDivestRefundsAndAreSaved()
     {
         string data = Harness.NewDataFolder();
         StartScenario1(data);
@@ -70,7 +72,9 @@ public class AbilityTests
         Assert.True(region1.CoinPopupTurns > 0);
         Assert.NotNull(abilities.LearntImpExpAbilities[2]);
         // Divesting the export takes its effect off the importing region.
+        int points = DarkForceManager.Instance.DarkForcePoints;
         abilities.DegenerateAbility(1201);
+        Assert.Equal(points + abilities.DegenerateDFP, DarkForceManager.Instance.DarkForcePoints);
         Assert.False(abilities.LearntImpExpAbilities.ContainsKey(2));
         Assert.Equal(new List<int> { 1101 }, abilities.LearntAbilityDictionary[1]);
         SaveLoadManager.Instance.Save();
@@ -96,6 +100,8 @@ public class AbilityTests
         WorldReactionData cop = world.activeReactionList.Find(r => r.type == WorldReactionType.COP_VOTE);
         Assert.NotNull(cop);
         Assert.Equal(1, cop.affectRegionId);
+        Harness.Frames(2);
+        Assert.Contains("Climate summit begins", Harness.Show());
         int countdown = cop.countdownTurn;
         var icon = ((Panel_SourceBillboard)UIManager.Instance.GetPanel(UIPanelType.InGame_SourceBillboard)).GetSourceIconDic[cop.holdCityId];
         icon.OnClickCOP();
@@ -108,9 +114,15 @@ public class AbilityTests
         }
         Assert.Equal(WorldReactionData.ResultType.SUCCESS, cop.result);
         Assert.Equal(1, world.CopApproveTime);
+
         Assert.Contains(world.topNewsList, n => n.locType == ELocType.COP_BAN);
         Harness.Frames(10);
         Assert.Contains("[Panel_NewsHint_Scenario1]", Harness.Show());
+        // The passed ban closes the region's investments on the ability map.
+        Harness.Call("Panel_InGameHUD.OnClickAbility");
+        Harness.Call("Panel_AbilityMap.OnClickTab", "1");
+        Harness.Tap("AbilityIcon_1101");
+        Assert.Contains("MediaWarningText: Banned by the summit", Harness.Show());
     }
 
     static NewsPopup News(string title, SequencePriorityType priority)
@@ -197,5 +209,47 @@ public class AbilityTests
         Harness.Frames(60);
         Assert.False(leo.gameObject.activeSelf);
         Assert.Equal(TimeManager.EGameState.GAME_ON, State);
+    }
+
+    static void NextMonth()
+    {
+        int month = TimeManager.Instance.gameTime;
+        while (TimeManager.Instance.gameTime == month) Harness.Frames(10);
+    }
+
+    [Fact]
+    public void RequirementMarkerShortcutOpensTheAbilityMapOnItsRegion()
+    {
+        StartScenario1();
+        var region3 = WorldManager.Instance.GetRegionDictionary()[3];
+        region3.UpdateDisasterAwarenessPoints(20f);
+        NextMonth();
+        CameraControl.Instance.SetCameraLookEarthPosition(region3.linkPointObject.transform.position, CameraControl.Instance.targetCamera.fieldOfView);
+        Harness.Frames(30);
+        var marker = UnityEngine.GameObject.Find("Requirement_3_Icon").GetComponent<RequirementIcon>();
+        Assert.True(marker.iconContainer.activeSelf);
+        marker.OnClickShortcutButton();
+        var map = Harness.Active<Panel_AbilityMap>();
+        Assert.True(map.ThirdSelected.gameObject.activeSelf);
+        Assert.Equal(TimeManager.EGameState.GAME_PAUSE, State);
+    }
+
+    [Fact]
+    public void ShelterReactionRunsItsCountdownThenBuildsShelters()
+    {
+        StartScenario1();
+        foreach (var region in WorldManager.Instance.GetRegionDictionary().Values) region.UpdateDisasterAwarenessPoints(45f);
+        NextMonth();
+        WorldReactionData shelter = WorldManager.Instance.activeReactionList.Find(r => r.type == WorldReactionType.BUILD_SHELTER);
+        Assert.NotNull(shelter);
+        var region6 = WorldManager.Instance.GetRegionDictionary()[6];
+        Assert.NotEmpty(region6.NewShelterCityList);
+        while (WorldManager.Instance.activeReactionList.Contains(shelter))
+        {
+            NextMonth();
+            if (UIManager.Instance.GetPanel(UIPanelType.InGame_NewsHint)?.gameObject.activeSelf == true) Harness.Call("Panel_NewsHint_Scenario1.OnClickOk");
+        }
+        Assert.Equal(WorldReactionData.ResultType.SUCCESS, shelter.result);
+        Assert.All(region6.NewShelterCityList, id => Assert.True(WorldManager.Instance.GetSourceNode(id).ShelterCountDown > 0));
     }
 }

@@ -379,6 +379,7 @@ namespace Assets.Script.Manager
             _lastTemperature = WorldTemperature;
             _StartWorldReactions();
             _worldReactionManager.UpdatePerPeriod();
+            _ApplyReactionModifiers();
             foreach (var turns in _awarenessPreventTurns.Values) if (turns[0] > 0) turns[0]--;
             foreach (var city in m_sourceNodeDictionary.Values.ToList()) city.OnUpdate();
             _carbonAmount += m_sourceNodeDictionary.Values.Sum(s => s.PollutionPoints);
@@ -393,7 +394,8 @@ namespace Assets.Script.Manager
             }
         }
 
-        /// <summary>Starts each reaction of the table, once, when the awareness reaches its trigger; one of each kind at a time.</summary>
+        /// <summary>Starts each reaction of the table, once, when the awareness reaches its trigger; one of each kind at a time;
+        /// each start is posted as small news.</summary>
         protected void _StartWorldReactions()
         {
             foreach (var list in _worldReactionManager.reactionDictionaryByType.Values)
@@ -410,6 +412,14 @@ namespace Assets.Script.Manager
                     reaction.initializeStaticProperty(data);
                     reaction.holdCityId = cities[UnityEngine.Random.Range(0, cities.Count)].m_sourceId;
                     activeReactionList.Add(reaction);
+                    NewsManager.Instance.PanelNewsList.Add(new NewsPopup
+                    {
+                        ID = reaction.Id, priorityType = SequencePriorityType.NORMAL, tutorialType = TutorialType.NONE,
+                        title = Assets.Script.Localization.LocalizationManager.Instance.GetText(reaction.locTitleStart),
+                        content = Assets.Script.Localization.LocalizationManager.Instance.GetText(reaction.locContentStart),
+                        lastTime = 5, objNames = new List<string>(), imgIndex = reaction.pictureStartSmall,
+                        hostExpression = reaction.hostExpressionStart, panelStyle = 1,
+                    });
                     var counters = currentWorldReaction;
                     switch (reaction.type)
                     {
@@ -426,11 +436,30 @@ namespace Assets.Script.Manager
                             if (counters.regionRequirementTimes == 0) counters.regionRequirementTimes = 1;
                             break;
                         case WorldReactionType.BUILD_SHELTER:
+                            Region shelter = TryGetRegionByRegionId(reaction.shelterRegionId);
+                            shelter.NewShelterCityList = shelter.sourceNodeDictionary.Values.Where(s => !s.GetIsDestroyed())
+                                .OrderByDescending(s => s.GetShelterWeightPoints()).Take(Math.Max(1, reaction.shelterNumber)).Select(s => s.m_sourceId).ToList();
                             if (counters.shelterBuildTimes == 0) counters.shelterBuildTimes = 1;
                             break;
                     }
                     break;
                 }
+            }
+        }
+
+        /// <summary>The price, carbon and ban modifiers the passed reactions put on each ability.</summary>
+        protected void _ApplyReactionModifiers()
+        {
+            var r = currentWorldReaction;
+            foreach (var ability in AbilityManager.Instance.AbilityDictionary.Values)
+            {
+                short price;
+                float percent, carbon;
+                bool ban;
+                ability.costModify = r.abilityPriceModifierDic.TryGetValue(ability.ID, out price) ? price : 0;
+                ability.costPercent = r.abilityPricePercentDic.TryGetValue(ability.ID, out percent) ? percent : 0f;
+                ability.carbonModify = r.abilityCarbonModifierDic.TryGetValue(ability.ID, out carbon) ? carbon : 0f;
+                ability.IsBan = r.banAbilityDic.TryGetValue(ability.ID, out ban) && ban;
             }
         }
 
