@@ -17,6 +17,14 @@ namespace UnityEngine.EventSystems
         public bool IsPointerOverGameObject() => false;
         public bool IsPointerOverGameObject(int pointerId) => false;
 
+        /// <summary>As the input module does: with nothing (active) selected, the first selected object; panels are
+        /// made at run time here, so when none is set, the first active selectable stands for it.</summary>
+        protected virtual void Update()
+        {
+            if (currentSelectedGameObject != null && currentSelectedGameObject.activeInHierarchy) return;
+            currentSelectedGameObject = firstSelectedGameObject != null ? firstSelectedGameObject : FindObjectOfType<UnityEngine.UI.Selectable>()?.gameObject;
+        }
+
         protected virtual void OnEnable() { current = this; }
         protected virtual void OnDisable() { if (current == this) current = null; }
     }

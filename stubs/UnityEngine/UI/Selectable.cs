@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.UI's selectables (the Unity engine is not available here): Selectable, Button and
 // InputField. A button calls its onClick listeners when onClick.Invoke() is called or it is clicked.
+using System.Linq;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -10,10 +11,12 @@ namespace UnityEngine.UI
         public bool interactable { get; set; } = true;
 
         /// <summary>The nearest active interactable selectable below this one, scored as Unity's automatic navigation.</summary>
+        /// Layouts are not computed here: of selectables at the same spot, the next one made counts as below.
         public Selectable FindSelectableOnDown()
         {
             Selectable best = null; float bestScore = 0f;
-            foreach (var s in FindObjectsOfType<Selectable>())
+            var all = FindObjectsOfType<Selectable>();
+            foreach (var s in all)
             {
                 if (s == this || !s.interactable) continue;
                 var d = s.transform.position - transform.position;
@@ -21,7 +24,7 @@ namespace UnityEngine.UI
                 float score = -d.y / d.sqrMagnitude;
                 if (score > bestScore) { bestScore = score; best = s; }
             }
-            return best;
+            return best ?? all.SkipWhile(s => s != this).Skip(1).FirstOrDefault(s => s.interactable && s.transform.position == transform.position);
         }
     }
 

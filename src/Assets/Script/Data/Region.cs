@@ -115,6 +115,7 @@ namespace Assets.Script.Data
             {
                 _moneyCounter -= coinValue;
                 CreateCoin(0);
+                PulseRing(coinValue, profit);
             }
             moneyPackVFX.OnReset(coinValue, _moneyCounter, coinValue, profit);
             moneyPackVFX.OnShowHideIcon(profit > 0, false);
@@ -135,6 +136,16 @@ namespace Assets.Script.Data
             coin.comboProfit = comboProfit;
             _coins.Add(coin);
             return coin;
+        }
+
+        /// <summary>A coin popped from the money pack: a ring from the pool pulses there and recycles itself when faded.</summary>
+        void PulseRing(float coinValue, float profit)
+        {
+            moneyPackRing = SimpleObjectPool.Instance.SpawnObject(EPoolObjectType.MONEY_PACK_RING).GetComponent<VFXMoneyPack_Ring>();
+            if (moneyPackRing.ring.GetComponent<MeshRenderer>() == null) moneyPackRing.ring.AddComponent<MeshRenderer>();
+            moneyPackRing.transform.position = linkPointObject.transform.position;
+            moneyPackRing.Initialize();
+            moneyPackRing.OnReset(coinValue, _moneyCounter, coinValue, profit);
         }
 
         /// <summary>A tap on a coin: it pays out at once.</summary>

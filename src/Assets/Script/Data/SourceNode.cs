@@ -1311,6 +1311,7 @@ namespace Assets.Script.Data
         /// </summary>
         public void DisplayDisasterDamageInfo(long killed)
         {
+            CreateDisasterDamageInfoRoot();
             long showValue = 0;
 
             if (killed < 500)

@@ -16,5 +16,6 @@ namespace Assets.Script.Utilities
         WindDisasterEffect1,
         WindDisasterEffect2,
         WindDisasterEffect3,
+        MONEY_PACK_RING,
     }
 }

@@ -48,6 +48,7 @@ namespace Assets.Script.Manager.General
             Add<SocialManager>();
             Add<LocalNotificationController>();
             Add<SessionManager>();
+            Add<CommonManager>();
             StartCoroutine(Boot());
         }
 
@@ -118,6 +119,7 @@ namespace Assets.Script.Manager.General
             var cam = new GameObject("UICamera");
             cam.transform.SetParent(ui.transform, false);
             cam.AddComponent<Camera>();
+            new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem), typeof(InputNavigator)).transform.SetParent(ui.transform, false);
             if (m_booted)
             {
                 UIGeneralManager.Instance.UIRoot = ui.transform;
@@ -188,6 +190,7 @@ namespace Assets.Script.Manager.General
                 System.Type component = type == EPoolObjectType.CO2_BUBBLE ? typeof(SourceCO2VFX)
                     : type == EPoolObjectType.DISASTER_HIT ? typeof(DisasterHitVFX)
                     : type == EPoolObjectType.VFX_CITY_DESTROY ? typeof(VFXCityDestroy)
+                    : type == EPoolObjectType.MONEY_PACK_RING ? typeof(VFXMoneyPack_Ring)
                     : type.ToString().StartsWith("DISASTER_SPREAD") ? typeof(VFXDisasterSpread) : null;
                 if (component != null && prefab.GetComponent(component) == null)
                 {

@@ -1,0 +1,131 @@
+using System.Collections.Generic;
+using System.Linq;
+using Assets.Script.Data;
+using Assets.Script.Manager;
+using Assets.Script.Manager.General;
+using Assets.Script.Skill;
+using Assets.Script.TestScripts;
+using Assets.Script.UI;
+using Assets.Script.Utilities;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+public class PartsTests
+{
+    /// <summary>A new Scenario 1 game on EASY, start region chosen and the clock running.</summary>
+    static void NewGame(string dataFolder = null)
+    {
+        Harness.Boot(dataFolder);
+        ScenarioManager.Instance.IsTutorialFinished = true;
+        Harness.Call("Panel_StartMenu.OnClickStart");
+        Harness.Frames(10);
+        ScenarioManager.Instance.UnLockScenario(EScenarioType.SCENARIO1);
+        Harness.Call("Panel_ScenarioSelect.OnClickScenario", "1");
+        Harness.Frames(10);
+        Harness.Call("Panel_DifficultySelect.OnClickEasy");
+        Harness.Frames(200);
+        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
+        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
+        Harness.Frames(2);
+        Harness.Tap("playButton");
+    }
+
+    /// <summary>Collects what the engine logs as exceptions while the action runs.</summary>
+    static List<string> Errors(System.Action action)
+    {
+        var errors = new List<string>();
+        var sink = Debug.Sink;
+        Debug.Sink = (type, text) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(text); };
+        try { action(); } finally { Debug.Sink = sink; }
+        return errors;
+    }
+
+    [Fact]
+    public void TabMovesTheSelectionOnTheTitle()
+    {
+        Harness.Boot();
+        var menu = Harness.Active<Panel_StartMenu>();
+        Assert.Same(menu.StartButton.gameObject, EventSystem.current.currentSelectedGameObject);
+        Program.Run("key Tab");
+        Assert.False(menu.LoadButton.interactable);
+        Assert.Same(menu.CloseButton.gameObject, EventSystem.current.currentSelectedGameObject);
+    }
+
+    [Fact]
+    public void TheMoneyPackFillsPopsACoinWithARingPulseAndIsSaved()
+    {
+        string data = Harness.NewDataFolder();
+        NewGame(data);
+        Assert.NotNull(CommonManager.Instance);
+        AbilityManager.Instance.GenerateAbility(1101);
+        Region region = WorldManager.Instance[1];
+        int f = 0;
+        for (; f < 3000 && region.moneyPackRing == null; f++) Harness.Frames(1);
+        var ring = region.moneyPackRing;
+        Assert.NotNull(ring);
+        Assert.True(ring.gameObject.activeSelf);
+        Assert.True(Object.FindObjectsOfType<CurrencyCoin>().Length > 0);
+        Assert.True(region.moneyPackVFX.gameObject.activeSelf);
+        Harness.Frames(2);
+        float scale = ring.ring.transform.localScale.x;
+        Harness.Frames(120);
+        Assert.InRange(ring.ring.transform.localScale.x, scale + 0.2f, 1f);
+
+        var saved = region.moneyPackVFX.Serialize(null);
+        Assert.True((float)saved["1"] > 0);
+        Harness.Call("Panel_InGameHUD.OnClickSettings");
+        Harness.Call("Panel_Settings.OnClickSaveAndQuiteGame");
+        Harness.Frames(200);
+        Harness.Call("Panel_StartMenu.OnClickLoad");
+        for (int i = 0; i < 300 && !(WorldManager.Instance != null && WorldManager.Instance.StartRegionChoosed); i++) Harness.Frames(1);
+        var loaded = WorldManager.Instance[1].moneyPackVFX;
+        Assert.Equal(saved["1"], loaded.Serialize(null)["1"]);
+        Assert.True(loaded.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ADisasterOnACityShowsItsDamageAsAFloatingNumber()
+    {
+        NewGame();
+        SourceNode city = WorldManager.Instance.GetSourceNode(101);
+        var errors = Errors(() =>
+        {
+            DisasterManager.Instance.disasterDamageVFXManager.PlayDisasterDamageVFXOnSourceIcon(null, 250, 101);
+            Harness.Frames(2);
+        });
+        Assert.Empty(errors);
+        var number = city.GetComponentsInChildren<DisasterDamageInfo>(true).First();
+        Assert.Matches("^-[0-9]+$", number.text.text);
+        Harness.Frames(100);
+        Assert.InRange(number.transform.localPosition.y, 1f, 15f);
+        Harness.Frames(350);
+        Assert.False(number.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void TheDebugScriptsRunWhenTheirObjectIsMade()
+    {
+        Harness.Boot();
+        var errors = Errors(() =>
+        {
+            new Test_CWDictionary();
+            var line = new GameObject("Line").AddComponent<Test_LineRenderer>();
+            new GameObject("DebugCanvas").AddComponent<Test_DebugCanvas>();
+            var fog = new GameObject("HintFog").AddComponent<Test_HintFog>();
+            fog.transform.Find("_fogObj").gameObject.AddComponent<MeshRenderer>();
+            var effect = new GameObject("GHG").AddComponent<Test_GHGSourceVisualEffect>();
+            var source = new GameObject("Source").AddComponent<Test_GHGSource>();
+            effect.m_GHGSourceList = new List<Test_GHGSource> { source };
+            Harness.Frames(2);
+            fog.DisplayHintFog();
+            effect.AddCurrentGHGPoints(100);
+            effect.OnUpdateGHGVisualEffect();
+            Harness.Frames(40);
+            Assert.Equal(Mathf.Sin(1 + Time.time), line.GetComponent<LineRenderer>().GetPosition(1).y, 3);
+            Assert.Equal(60, effect.CurrentGHGPoints);
+            Assert.Equal(2, source.transform.childCount);
+        });
+        Assert.Empty(errors);
+    }
+}
