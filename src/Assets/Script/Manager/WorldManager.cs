@@ -219,7 +219,8 @@ namespace Assets.Script.Manager
                     go.transform.LookAt(GameConstConfig.earthcenter);
                     go.layer = LayerMask.NameToLayer(row.Sea > 0 ? "Sea" : "MapRegion");
                     go.AddComponent<MeshRenderer>();
-                    go.AddComponent<SphereCollider>().radius = blockSpacing * 0.75f;
+                    // Under 10, the height from which a disaster casts down to find its block.
+                    go.AddComponent<SphereCollider>().radius = blockSpacing * 0.7f;
                     var block = go.AddComponent<Block>();
                     block.blockId = row.Id;
                     block.regionId = group.Key;
@@ -545,10 +546,11 @@ namespace Assets.Script.Manager
             GetSourceNode(cityId).CO2EffectBehaviour.OnUpdateBubbleCloud(token);
         }
 
-        /// <summary>Coins for the first skill learnt: one coin in its region.</summary>
+        /// <summary>Coins for the first skill learnt: one coin in its region (Scenario2's disaster skills have none).</summary>
         public virtual void DealWithCoinForFirstSkill(int regionId)
         {
-            m_regionDictionary[regionId].CreateCoin(0);
+            Region region;
+            if (m_regionDictionary.TryGetValue(regionId, out region)) region.CreateCoin(0);
         }
 
         public void AddToTopNewsList(int regionId, List<string> locParams, ENewsType newsType, ENamePosition namePosition, ELocType locType, ENewsArea newsArea, DateTime time)
