@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
+using Assets.Script.Cameras;
 using Assets.Script.Data;
+using Assets.Script.GamePlay.Visual;
 using Assets.Script.Manager;
 using Assets.Script.Manager.General;
 using Assets.Script.Skill;
@@ -101,6 +103,44 @@ public class PartsTests
         Assert.InRange(number.transform.localPosition.y, 1f, 15f);
         Harness.Frames(350);
         Assert.False(number.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void AimingADisasterShowsTheKeyBlockMarkerAndTheFullScreenEffectOfTheQuality()
+    {
+        NewGame();
+        for (int f = 0; f < 12000 && !SequenceManager.Instance.IsDisasterButtonShow; f++) Harness.Frames(1);
+        DisasterManager.Instance.disasterPointManager.Increase(DisasterManager.Instance.disasterPointManager.GetMaxDisasterPoint());
+        GameObject ui = GameObject.Find("UI/UICamera"), earth = GameObject.Find("CameraObject/CameraContainer/EarthCamera");
+        Block block = WorldManager.Instance.GetBlockDictionary()[1001];
+        CameraControl.Instance.SetCameraLookAt(block.transform.position, CameraControl.Instance.MinSize, false);
+        var errors = Errors(() =>
+        {
+            Harness.Tap("_hurricaneIcon");
+            Harness.Frames(5);
+            Assert.NotNull(ui.GetComponent<DisasterPrecastFullScreen>());
+            Assert.NotNull(earth.GetComponent<DisasterPrecastEarthCamera>());
+            Assert.Equal(CameraClearFlags.SolidColor, ui.GetComponent<Camera>().clearFlags);
+            var marker = block.LandscapeIconObj.GetComponent<BlockIndicator>();
+            Assert.True(marker.gameObject.activeSelf);
+            Assert.True(marker.transform.Find("disasterImage").gameObject.activeSelf);
+            Assert.Equal(1f, marker.transform.Find("canvasGroup").GetComponent<CanvasGroup>().alpha);
+
+            Harness.Tap("_hurricaneIcon");
+            Assert.Null(ui.GetComponent<DisasterPrecastFullScreen>());
+            Assert.Null(earth.GetComponent<DisasterPrecastEarthCamera>());
+            Assert.NotEqual(CameraClearFlags.SolidColor, ui.GetComponent<Camera>().clearFlags);
+
+            Harness.Call("Panel_InGameHUD.OnClickSettings");
+            Harness.Call("Panel_Settings.OnClickQualitySetting");
+            Harness.Call("Panel_Settings.OnClickClose");
+            Harness.Frames(2);
+            Harness.Tap("_hurricaneIcon");
+            Assert.NotNull(ui.GetComponent<DisasterPrecastFullScreen_Low>());
+            Assert.NotNull(earth.GetComponent<DisasterPrecastEarthCamera_Low>());
+            Assert.Null(ui.GetComponent<DisasterPrecastFullScreen>());
+        });
+        Assert.Empty(errors);
     }
 
     [Fact]
