@@ -67,6 +67,7 @@ public class PartsTests
         var ring = region.moneyPackRing;
         Assert.NotNull(ring);
         Assert.True(ring.gameObject.activeSelf);
+        Assert.Equal("Pool Container", ring.transform.parent.name);
         Assert.True(Object.FindObjectsOfType<CurrencyCoin>().Length > 0);
         Assert.True(region.moneyPackVFX.gameObject.activeSelf);
         Harness.Frames(2);
@@ -79,6 +80,7 @@ public class PartsTests
         Harness.Call("Panel_InGameHUD.OnClickSettings");
         Harness.Call("Panel_Settings.OnClickSaveAndQuiteGame");
         Harness.Frames(200);
+        Assert.Contains("\"TutorialManagerTemp\"", System.IO.File.ReadAllText(System.IO.Path.Combine(data, "save_game.json")));
         Harness.Call("Panel_StartMenu.OnClickLoad");
         for (int i = 0; i < 300 && !(WorldManager.Instance != null && WorldManager.Instance.StartRegionChoosed); i++) Harness.Frames(1);
         var loaded = WorldManager.Instance[1].moneyPackVFX;
@@ -144,11 +146,16 @@ public class PartsTests
     }
 
     [Fact]
-    public void TheDebugScriptsRunWhenTheirObjectIsMade()
+    public void TheDebugScriptsAndTheAutoDestroyRunWhenTheirObjectIsMade()
     {
         Harness.Boot();
         var errors = Errors(() =>
         {
+            int destroyed = 0;
+            var vfx = new GameObject("VFX", typeof(Animator)).AddComponent<AnimationAutoDestroy>();
+            vfx.delay = 0.5f;
+            vfx.id = 3;
+            vfx.OnAutoDestroy += id => destroyed = id;
             new Test_CWDictionary();
             var line = new GameObject("Line").AddComponent<Test_LineRenderer>();
             new GameObject("DebugCanvas").AddComponent<Test_DebugCanvas>();
@@ -165,6 +172,8 @@ public class PartsTests
             Assert.Equal(Mathf.Sin(1 + Time.time), line.GetComponent<LineRenderer>().GetPosition(1).y, 3);
             Assert.Equal(60, effect.CurrentGHGPoints);
             Assert.Equal(2, source.transform.childCount);
+            Assert.Equal(3, destroyed);
+            Assert.True(vfx == null);
         });
         Assert.Empty(errors);
     }
