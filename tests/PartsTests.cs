@@ -93,12 +93,14 @@ public class PartsTests
     {
         NewGame();
         SourceNode city = WorldManager.Instance.GetSourceNode(101);
+        long health = city.CityHealthPoint;
         var errors = Errors(() =>
         {
-            DisasterManager.Instance.disasterDamageVFXManager.PlayDisasterDamageVFXOnSourceIcon(null, 250, 101);
-            Harness.Frames(2);
+            DisasterManager.Instance.CreateDisaster(EDisasterType.WAR, city.transform.position);
+            for (int i = 0; i < 400 && city.CityHealthPoint == health; i++) Harness.Frames(1);
         });
         Assert.Empty(errors);
+        Assert.True(city.CityHealthPoint < health);
         var number = city.GetComponentsInChildren<DisasterDamageInfo>(true).First();
         Assert.Matches("^-[0-9]+$", number.text.text);
         Harness.Frames(100);
