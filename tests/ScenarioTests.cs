@@ -53,4 +53,21 @@ public class ScenarioTests
         Assert.True(disasters.IsAutoTriggerWar());
         Assert.Equal(5f, ((AbilityManager_Scenario2)AbilityManager.Instance).GetAwarenessShow(EDisasterType.HOTAIR));
     }
+
+    [Fact]
+    public void Scenario5TokensStrikeRandomBlocksAndTheCoinsWin()
+    {
+        Enter(5);
+        var disasters = Assert.IsType<DisasterManager_Scenario5>(DisasterManager.Instance);
+        disasters.disasterPointManager.userAvailableDisasterCount = 2;
+        Harness.Frames(60 * 7);
+        Assert.Equal(0, disasters.disasterPointManager.userAvailableDisasterCount);
+        Assert.Equal(2, disasters.activeDisasterList.Count(d => d.type == EDisasterType.HOTAIR));
+
+        DarkForceManager.Instance.IncreaseDFP(5000);
+        Harness.Frames(70);
+        Assert.True(WinLoseManager.Instance.IsWin);
+        Assert.NotNull(Harness.Active<Panel_ResultPopup>());
+        Assert.Equal("The coffers are full. You win!", WinLoseManager.Instance.GetWinLoseDescription());
+    }
 }

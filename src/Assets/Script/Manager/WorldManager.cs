@@ -377,6 +377,7 @@ namespace Assets.Script.Manager
             _lastTemperature = WorldTemperature;
             _StartWorldReactions();
             _worldReactionManager.UpdatePerPeriod();
+            _UpdateTokenDisasters();
             foreach (var turns in _awarenessPreventTurns.Values) if (turns[0] > 0) turns[0]--;
             foreach (var city in m_sourceNodeDictionary.Values.ToList()) city.OnUpdate();
             _carbonAmount += m_sourceNodeDictionary.Values.Sum(s => s.PollutionPoints);
@@ -543,6 +544,24 @@ namespace Assets.Script.Manager
         public virtual void ManuallyCreateBubble(int cityId, int token)
         {
             GetSourceNode(cityId).CO2EffectBehaviour.OnUpdateBubbleCloud(token);
+        }
+
+        /// <summary>Scenario5: the held tokens mark as many random highlighted blocks, which strike after TokenCountDown months.</summary>
+        private void _UpdateTokenDisasters()
+        {
+            DisasterManager_Scenario5 disasters = DisasterManager.Instance as DisasterManager_Scenario5;
+            if (disasters == null) return;
+            if (disasters.GetDisasterCandidateBlocks().Count == 0)
+            {
+                disasters.CalcDisasterCandidateBlocks(disasters.disasterPointManager.userAvailableDisasterCount);
+                disasters.HighlightDisasterCandidateBlocks(true);
+                disasters.TokenCountDown = 3;
+            }
+            else if (--disasters.TokenCountDown <= 0)
+            {
+                disasters.HighlightDisasterCandidateBlocks(false);
+                disasters.TriggerDisastersOnCandidateBlocks();
+            }
         }
 
         /// <summary>Coins for the first skill learnt: one coin in its region (Scenario2's disaster skills have none).</summary>
