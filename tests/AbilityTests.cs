@@ -1,0 +1,201 @@
+using System.Collections.Generic;
+using Assets.Script.Data;
+using Assets.Script.Manager;
+using Assets.Script.Manager.General;
+using Assets.Script.SaveLoad;
+using Assets.Script.UI;
+using Xunit;
+
+public class AbilityTests
+{
+    /// <summary>A new Scenario 1 game on EASY, its start region taken and the clock running.</summary>
+    static void StartScenario1(string data = null)
+    {
+        Harness.Boot(data);
+        ScenarioManager.Instance.IsTutorialFinished = true;
+        Harness.Call("Panel_StartMenu.OnClickStart");
+        Harness.Frames(10);
+        Harness.Call("Panel_ScenarioSelect.OnClickScenario", "1");
+        Harness.Frames(10);
+        Harness.Call("Panel_DifficultySelect.OnClickEasy");
+        Harness.Frames(300);
+        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
+        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
+        Harness.Frames(5);
+        Harness.Call("Panel_InGameHUD.OnClickPlay");
+    }
+
+    static TimeManager.EGameState State => TimeManager.Instance.GetGameState();
+
+    [Fact]
+    public void AbilityMapInvestsDivestsAndUnlocksFurtherAbilities()
+    {
+        StartScenario1();
+        Harness.Call("Panel_InGameHUD.OnClickAbility");
+        Assert.Equal(TimeManager.EGameState.GAME_PAUSE, State);
+        Harness.Call("Panel_AbilityMap.OnClickTab", "1");
+        Harness.Frames(30);
+        Harness.Tap("AbilityIcon_1101");
+        Assert.Contains("CostText: 20", Harness.Show());
+        var abilities = AbilityManager.Instance;
+        Assert.DoesNotContain(1102, abilities.UnlockedAbilities);
+        int points = DarkForceManager.Instance.DarkForcePoints;
+        Harness.Call("Panel_AbilityMap.OnClickActiveButton");
+        Assert.Contains(1101, abilities.LearntAbilities);
+        Assert.Equal(points - 20, DarkForceManager.Instance.DarkForcePoints);
+        Assert.Contains(1102, abilities.UnlockedAbilities);
+        // The second learn in a region costs its price plus the region's rise.
+        Assert.Equal(40 + abilities.GenerateIncrease, abilities.GetCost(1102));
+        Harness.Call("Panel_AbilityMap.OnClickActiveButton");
+        Assert.DoesNotContain(1101, abilities.LearntAbilities);
+        Assert.Equal(points - 20 + abilities.DegenerateDFP, DarkForceManager.Instance.DarkForcePoints);
+        Harness.Call("Panel_AbilityMap.OnClickClose");
+        Assert.Equal(TimeManager.EGameState.GAME_ON, State);
+    }
+
+    [Fact]
+    public void LearntAbilitiesPolluteAndPayTheirRegionAndAreSaved()
+    {
+        string data = Harness.NewDataFolder();
+        StartScenario1(data);
+        var abilities = AbilityManager.Instance;
+        abilities.GenerateAbility(1101);
+        abilities.GenerateAbility(1201);
+        var region1 = WorldManager.Instance.GetRegionDictionary()[1];
+        var region2 = WorldManager.Instance.GetRegionDictionary()[2];
+        float before = region1.GetRegionPollutionPoints();
+        Harness.Frames(120);
+        Assert.True(region1.GetRegionPollutionPoints() > before);
+        Assert.True(region1.GetRegionResearchAwarenessPoints() > 0f);
+        Assert.True(region1.CoinPopupTurns > 0);
+        Assert.NotNull(abilities.LearntImpExpAbilities[2]);
+        // Divesting the export takes its effect off the importing region.
+        abilities.DegenerateAbility(1201);
+        Assert.False(abilities.LearntImpExpAbilities.ContainsKey(2));
+        Assert.Equal(new List<int> { 1101 }, abilities.LearntAbilityDictionary[1]);
+        SaveLoadManager.Instance.Save();
+        Harness.Boot(data);
+        ScenarioManager.Instance.IsStartNewGame = false;
+        Harness.Call("Panel_StartMenu.OnClickLoad");
+        Harness.Frames(300);
+        Assert.Equal(new List<int> { 1101 }, AbilityManager.Instance.LearntAbilities);
+        Assert.True(AbilityManager.Instance.LearntProductAbilities.ContainsKey(1));
+    }
+
+    [Fact]
+    public void CopVoteCountsDownResolvesByRegionAwarenessAndPostsItsNews()
+    {
+        StartScenario1();
+        var world = WorldManager.Instance;
+        foreach (int id in new[] { 1, 2, 3 })
+        {
+            world.GetRegionDictionary()[id].UpdateDisasterAwarenessPoints(60f);
+        }
+        int month = TimeManager.Instance.gameTime;
+        while (TimeManager.Instance.gameTime == month) Harness.Frames(10);
+        WorldReactionData cop = world.activeReactionList.Find(r => r.type == WorldReactionType.COP_VOTE);
+        Assert.NotNull(cop);
+        Assert.Equal(1, cop.affectRegionId);
+        int countdown = cop.countdownTurn;
+        var icon = ((Panel_SourceBillboard)UIManager.Instance.GetPanel(UIPanelType.InGame_SourceBillboard)).GetSourceIconDic[cop.holdCityId];
+        icon.OnClickCOP();
+        Harness.Frames(2);
+        Assert.True(icon.copContainer.GetComponent<Panel_COP>().isActiveAndEnabled);
+        for (int i = 0; i <= countdown && world.activeReactionList.Contains(cop); i++)
+        {
+            month = TimeManager.Instance.gameTime;
+            while (TimeManager.Instance.gameTime == month) Harness.Frames(10);
+        }
+        Assert.Equal(WorldReactionData.ResultType.SUCCESS, cop.result);
+        Assert.Equal(1, world.CopApproveTime);
+        Assert.Contains(world.topNewsList, n => n.locType == ELocType.COP_BAN);
+        Harness.Frames(10);
+        Assert.Contains("[Panel_NewsHint_Scenario1]", Harness.Show());
+    }
+
+    static NewsPopup News(string title, SequencePriorityType priority)
+    {
+        return new NewsPopup { title = title, content = title + " text", priorityType = priority, lastTime = 2, panelStyle = 1, objNames = new List<string>() };
+    }
+
+    [Fact]
+    public void NewsHintPagesMustShowNewsThenSmallNewsClosesByItself()
+    {
+        StartScenario1();
+        var news = NewsManager.Instance;
+        news.PanelNewsList.Add(News("First", SequencePriorityType.MUST_SHOW));
+        news.PanelNewsList.Add(News("Second", SequencePriorityType.MUST_SHOW));
+        news.PanelNewsList.Add(News("Small", SequencePriorityType.NORMAL));
+        Harness.Frames(2);
+        Assert.Contains("TitleText: First", Harness.Show());
+        Assert.Equal(TimeManager.EGameState.GAME_PAUSE, State);
+        Harness.Call("Panel_NewsHint_Scenario1.OnClickOk");
+        Harness.Frames(15);
+        Assert.Contains("TitleText: Second", Harness.Show());
+        Harness.Call("Panel_NewsHint_Scenario1.OnClickOk");
+        Harness.Frames(2);
+        Assert.DoesNotContain("[Panel_NewsHint_Scenario1]", Harness.Show());
+        Assert.Equal(TimeManager.EGameState.GAME_ON, State);
+        Assert.Contains("Small text", Harness.Show());
+        int month = TimeManager.Instance.gameTime;
+        while (TimeManager.Instance.gameTime < month + 3) Harness.Frames(10);
+        Harness.Frames(40);
+        Assert.DoesNotContain("[Panel_NewsSmall]", Harness.Show());
+        Assert.Empty(news.PanelNewsList);
+    }
+
+    [Fact]
+    public void InfoPagesShowTheWorldAndEachRegionAndPageRound()
+    {
+        StartScenario1();
+        AbilityManager.Instance.GenerateAbility(1101);
+        Harness.Call("Panel_InGameHUD.OnClickInfo");
+        Harness.Frames(2);
+        var info = Harness.Active<Panel_Info>();
+        Assert.Equal(TimeManager.EGameState.GAME_PAUSE, State);
+        Assert.Equal(WorldManager.Instance.StartRegion, info.currentRegion);
+        Harness.Call("Panel_Info.OnClickTab", "0");
+        Harness.Frames(2);
+        Assert.True(info.isWorld);
+        Assert.Contains("25,350,000\n30/30", info.panel1.contentText.text);
+        Assert.Contains("* ", info.panel2.contentText.text);
+        Harness.Call("Panel_Info.OnClickTab", "2");
+        Harness.Frames(2);
+        Assert.Equal(5, info.panel3.contentText.text.Split('\n', System.StringSplitOptions.RemoveEmptyEntries).Length);
+        Assert.Equal("", info.panel2.contentText.text);
+        Harness.Call("Panel_Info.OnClickRight");
+        Harness.Frames(30);
+        Assert.Equal(1, info.m_nCurrentPageNum);
+        Harness.Call("Panel_Info.OnClickLeft");
+        Harness.Call("Panel_Info.OnClickLeft");
+        Harness.Frames(30);
+        Assert.Equal(2, info.m_nCurrentPageNum);
+        Harness.Call("Panel_Info.OnClickClose");
+        Assert.False(info.gameObject.activeSelf);
+        Assert.Equal(TimeManager.EGameState.GAME_ON, State);
+    }
+
+    [Fact]
+    public void LeoPageLearnsLeoAbilitiesInTurn()
+    {
+        StartScenario1();
+        var leo = (Panel_Leo)UIManager.Instance.ShowPanel(UIPanelType.InGame_Leo);
+        Harness.Frames(30);
+        Assert.Equal(TimeManager.EGameState.GAME_PAUSE, State);
+        Assert.Equal(new[] { 7101, 7102 }, leo.behaviourAbilityButtons.Keys);
+        var abilities = AbilityManager.Instance;
+        Assert.DoesNotContain(7102, abilities.UnlockedAbilities);
+        int points = DarkForceManager.Instance.DarkForcePoints;
+        leo.behaviourAbilityButtons[7101].OnPointerClick(null);
+        Assert.True(leo.ActiveButton.gameObject.activeSelf);
+        Harness.Call("Panel_Leo.OnClickActiveButton");
+        Assert.Equal(points - 30, DarkForceManager.Instance.DarkForcePoints);
+        Assert.Equal(0.2f, abilities.LearntRumorLeoAbilities[1].leoReduce);
+        Assert.Contains(7102, abilities.UnlockedAbilities);
+        Assert.False(leo.ActiveButton.gameObject.activeSelf);
+        Harness.Call("Panel_Leo.OnClickClose");
+        Harness.Frames(60);
+        Assert.False(leo.gameObject.activeSelf);
+        Assert.Equal(TimeManager.EGameState.GAME_ON, State);
+    }
+}
