@@ -43,8 +43,12 @@ public class ScenarioTests
         Assert.False(disasters.IsAutoTriggerWar());
 
         int points = DarkForceManager.Instance.DarkForcePoints;
-        AbilityManager.Instance.GenerateAbility(1101);
-        AbilityManager.Instance.GenerateAbility(1301);
+        var map = (Panel_AbilityMap_Scenario2)UIManager.Instance.ShowPanel(UIPanelType.InGame_Ability);
+        foreach (int id in new[] { 1101, 1301 })
+        {
+            map.OnSelectAbility(id);
+            map.OnClickActiveButton();
+        }
         Assert.Equal(points - 45, DarkForceManager.Instance.DarkForcePoints);
         Assert.Equal(life + 2, disasters.GetDisasterLifeTime(EDisasterType.HOTAIR, 1));
         Assert.Equal(spread + 1, disasters.GetDisasterSpreadRange(EDisasterType.HOTAIR));
@@ -55,7 +59,7 @@ public class ScenarioTests
     }
 
     [Fact]
-    public void Scenario5TokensStrikeRandomBlocksAndTheCoinsWin()
+    public void Scenario5TokensStrikeRandomHighlightedBlocks()
     {
         Enter(5);
         var disasters = Assert.IsType<DisasterManager_Scenario5>(DisasterManager.Instance);
@@ -63,11 +67,42 @@ public class ScenarioTests
         Harness.Frames(60 * 7);
         Assert.Equal(0, disasters.disasterPointManager.userAvailableDisasterCount);
         Assert.Equal(2, disasters.activeDisasterList.Count(d => d.type == EDisasterType.HOTAIR));
+    }
 
+    static void RunUntilEnded()
+    {
+        for (int i = 0; i < 2000 && TimeManager.Instance.GetGameState() != TimeManager.EGameState.GAME_END; i++) Harness.Frames(1);
+        Harness.Frames(250);
+    }
+
+    [Fact]
+    public void Scenario5WinsAtItsCoinThresholdWithItsOwnResultAndRedPlanets()
+    {
+        Enter(5);
         DarkForceManager.Instance.IncreaseDFP(5000);
-        Harness.Frames(70);
+        RunUntilEnded();
+        var popup = Harness.Active<Panel_ResultPopup>();
         Assert.True(WinLoseManager.Instance.IsWin);
-        Assert.NotNull(Harness.Active<Panel_ResultPopup>());
-        Assert.Equal("The coffers are full. You win!", WinLoseManager.Instance.GetWinLoseDescription());
+        Assert.Equal("The coffers are full. You win!", popup.winDescriptionText.text);
+        Assert.Equal(new[] { "Cities left", "Coins earned" }, popup.win_title_box_list.Take(2).Select(t => t.text));
+        Assert.Equal("30", popup.win_content_box_list[0].text);
+
+        Harness.Call("Panel_ResultPopup.OnClickClose");
+        for (int i = 0; i < 400 && Harness.Active<Panel_ScenarioSelect>() == null; i++) Harness.Frames(1);
+        Assert.Equal(10 + 3, ScenarioManager.Instance.CurrentRedPlanetsNum);
+        Assert.Equal(new[] { GameDifficulty.EASY }, ScenarioManager.Instance.GetPassDifficulty(EScenarioType.SCENARIO5));
+    }
+
+    [Fact]
+    public void Scenario5LosesWhenEveryRegionIsDestroyed()
+    {
+        Enter(5);
+        foreach (var city in WorldManager.Instance.GetRegionDictionary().Values.SelectMany(r => r.sourceNodeDictionary.Values).ToList())
+            city.ApplyDisasterDamage(city.CityHealthPoint, EDisasterType.WAR);
+        RunUntilEnded();
+        var popup = Harness.Active<Panel_ResultPopup>();
+        Assert.False(WinLoseManager.Instance.IsWin);
+        Assert.Equal("Every region is destroyed and no one is left to pay. You lose.", popup.loseDescriptionText.text);
+        Assert.Equal(new[] { "Coins now", "Coins earned" }, popup.lose_title_box_list.Take(2).Select(t => t.text));
     }
 }
