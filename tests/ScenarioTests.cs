@@ -105,4 +105,22 @@ public class ScenarioTests
         Assert.Equal("Every region is destroyed and no one is left to pay. You lose.", popup.loseDescriptionText.text);
         Assert.Equal(new[] { "Coins now", "Coins earned" }, popup.lose_title_box_list.Take(2).Select(t => t.text));
     }
+
+    [Fact]
+    public void Scenario3SummitAlwaysPassesAndLowersItsRegionsCarbon()
+    {
+        Enter(3);
+        var world = WorldManager.Instance;
+        for (int i = 0; i < 60 && !world.activeReactionList.Any(); i++) Harness.Frames(10);
+        var summit = world.activeReactionList.Single();
+        Assert.Equal(WorldReactionType.COP_SCENARIO3, summit.type);
+        Assert.Equal(1, world.GetSourceNode(summit.holdCityId).GetBelongRegionId());
+        for (int i = 0; i < 3000 && world.activeReactionList.Any(); i++)
+        {
+            Harness.Frames(1);
+            if (Harness.Active<Panel_NewsHint>() != null) Harness.Call("Panel_NewsHint.OnClickOk");
+        }
+        Assert.Equal(WorldReactionData.ResultType.SUCCESS, summit.result);
+        Assert.Equal(0.5f, world.currentWorldReaction.carbonReducePercentDic[1]);
+    }
 }
