@@ -123,4 +123,30 @@ public class ScenarioTests
         Assert.Equal(WorldReactionData.ResultType.SUCCESS, summit.result);
         Assert.Equal(0.5f, world.currentWorldReaction.carbonReducePercentDic[1]);
     }
+
+    [Fact]
+    public void Scenario4LeoRecruitsFollowersThatThePlayerBribes()
+    {
+        Enter(4);
+        var world = Assert.IsType<WorldManager_Scenario4>(WorldManager.Instance);
+        Assert.IsType<CharacterManager_Scenario4>(CharacterManager.Instance);
+        Assert.NotNull(Harness.Active<LeoIcon_Scenario4>());
+        for (int i = 0; i < 5000 && world.PM_LeoFollower_RecordList.Count == 0; i++)
+        {
+            Harness.Frames(10);
+            if (Harness.Active<Panel_NewsHint_Scenario4>() != null) Harness.Call("Panel_NewsHint_Scenario4.OnClickOk");
+        }
+        int city = world.PM_LeoFollower_RecordList.Single();
+        Assert.True(world.PM_LeoFollower_List[Leo_Follower_Type.CARBON_FOLLOWER].ContainsKey(city));
+        Assert.Contains(CityEventType.CARBON_FOLLOWER, world.GetSourceNode(city).CityEventTypeList);
+
+        var icon = GameObject.Find("City_" + city + "_Follower_Icon").GetComponent<LeoFollowerIcon>();
+        Harness.Frames(2);
+        Assert.True(icon.CarbonFollower.activeSelf);
+        int points = DarkForceManager.Instance.DarkForcePoints;
+        icon.OnClickBride();
+        Assert.Equal(points - world.GlobalTable.CarbonFollowerPrice, DarkForceManager.Instance.DarkForcePoints);
+        Assert.Equal(1, world.BribeTimes);
+        Assert.True(world.PM_LeoFollower_List[Leo_Follower_Type.CARBON_FOLLOWER_CORRUPTED].ContainsKey(city));
+    }
 }

@@ -148,6 +148,13 @@ namespace Assets.Script.Data
             WorldManager world = WorldManager.Instance;
             int phase = Mathf.Clamp((int)CharacterManager.Instance.LeoCurrentPhase, 1, 3);
             float strength = Influence * world.PM_LeoSpeedNewsModifier;
+            WorldManager_Scenario4 followers = world as WorldManager_Scenario4;
+            if (followers != null && world.PM_LeoActionMode <= LeoActionMode.Terminator && !followers.PM_LeoFollower_RecordList.Contains(StaySourceId))
+            {
+                // Scenario4: modes 1-4 also recruit a carbon, awareness, CCS or special follower in Leo's city.
+                Leo_Follower_Type[] kinds = { Leo_Follower_Type.CARBON_FOLLOWER, Leo_Follower_Type.AWARENESS_FOLLOWER, Leo_Follower_Type.CCS_FOLLOWER, Leo_Follower_Type.SPECIAL_FOLLOWER };
+                followers.PM_RecruitFollower(StaySourceId, kinds[world.PM_LeoActionMode - 1]);
+            }
             switch (world.PM_LeoActionMode)
             {
                 case LeoActionMode.CleanCarbon:

@@ -42,7 +42,8 @@ namespace Assets.Script.UI
         }
 
         /// <summary>The sprites the in-game panels' prefabs hold: the news pictures and host faces (blue and red, three
-        /// each); the city icon's three pollution tiers for each of three sizes, the destroyed one and three backs.</summary>
+        /// each); the city icon's three pollution tiers for each of three sizes, the destroyed one and three backs;
+        /// Scenario4's billboard holds its own Leo and requirement icons.</summary>
         protected override UIPanelBase CreatePanel(UIPanelType type)
         {
             UIPanelBase panel = base.CreatePanel(type);
@@ -58,6 +59,11 @@ namespace Assets.Script.UI
                 FillSprites(newsSmall.backImages, 8, "News");
             }
             Panel_SourceBillboard billboard = panel as Panel_SourceBillboard;
+            if (panel is Panel_SourceBillboard_Scenario4)
+            {
+                billboard.LeoIconPrefab = Resources.Load<LeoIcon_Scenario4>("UI/LeoIcon_Scenario4");
+                billboard.RequirementIconPrefab = Resources.Load<RequirementIcon_Scenario4>("UI/RequirementIcon_Scenario4");
+            }
             if (billboard != null)
             {
                 FillSprites(billboard.SourceIconPrefab.newSourceIconImg, 13, "SourceIcon");
