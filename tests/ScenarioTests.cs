@@ -149,4 +149,16 @@ public class ScenarioTests
         Assert.Equal(1, world.BribeTimes);
         Assert.True(world.PM_LeoFollower_List[Leo_Follower_Type.CARBON_FOLLOWER_CORRUPTED].ContainsKey(city));
     }
+
+    [Fact]
+    public void Scenario4RequirementMarkerStandsOnItsRegionsLinkPoint()
+    {
+        Enter(4);
+        var world = WorldManager.Instance;
+        var icon = Assert.IsType<RequirementIcon_Scenario4>(GameObject.Find("Requirement_3_Icon").GetComponent<RequirementIcon>());
+        world.GetRegionDictionary()[3].UpdateDisasterAwarenessPoints(world.MaxRegionAwareness);
+        for (int i = 0; i < 100 && !world.activeReactionList.Any(r => r.type == WorldReactionType.REGION_REQUIREMENT); i++) Harness.Frames(10);
+        Harness.Frames(2);
+        Assert.Equal(world.GetRegionDictionary()[3].linkPointObject.transform.position, icon.regionObj.transform.position);
+    }
 }

@@ -13,7 +13,7 @@ namespace Assets.Script.UI {
         /// <summary>
         /// Leaves regionObj null. _CheckRRState in this class builds it on first use.
         /// </summary>
-        public void Initialize()
+        public override void Initialize()
         {
             if (regionObj != null)
                 Destroy(regionObj);
@@ -27,7 +27,7 @@ namespace Assets.Script.UI {
             EventManager.Instance.OnClickScreen += OnClickScreen;
         }
 
-        bool _CheckRRState() {
+        protected override bool _CheckRRState() {
             bool needShow = false;
             for (int i = 0; i < WorldManager.Instance.activeReactionList.Count; i++) {
                 WorldReactionType type = WorldManager.Instance.activeReactionList[i].type;
