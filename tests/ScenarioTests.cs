@@ -161,4 +161,16 @@ public class ScenarioTests
         Harness.Frames(2);
         Assert.Equal(world.GetRegionDictionary()[3].linkPointObject.transform.position, icon.regionObj.transform.position);
     }
+
+    [Fact]
+    public void MainSceneShowsItsScenario1NewsThatBringsTheDisasterButtonInPhase2()
+    {
+        Enter(1);
+        Assert.Equal("MainScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        for (int i = 0; i < 300 && Harness.Active<Panel_NewsHint>() == null; i++) Harness.Frames(10);
+        Assert.IsType<Panel_NewsHint_Scenario1>(Harness.Active<Panel_NewsHint>());
+        Assert.Equal(GamePhase.Phase2, WorldManager.Instance.CurrentGamePhase);
+        for (int i = 0; i < 300 && !SequenceManager.Instance.IsDisasterButtonShow; i++) Harness.Frames(1);
+        Assert.True(Harness.Active<Panel_InGameHUD>().uiDisaterCreator.gameObject.activeSelf);
+    }
 }
