@@ -42,7 +42,14 @@ public class ScenarioTests
         Assert.False(disasters.IsTokenRetrieveEnable(EDisasterType.HOTAIR));
         Assert.False(disasters.IsAutoTriggerWar());
 
+        // Nothing learnt yet: the warming world pays by degree, and entering Phase 2 pays its coins.
+        var world = WorldManager.Instance;
         int points = DarkForceManager.Instance.DarkForcePoints;
+        for (int i = 0; i < 300 && world.CurrentGamePhase < GamePhase.Phase2; i++) Harness.Frames(10);
+        Assert.True(DarkForceManager.Instance.DarkForcePoints > points + world.GlobalTable.EnterP2Currency * world.OneCoinValue);
+        for (int i = 0; i < 300 && !SequenceManager.Instance.IsDisasterButtonShow; i++) Harness.Frames(1);
+
+        points = DarkForceManager.Instance.DarkForcePoints;
         var map = (Panel_AbilityMap_Scenario2)UIManager.Instance.ShowPanel(UIPanelType.InGame_Ability);
         foreach (int id in new[] { 1101, 1301 })
         {
@@ -172,5 +179,23 @@ public class ScenarioTests
         Assert.Equal(GamePhase.Phase2, WorldManager.Instance.CurrentGamePhase);
         for (int i = 0; i < 300 && !SequenceManager.Instance.IsDisasterButtonShow; i++) Harness.Frames(1);
         Assert.True(Harness.Active<Panel_InGameHUD>().uiDisaterCreator.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void AClosedScenarioShowsComingSoonAndStaysClosedWhenBought()
+    {
+        Harness.Boot();
+        ScenarioManager.Instance.IsTutorialFinished = true;
+        ScenarioManager.Instance.CurrentRedPlanetsNum = 20;
+        Harness.Call("Panel_StartMenu.OnClickStart");
+        Harness.Call("Panel_ScenarioSelect.OnClickUnLockBtn", "SCENARIO6");
+        Harness.Call("Panel_ScenarioSelect.OnClickPopupUnLockBtn");
+        Harness.Frames(110);
+        Harness.Call("Panel_ScenarioSelect.OnClickBack");
+        Harness.Call("Panel_StartMenu.OnClickStart");
+        var button = Harness.Active<Panel_ScenarioSelect>().scenarioButtonList[6];
+        Assert.NotNull(ScenarioManager.Instance.GetPassDifficulty(EScenarioType.SCENARIO6));
+        Assert.False(button.interactable);
+        Assert.True(button.transform.Find("ComeSoon").gameObject.activeSelf);
     }
 }
