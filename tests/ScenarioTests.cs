@@ -38,7 +38,6 @@ public class ScenarioTests
         Assert.Equal("Scenario2", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         var disasters = Assert.IsType<DisasterManager_Scenario2>(DisasterManager.Instance);
         Assert.IsType<DarkForceManager_Scenario2>(DarkForceManager.Instance);
-        int life = disasters.GetDisasterLifeTime(EDisasterType.HOTAIR, 1), spread = disasters.GetDisasterSpreadRange(EDisasterType.HOTAIR);
         Assert.False(disasters.IsTokenRetrieveEnable(EDisasterType.HOTAIR));
         Assert.False(disasters.IsAutoTriggerWar());
 
@@ -50,6 +49,9 @@ public class ScenarioTests
         for (int i = 0; i < 300 && !SequenceManager.Instance.IsDisasterButtonShow; i++) Harness.Frames(1);
 
         points = DarkForceManager.Instance.DarkForcePoints;
+        Block block = world.GetBlockDictionary()[1001];
+        int damage = disasters.GetDisasterDamage(EDisasterType.HOTAIR, block), life = disasters.GetDisasterLifeTime(EDisasterType.HOTAIR, 1);
+        int spread = disasters.GetDisasterSpreadRange(EDisasterType.HOTAIR);
         var map = (Panel_AbilityMap_Scenario2)UIManager.Instance.ShowPanel(UIPanelType.InGame_Ability);
         foreach (int id in new[] { 1101, 1301 })
         {
@@ -57,6 +59,7 @@ public class ScenarioTests
             map.OnClickActiveButton();
         }
         Assert.Equal(points - 45, DarkForceManager.Instance.DarkForcePoints);
+        Assert.Equal(damage * 3 / 2, disasters.GetDisasterDamage(EDisasterType.HOTAIR, block));
         Assert.Equal(life + 2, disasters.GetDisasterLifeTime(EDisasterType.HOTAIR, 1));
         Assert.Equal(spread + 1, disasters.GetDisasterSpreadRange(EDisasterType.HOTAIR));
         Assert.Equal(5f, disasters.IncreaseCarbonBySkills(EDisasterType.HOTAIR));
