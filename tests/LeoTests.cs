@@ -4,6 +4,7 @@ using Assets.Script.AI;
 using Assets.Script.Cameras;
 using Assets.Script.Data;
 using Assets.Script.Manager;
+using Assets.Script.Manager.General;
 using Assets.Script.UI;
 using UnityEngine;
 using Xunit;
@@ -14,28 +15,33 @@ public class LeoTests
     static WorldManager World => WorldManager.Instance;
     static int Month => TimeManager.Instance.gameTime;
 
-    /// <summary>A Scenario 1 game from the start menu: the start news, its region, then the clock runs.</summary>
+    /// <summary>Scenario 1 on EASY from the start menu (tutorial done): the start news chooses the region, then play.</summary>
     static string StartGame()
     {
         string data = Harness.Boot();
+        ScenarioManager.Instance.IsTutorialFinished = true;
         Harness.Call("Panel_StartMenu.OnClickStart");
-        Harness.Frames(60);
+        Harness.Frames(10);
+        Harness.Call("Panel_ScenarioSelect.OnClickScenario", "1");
+        Harness.Frames(10);
+        Harness.Call("Panel_DifficultySelect.OnClickEasy");
+        Harness.Frames(200);
+        Assert.Equal("MainScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
-        Harness.Frames(5);
         Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
-        Harness.Frames(30);
-        Harness.Call("TimeManager.TimePlay");
+        Harness.Frames(2);
+        Harness.Tap("playButton");
         return data;
     }
 
-    /// <summary>Lets months pass, closing the news hints that stop the clock, until done (at most 150 months).</summary>
+    /// <summary>Lets months pass, closing the news that stop the clock (not the scripted ones), until done (at most 150 months).</summary>
     static void PlayUntil(Func<bool> done)
     {
         int end = Month + 150;
         while (!done() && Month < end)
         {
             Harness.Frames(30);
-            if (Harness.Show().Contains("[Panel_NewsHint_Tutorial]")) Harness.Call("Panel_NewsHint_Tutorial.OnClickOk");
+            if (!World.IsSequenceStart && Harness.Show().Contains("[Panel_NewsHint")) Harness.Call("Panel_NewsHint.OnClickOk");
         }
         Assert.True(done(), "month " + Month + " " + TimeManager.Instance.GetGameState() + " leo " + Leo.ActiveState + "\n" + Harness.Show());
     }
@@ -135,7 +141,7 @@ public class LeoTests
 
         Harness.Boot(data);
         Harness.Call("Panel_StartMenu.OnClickLoad");
-        Harness.Frames(60);
+        for (int i = 0; i < 100 && (CharacterManager.Instance == null || Leo.ActiveState == CharacterState.Hide); i++) Harness.Frames(5);
         Assert.Equal(CharacterState.Active, Leo.ActiveState);
         Assert.Equal(saved, (Leo.StaySourceId, Leo.MovingTimeLeft, Leo.currentState, Leo.transform.position, World.PM_LeoActionMode, World.PM_LeoCurrentActionInterval, Month));
         Assert.True(AIManager.Instance.GetLeoAI().m_isLeoStartRegionSelected);
