@@ -117,6 +117,7 @@ public class LeoTests
         Assert.Equal(1f - (float)World.PM_LeoCurrentActionInterval / World.PM_LeoCurrentActionInterval_Max, icon.leoLeaveProgress.fillAmount);
         icon.OnClick();
         Assert.True(icon.panelContainer.activeSelf);
+        Assert.Equal("Leo cleans carbon in " + World.PM_LeoCurrentActionInterval + " months", icon.panelText.text);
         Assert.Equal(Leo.Influence, icon.panelBarProgress.fillAmount);
 
         CameraControl.Instance.SetCameraLookEarthPosition(-Leo.transform.position, CameraControl.Instance.targetCamera.fieldOfView);
