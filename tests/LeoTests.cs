@@ -16,9 +16,9 @@ public class LeoTests
     static int Month => TimeManager.Instance.gameTime;
 
     /// <summary>Scenario 1 on EASY from the start menu (tutorial done): the start news chooses the region, then play.</summary>
-    static string StartGame()
+    static void StartGame()
     {
-        string data = Harness.Boot();
+        Harness.Boot();
         ScenarioManager.Instance.IsTutorialFinished = true;
         Harness.Call("Panel_StartMenu.OnClickStart");
         Harness.Frames(10);
@@ -31,7 +31,6 @@ public class LeoTests
         Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
         Harness.Frames(2);
         Harness.Tap("playButton");
-        return data;
     }
 
     /// <summary>Lets months pass, closing the news that stop the clock (not the scripted ones), until done (at most 150 months).</summary>
@@ -43,7 +42,7 @@ public class LeoTests
             Harness.Frames(30);
             if (!World.IsSequenceStart && Harness.Show().Contains("[Panel_NewsHint")) Harness.Call("Panel_NewsHint.OnClickOk");
         }
-        Assert.True(done(), "month " + Month + " " + TimeManager.Instance.GetGameState() + " leo " + Leo.ActiveState + "\n" + Harness.Show());
+        Assert.True(done(), "month " + Month + "\n" + Harness.Show());
     }
 
     [Fact]
@@ -134,18 +133,18 @@ public class LeoTests
     [Fact]
     public void SaveAndLoadKeepLeoAndItsAi()
     {
-        string data = StartGame();
+        StartGame();
         PlayUntil(() => Leo.ActiveState == CharacterState.Active && Leo.MovingTimeLeft < CharacterManager.Instance.LeoMovingLimit - 1);
         var saved = (Leo.StaySourceId, Leo.MovingTimeLeft, Leo.currentState, Leo.transform.position, World.PM_LeoActionMode, World.PM_LeoCurrentActionInterval, Month);
         int region = AIManager.Instance.GetLeoAI().m_startRegionId_Leo;
-        Engine.Pause(true);
-
-        Harness.Boot(data);
+        Harness.Call("Panel_InGameHUD.OnClickSettings");
+        Harness.Call("Panel_Settings.OnClickSaveAndQuiteGame");
+        Harness.Frames(200);
         Harness.Call("Panel_StartMenu.OnClickLoad");
         for (int i = 0; i < 100 && (CharacterManager.Instance == null || Leo.ActiveState == CharacterState.Hide); i++) Harness.Frames(5);
         Assert.Equal(CharacterState.Active, Leo.ActiveState);
         Assert.Equal(saved, (Leo.StaySourceId, Leo.MovingTimeLeft, Leo.currentState, Leo.transform.position, World.PM_LeoActionMode, World.PM_LeoCurrentActionInterval, Month));
-        Assert.True(AIManager.Instance.GetLeoAI().m_isLeoStartRegionSelected);
+        Assert.True(AIManager.Instance && AIManager.Instance.GetLeoAI() && AIManager.Instance.GetLeoAI().m_isLeoStartRegionSelected);
         Assert.Equal(region, AIManager.Instance.GetLeoAI().m_startRegionId_Leo);
         Assert.True(Harness.Active<LeoIcon>().iconContainer.activeSelf);
         PlayUntil(() => Month > saved.Item7);
