@@ -148,6 +148,7 @@ public class LeoTests
         Assert.Equal(region, AIManager.Instance.GetLeoAI().m_startRegionId_Leo);
         Assert.True(Harness.Active<LeoIcon>().iconContainer.activeSelf);
         PlayUntil(() => Month > saved.Item7);
+        Harness.Frames(2);
         Assert.Equal(region, AIManager.Instance.GetLeoAI().m_startRegionId_Leo);
         Assert.Equal(saved.Item6 > 1 ? saved.Item6 - 1 : Leo.ActionInterval, World.PM_LeoCurrentActionInterval);
     }
