@@ -79,6 +79,13 @@ public class DisasterTests
         Assert.False(bubble.CO2VFX.IsBubbleCloudOn);
         Assert.Equal(before + collected, Gauge.userDisasterPointProgress * max, 3);
 
+        var left = World.GetSourceNode(102).CO2EffectBehaviour;
+        Assert.True(left.CO2VFX.IsBubbleCloudOn);
+        float progress = Gauge.userDisasterPointProgress;
+        Months(World.co2BubbleCollectTime + 1);
+        Assert.False(left.CO2VFX.IsBubbleCloudOn);
+        Assert.True(Gauge.userDisasterPointProgress > progress);
+
         Gauge.Increase(max);
         Harness.Frames(2);
         Assert.Equal(1, Gauge.userAvailableDisasterCount);
@@ -115,5 +122,126 @@ public class DisasterTests
         Assert.True(DisasterManager.Instance.IsDuringCoolDown);
         Assert.Equal(EDisasterType.NONE, creator.activeType);
         Assert.False(hud.precastBarObj.activeSelf);
+    }
+
+    /// <summary>A token, the disaster button, then a tap on the block: the placed HOTAIR.</summary>
+    static DisasterBase Place(int blockId)
+    {
+        Gauge.Increase(Gauge.GetMaxDisasterPoint());
+        Harness.Tap("_hurricaneIcon");
+        TapBlock(blockId);
+        return DisasterManager.Instance.activeDisasterList.First(d => d.type == EDisasterType.HOTAIR);
+    }
+
+    [Fact]
+    public void APlacedDisasterHurtsItsCityGrantsItsTokenFadesAndEnhanceLengthensAFollowOn()
+    {
+        NewGame();
+        UntilDisasterButton();
+        var tokens = new System.Collections.Generic.List<float>();
+        EventManager.Instance.OnDisasterPointIncreased += (s, e) => tokens.Add(e.points);
+        var city = World.GetSourceNode(101);
+        long health = city.CityHealthPoint;
+        float awareness = World[1].GetAwarenessPercent;
+        var hotAir = Place(1001);
+        float life = hotAir.lifeTime;
+        Months(1);
+        Assert.True(city.CityHealthPoint < health);
+        Assert.True(World[1].GetAwarenessPercent > awareness);
+        Assert.Equal(life - 1, hotAir.lifeTime);
+
+        var followOn = DisasterManager.Instance.activeDisasterList.First(d => !d.enhanced);
+        Click(followOn);
+        Assert.Contains("_txtCostValue: 20", Harness.Show());
+        Assert.Contains("_txtLeftTime: " + followOn.lifeTime + " months left", Harness.Show());
+        float points = DarkForceManager.Instance.DarkForcePoints, followLife = followOn.lifeTime;
+        Harness.Tap("_btnEnhance");
+        Assert.Equal(followLife + 2, followOn.lifeTime);
+        Assert.Equal(points - 20, DarkForceManager.Instance.DarkForcePoints);
+        Assert.DoesNotContain("[Panel_DisasterInfo]", Harness.Show());
+
+        Months((int)life);
+        Assert.DoesNotContain(hotAir, DisasterManager.Instance.activeDisasterList);
+        Assert.Contains(1f, tokens);
+    }
+
+    [Fact]
+    public void ChainsFollowTheirTablesTheRisingSeaFamineAndHurricaneTracks()
+    {
+        NewGame();
+        var manager = DisasterManager.Instance;
+        var blocks = World.GetBlockDictionary();
+        var rising = CameraControl.Instance.StartSeaLevelRisingSequence1();
+        manager.CreateDisaster(EDisasterType.DROUGHT, blocks[1002].transform.position, 1, 1, -1, -1, 1002);
+        Assert.Equal(0f, blocks[1002].GetLandscape().GetLandscapeWeightByType(ELandscapeType.CROPS));
+        Months(1);
+        Assert.Contains(manager.activeDisasterList, d => d.type == EDisasterType.FAMINE && d.affectBlock.blockId == 1003);
+        Months((int)rising.lifeTime + 1);
+        Assert.DoesNotContain(rising, manager.activeDisasterList);
+        Assert.False(blocks[1006].GetComponent<MeshRenderer>().enabled);
+
+        UntilDisasterButton();
+        var hotAir = Place(1009);
+        Assert.Equal(1009, hotAir.affectBlock.blockId);
+        Months(1);
+        var hurricane = manager.activeDisasterList.First(d => d.type == EDisasterType.HURRICANE);
+        Months(3);
+        Assert.Contains(hurricane.affectBlock.blockId, new[] { 1001, 1002 });
+    }
+
+    [Fact]
+    public void CitiesTakeShelterRiotForTheirCostAndFallWithNewsCoinsAndTokens()
+    {
+        NewGame();
+        var region = World[1];
+        region.BuildShelterInCities();
+        var sheltered = World.GetSourceNode(region.NewShelterCityList[0]);
+        Assert.Equal(World.GlobalTable.ShelterBuildTime, sheltered.ShelterCountDown);
+        Months(World.GlobalTable.ShelterBuildTime);
+        Assert.True(sheltered.IsShelterBuilt);
+        Assert.Equal(500, sheltered.GetRealDamage(1000, EDisasterType.FLOOD));
+        Assert.Equal(1000, sheltered.GetRealDamage(1000, EDisasterType.WAR));
+
+        var billboard = (Panel_SourceBillboard)UIManager.Instance.GetPanel(UIPanelType.InGame_SourceBillboard);
+        var icon = billboard.GetSourceIcon(103);
+        icon.ShowDisasterButton();
+        float points = DarkForceManager.Instance.DarkForcePoints;
+        icon.OnClickDisasterButton();
+        Assert.Contains(DisasterManager.Instance.activeDisasterList, d => d.type == EDisasterType.RIOT && d.InfluencedSourceId == 103);
+        Assert.Equal(points - 15, DarkForceManager.Instance.DarkForcePoints);
+
+        UntilDisasterButton();
+        var city = World.GetSourceNode(104);
+        city.ApplyDisasterDamage(city.CityHealthPoint, EDisasterType.WAR);
+        Months(1);
+        Assert.True(city.GetIsDestroyed());
+        Assert.Contains(World.topNewsList, n => n.locType == ELocType.CITY_DESTROYED);
+        Assert.Contains(Object.FindObjectsOfType<CurrencyCoin>(), c => c.comboProfit == 5 && c.ParentRegion == World[1]);
+        Assert.True(city.CO2EffectBehaviour.OnCollectPollutionPoints >= World.GlobalTable.Lv1PollutionBubble);
+    }
+
+    [Fact]
+    public void CoinsAndReliefFundsPayDarkForcePointsThatAbilitiesAndEnhancesSpend()
+    {
+        NewGame();
+        var gains = new System.Collections.Generic.List<float>();
+        EventManager.Instance.OnDarkForcePointIncreased += (s, e) => gains.Add(e.points);
+        Months(1);
+        Assert.Contains((float)World.GlobalTable.ReliefFundPhase1, gains);
+
+        var coin = World[1].CreateCoin(0);
+        Harness.Frames(2);
+        float points = DarkForceManager.Instance.DarkForcePoints;
+        Click(coin);
+        Assert.Equal(points + World.OneCoinValue, DarkForceManager.Instance.DarkForcePoints);
+
+        var late = World[1].CreateCoin(7);
+        gains.Clear();
+        Months(late.DestroyTime + 2);
+        Assert.Contains(7f, gains);
+
+        points = DarkForceManager.Instance.DarkForcePoints;
+        AbilityManager.Instance.GenerateAbility(1102);
+        Assert.True(DarkForceManager.Instance.DarkForcePoints < points);
     }
 }
