@@ -4,6 +4,7 @@ using Assets.Script.AI;
 using Assets.Script.Cameras;
 using Assets.Script.Data;
 using Assets.Script.Manager;
+using Assets.Script.Manager.General;
 using Assets.Script.UI;
 using UnityEngine;
 using Xunit;
@@ -14,30 +15,34 @@ public class LeoTests
     static WorldManager World => WorldManager.Instance;
     static int Month => TimeManager.Instance.gameTime;
 
-    /// <summary>A Scenario 1 game from the start menu: the start news, its region, then the clock runs.</summary>
-    static string StartGame()
+    /// <summary>Scenario 1 on EASY from the start menu (tutorial done): the start news chooses the region, then play.</summary>
+    static void StartGame()
     {
-        string data = Harness.Boot();
+        Harness.Boot();
+        ScenarioManager.Instance.IsTutorialFinished = true;
         Harness.Call("Panel_StartMenu.OnClickStart");
-        Harness.Frames(60);
+        Harness.Frames(10);
+        Harness.Call("Panel_ScenarioSelect.OnClickScenario", "1");
+        Harness.Frames(10);
+        Harness.Call("Panel_DifficultySelect.OnClickEasy");
+        Harness.Frames(200);
+        Assert.Equal("MainScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
-        Harness.Frames(5);
         Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
-        Harness.Frames(30);
-        Harness.Call("TimeManager.TimePlay");
-        return data;
+        Harness.Frames(2);
+        Harness.Tap("playButton");
     }
 
-    /// <summary>Lets months pass, closing the news hints that stop the clock, until done (at most 150 months).</summary>
+    /// <summary>Lets months pass, closing the news that stop the clock (not the scripted ones), until done (at most 150 months).</summary>
     static void PlayUntil(Func<bool> done)
     {
         int end = Month + 150;
         while (!done() && Month < end)
         {
             Harness.Frames(30);
-            if (Harness.Show().Contains("[Panel_NewsHint_Tutorial]")) Harness.Call("Panel_NewsHint_Tutorial.OnClickOk");
+            if (!World.IsSequenceStart && Harness.Show().Contains("[Panel_NewsHint")) Harness.Call("Panel_NewsHint.OnClickOk");
         }
-        Assert.True(done(), "month " + Month + " " + TimeManager.Instance.GetGameState() + " leo " + Leo.ActiveState + "\n" + Harness.Show());
+        Assert.True(done(), "month " + Month + "\n" + Harness.Show());
     }
 
     [Fact]
@@ -111,6 +116,7 @@ public class LeoTests
         Assert.Equal(1f - (float)World.PM_LeoCurrentActionInterval / World.PM_LeoCurrentActionInterval_Max, icon.leoLeaveProgress.fillAmount);
         icon.OnClick();
         Assert.True(icon.panelContainer.activeSelf);
+        Assert.Equal("Leo cleans carbon in " + World.PM_LeoCurrentActionInterval + " months", icon.panelText.text);
         Assert.Equal(Leo.Influence, icon.panelBarProgress.fillAmount);
 
         CameraControl.Instance.SetCameraLookEarthPosition(-Leo.transform.position, CameraControl.Instance.targetCamera.fieldOfView);
@@ -127,21 +133,22 @@ public class LeoTests
     [Fact]
     public void SaveAndLoadKeepLeoAndItsAi()
     {
-        string data = StartGame();
+        StartGame();
         PlayUntil(() => Leo.ActiveState == CharacterState.Active && Leo.MovingTimeLeft < CharacterManager.Instance.LeoMovingLimit - 1);
         var saved = (Leo.StaySourceId, Leo.MovingTimeLeft, Leo.currentState, Leo.transform.position, World.PM_LeoActionMode, World.PM_LeoCurrentActionInterval, Month);
         int region = AIManager.Instance.GetLeoAI().m_startRegionId_Leo;
-        Engine.Pause(true);
-
-        Harness.Boot(data);
+        Harness.Call("Panel_InGameHUD.OnClickSettings");
+        Harness.Call("Panel_Settings.OnClickSaveAndQuiteGame");
+        Harness.Frames(200);
         Harness.Call("Panel_StartMenu.OnClickLoad");
-        Harness.Frames(60);
+        for (int i = 0; i < 100 && (CharacterManager.Instance == null || Leo.ActiveState == CharacterState.Hide); i++) Harness.Frames(5);
         Assert.Equal(CharacterState.Active, Leo.ActiveState);
         Assert.Equal(saved, (Leo.StaySourceId, Leo.MovingTimeLeft, Leo.currentState, Leo.transform.position, World.PM_LeoActionMode, World.PM_LeoCurrentActionInterval, Month));
-        Assert.True(AIManager.Instance.GetLeoAI().m_isLeoStartRegionSelected);
+        Assert.True(AIManager.Instance && AIManager.Instance.GetLeoAI() && AIManager.Instance.GetLeoAI().m_isLeoStartRegionSelected);
         Assert.Equal(region, AIManager.Instance.GetLeoAI().m_startRegionId_Leo);
         Assert.True(Harness.Active<LeoIcon>().iconContainer.activeSelf);
         PlayUntil(() => Month > saved.Item7);
+        Harness.Frames(2);
         Assert.Equal(region, AIManager.Instance.GetLeoAI().m_startRegionId_Leo);
         Assert.Equal(saved.Item6 > 1 ? saved.Item6 - 1 : Leo.ActionInterval, World.PM_LeoCurrentActionInterval);
     }
