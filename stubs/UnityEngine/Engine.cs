@@ -360,6 +360,8 @@ namespace UnityEngine
         /// of the frame (WaitForEndOfFrame, destroys, scene loads).</summary>
         public static void Step(float dt)
         {
+            // Destroys asked for between frames (a command of the player) take effect as at the end of that input's frame.
+            FlushDestroys();
             Time.Advance(dt);
             var live = Live();
             foreach (var mb in live) if (!mb.m_started && mb.isActiveAndEnabled) { mb.m_started = true; Send(mb, "Start"); }
@@ -371,8 +373,13 @@ namespace UnityEngine
             OnFrame?.Invoke();
             RunCoroutines(true);
             foreach (var a in s_endOfFrame.ToList()) { s_endOfFrame.Remove(a); a(); }
-            foreach (var d in s_destroyQueue.Where(d => d.at <= Time.time).ToList()) { s_destroyQueue.Remove(d); DestroyNow(d.obj); }
+            FlushDestroys();
             UnityEngine.SceneManagement.SceneManager.ProcessPending();
+        }
+
+        static void FlushDestroys()
+        {
+            foreach (var d in s_destroyQueue.Where(d => d.at <= Time.time).ToList()) { s_destroyQueue.Remove(d); DestroyNow(d.obj); }
         }
 
         /// <summary>Sends OnApplicationPause(paused) to every live script.</summary>
