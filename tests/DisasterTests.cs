@@ -202,11 +202,11 @@ public class DisasterTests
         Assert.Equal(500, sheltered.GetRealDamage(1000, EDisasterType.FLOOD));
         Assert.Equal(1000, sheltered.GetRealDamage(1000, EDisasterType.WAR));
 
-        var billboard = (Panel_SourceBillboard)UIManager.Instance.GetPanel(UIPanelType.InGame_SourceBillboard);
-        var icon = billboard.GetSourceIcon(103);
-        icon.ShowDisasterButton();
+        var rioting = World.GetSourceNode(103);
+        rioting.ApplyDisasterDamage(rioting.CityHealthPoint - rioting.CityVulnerableHealthPoint + 1, EDisasterType.WAR);
+        Harness.Frames(2);
         float points = DarkForceManager.Instance.DarkForcePoints;
-        icon.OnClickDisasterButton();
+        Harness.Tap("riotButton");
         Assert.Contains(DisasterManager.Instance.activeDisasterList, d => d.type == EDisasterType.RIOT && d.InfluencedSourceId == 103);
         Assert.Equal(points - 15, DarkForceManager.Instance.DarkForcePoints);
 

@@ -341,6 +341,7 @@ namespace Assets.Script.UI
                         icon.SourceSprite.transform.LookAt(CameraControl.Instance.EarthCenterPosition);
                         // Initialize runs only after SourceObj and the sprite placement are set.
                         icon.Initialize();
+                        icon.buttonContainer2.GetComponentInChildren<UnityEngine.UI.Button>(true).onClick.AddListener(icon.OnClickDisasterButton);
                     }
 
                 }
