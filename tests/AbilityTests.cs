@@ -20,8 +20,7 @@ public class AbilityTests
         Harness.Frames(10);
         Harness.Call("Panel_DifficultySelect.OnClickEasy");
         Harness.Frames(300);
-        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
-        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
+        WorldTests.ChooseStartRegion();
         Harness.Frames(5);
         Harness.Call("Panel_InGameHUD.OnClickPlay");
     }

@@ -26,8 +26,7 @@ public class DisasterTests
         Harness.Frames(10);
         Harness.Call("Panel_DifficultySelect.OnClickEasy");
         Harness.Frames(200);
-        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
-        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
+        WorldTests.ChooseStartRegion();
         Harness.Frames(2);
         Harness.Tap("playButton");
         AbilityManager.Instance.GenerateAbility(1101);

@@ -27,8 +27,7 @@ public class LeoTests
         Harness.Call("Panel_DifficultySelect.OnClickEasy");
         Harness.Frames(200);
         Assert.Equal("MainScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
-        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
+        WorldTests.ChooseStartRegion();
         Harness.Frames(2);
         Harness.Tap("playButton");
     }

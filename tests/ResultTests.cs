@@ -31,8 +31,7 @@ public class ResultTests
         Harness.Call("Panel_ScenarioSelect.OnClickScenario", "1");
         Harness.Call("Panel_DifficultySelect.OnClickEasy");
         RunUntil(() => Harness.Active<Panel_StartNews>() != null, 400);
-        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
-        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
+        WorldTests.ChooseStartRegion();
         Harness.Frames(2);
         return dir;
     }
@@ -126,8 +125,8 @@ public class ResultTests
         string dir = Harness.Boot();
         Harness.Call("Panel_StartMenu.OnClickStart");
         RunUntil(() => Harness.Active<Panel_StartNews>() != null, 400);
-        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
-        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
+        ((WorldManager_Tutorial)WorldManager.Instance).unlockRegions = new System.Collections.Generic.List<int> { 1 }; // the tutorial scene's playable region
+        WorldTests.ChooseStartRegion();
         RaiseResearchToItsMaximum();
         Harness.Call("Panel_ResultPopup.OnClickClose");
         var rating = Harness.Active<Panel_RatingPanel>();

@@ -25,8 +25,7 @@ public class ScenarioTests
         Harness.Call("Panel_DifficultySelect.OnClick" + difficulty);
         Harness.Frames(200);
         if (!play) return;
-        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
-        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
+        WorldTests.ChooseStartRegion();
         Harness.Frames(2);
         Harness.Tap("playButton");
     }

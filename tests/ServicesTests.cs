@@ -54,8 +54,7 @@ public class ServicesTests
         Harness.Frames(5);
         Harness.Call("Panel_DifficultySelect.OnClickEasy");
         Harness.Frames(300);
-        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
-        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
+        WorldTests.ChooseStartRegion();
         Harness.Frames(5);
     }
 

@@ -26,11 +26,19 @@ public class WorldTests
         Harness.Frames(200);
     }
 
-    /// <summary>The opening news' two clicks choose the start region, which starts the clock.</summary>
-    static void ChooseStartRegion()
+    /// <summary>The opening news' two clicks, a tap on a block (by default one of the region the news proposes), the start button.</summary>
+    internal static void ChooseStartRegion(int blockId = 0)
     {
         Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
         Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
+        TapBlock(blockId != 0 ? blockId : WorldManager.Instance.StartRegion.blockList[0].blockId);
+        Harness.Call("Panel_StartRegionButton.OnClickOK");
+    }
+
+    static void TapBlock(int blockId)
+    {
+        Vector3 point = CameraControl.Instance.targetCamera.WorldToScreenPoint(WorldManager.Instance.GetBlockDictionary()[blockId].transform.position);
+        Program.Run("tap " + point.x + " " + point.y);
     }
 
     [Fact]
@@ -54,9 +62,7 @@ public class WorldTests
         Assert.All(world.GetRegionDictionary().Values, r => Assert.NotEmpty(r.sourceNodeDictionary));
         Assert.Equal(6, world.harborDatas.Count);
         ChooseStartRegion();
-        Block block = world.GetBlockDictionary()[2001];
-        Vector3 point = CameraControl.Instance.targetCamera.WorldToScreenPoint(block.transform.position);
-        Program.Run("tap " + point.x + " " + point.y);
+        TapBlock(2001);
         Assert.Equal(2, world.GetCurrentSelectRegion());
 
         GamePhase raised = GamePhase.Phase1;
@@ -68,17 +74,25 @@ public class WorldTests
     }
 
     [Fact]
-    public void NewGameOpensWithTheNewsThenTheChosenStartRegion()
+    public void NewGameOpensWithTheNewsThenATapAndTheStartButtonChooseTheStartRegion()
     {
         NewScenario1();
         Assert.False(WorldManager.Instance.StartRegionChoosed);
         Assert.Equal(TimeManager.EGameState.GAME_PAUSE, TimeManager.Instance.GetGameState());
-        ChooseStartRegion();
+        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
+        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
+        Assert.DoesNotContain("[Panel_StartNews]", Harness.Show());
+        TapBlock(2001);
+        Assert.Equal(2, WorldManager.Instance.GetCurrentSelectRegion());
+        Assert.Contains("[Panel_StartRegionButton]", Harness.Show());
+        Assert.False(WorldManager.Instance.StartRegionChoosed);
+        Assert.Equal(TimeManager.EGameState.GAME_PAUSE, TimeManager.Instance.GetGameState());
+        Harness.Call("Panel_StartRegionButton.OnClickOK");
         Harness.Frames(2);
+        Assert.Equal(2, WorldManager.Instance.StartRegion.regionId);
         Assert.True(WorldManager.Instance.StartRegionChoosed);
         Assert.Equal(TimeManager.EGameState.GAME_ON, TimeManager.Instance.GetGameState());
-        Assert.Equal(WorldManager.Instance.StartRegion.regionId, WorldManager.Instance.GetCurrentSelectRegion());
-        Assert.DoesNotContain("[Panel_StartNews]", Harness.Show());
+        Assert.DoesNotContain("[Panel_StartRegionButton]", Harness.Show());
         var billboard = (Panel_SourceBillboard)UIManager.Instance.GetPanel(UIPanelType.InGame_SourceBillboard);
         Assert.Equal(30, billboard.GetSourceIconDic.Count);
         Assert.Contains("populationText: 25,350,000", Harness.Show());

@@ -91,6 +91,7 @@ namespace Assets.Script.Manager
         protected List<int> _leoLabList = new List<int>();
         protected int _currentSelectRegion = -1;
         protected int _startRegionId = -1;
+        protected bool _startRegionProposed;
         protected int _PopulationGrowthTimes;
         protected float _carbonAmount, _lastTemperature, _upLimitTemperature;
         #endregion
@@ -163,7 +164,7 @@ namespace Assets.Script.Manager
             foreach (var region in m_regionDictionary.Values) region.Reset();
             foreach (var harbor in harborDatas.Values) harbor.Reset();
             foreach (var line in m_linkLines.Values) line.IsTurnedOn = false;
-            StartRegionChoosed = false;
+            StartRegionChoosed = _startRegionProposed = false;
             _startRegionId = _currentSelectRegion = -1;
             _PopulationGrowthTimes = 0;
             GetMonth = 0;
@@ -320,10 +321,22 @@ namespace Assets.Script.Manager
         #endregion
 
         #region start region and selection
-        /// <summary>A tap on the globe (index -1 clears): sends the click, outlines the region and shows it in the HUD.</summary>
+        /// <summary>A tap on the globe (index -1 clears): sends the click, outlines the region and shows it in the HUD; until the start
+        /// region is chosen, the start button stands at the tapped point.</summary>
         public virtual void SetCurrentSelectRegion(int index)
         {
             EventManager.Instance.DispatchEvent(new ClickOnWorldEventArgs(index));
+            RaycastHit hit;
+            if (!StartRegionChoosed && index == -1)
+            {
+                UIManager.Instance.ShowPanel(UIPanelType.Start_Region, false, false);
+                _ShowHideFogMask(false);
+            }
+            else if (!StartRegionChoosed && Physics.Raycast(Assets.Script.Cameras.CameraControl.Instance.targetCamera.ScreenPointToRay(Input.mousePosition), out hit, Mathf.Infinity, 1 << LayerMask.NameToLayer("MapRegion")))
+            {
+                ((Panel_StartRegionButton)UIManager.Instance.ShowPanel(UIPanelType.Start_Region, true, false)).SetPosition(hit.point);
+                _ShowFogForStartRegion(index);
+            }
             if (_currentSelectRegion == index) return;
             _UpdateBoundaryVisualEffects(index);
             _currentSelectRegion = index;
@@ -331,10 +344,16 @@ namespace Assets.Script.Manager
             if (hud != null) hud.DisplayRegionInform(index);
         }
 
-        /// <summary>The player's start region: the game begins there.</summary>
+        /// <summary>The opening news proposes a start region (selects it); the next call, from the start button, chooses it and the game begins.</summary>
         public void SetStartRegion(Region region)
         {
             _startRegionId = region.regionId;
+            if (!_startRegionProposed)
+            {
+                _startRegionProposed = true;
+                SetCurrentSelectRegion(_startRegionId);
+                return;
+            }
             StartRegionChoosed = true;
             PM_GameStateFlag = (int)GameStateFlag.GAME;
             _ShowHideFogMask(false);

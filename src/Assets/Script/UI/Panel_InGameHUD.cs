@@ -351,6 +351,7 @@ namespace Assets.Script.UI
         {
             RightContainer.SetActive(show);
             TopContainer.SetActive(show);
+            if (show) ShowStartRegionHint = false;
         }
     }
 }
