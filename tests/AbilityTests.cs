@@ -10,20 +10,7 @@ using Xunit;
 public class AbilityTests
 {
     /// <summary>A new Scenario 1 game on EASY, its start region taken and the clock running.</summary>
-    static void StartScenario1(string data = null)
-    {
-        Harness.Boot(data);
-        ScenarioManager.Instance.IsTutorialFinished = true;
-        Harness.Call("Panel_StartMenu.OnClickStart");
-        Harness.Frames(10);
-        Harness.Call("Panel_ScenarioSelect.OnClickScenario", "1");
-        Harness.Frames(10);
-        Harness.Call("Panel_DifficultySelect.OnClickEasy");
-        Harness.Frames(300);
-        WorldTests.ChooseStartRegion();
-        Harness.Frames(5);
-        Harness.Call("Panel_InGameHUD.OnClickPlay");
-    }
+    static void StartScenario1(string data = null) => WorldTests.PlayScenario1(data);
 
     static TimeManager.EGameState State => TimeManager.Instance.GetGameState();
 

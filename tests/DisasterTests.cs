@@ -17,18 +17,7 @@ public class DisasterTests
     /// <summary>A new Scenario 1 game, start region chosen, the clock running and region 1's first ability learnt.</summary>
     static void NewGame()
     {
-        Harness.Boot();
-        ScenarioManager.Instance.IsTutorialFinished = true;
-        Harness.Call("Panel_StartMenu.OnClickStart");
-        Harness.Frames(10);
-        ScenarioManager.Instance.UnLockScenario(EScenarioType.SCENARIO1);
-        Harness.Call("Panel_ScenarioSelect.OnClickScenario", "1");
-        Harness.Frames(10);
-        Harness.Call("Panel_DifficultySelect.OnClickEasy");
-        Harness.Frames(200);
-        WorldTests.ChooseStartRegion();
-        Harness.Frames(2);
-        Harness.Tap("playButton");
+        WorldTests.PlayScenario1();
         AbilityManager.Instance.GenerateAbility(1101);
     }
 

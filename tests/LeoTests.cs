@@ -16,21 +16,7 @@ public class LeoTests
     static int Month => TimeManager.Instance.gameTime;
 
     /// <summary>Scenario 1 on EASY from the start menu (tutorial done): the start news chooses the region, then play.</summary>
-    static void StartGame()
-    {
-        Harness.Boot();
-        ScenarioManager.Instance.IsTutorialFinished = true;
-        Harness.Call("Panel_StartMenu.OnClickStart");
-        Harness.Frames(10);
-        Harness.Call("Panel_ScenarioSelect.OnClickScenario", "1");
-        Harness.Frames(10);
-        Harness.Call("Panel_DifficultySelect.OnClickEasy");
-        Harness.Frames(200);
-        Assert.Equal("MainScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-        WorldTests.ChooseStartRegion();
-        Harness.Frames(2);
-        Harness.Tap("playButton");
-    }
+    static void StartGame() => WorldTests.PlayScenario1();
 
     /// <summary>Lets months pass, closing the news that stop the clock (not the scripted ones), until done (at most 150 months).</summary>
     static void PlayUntil(Func<bool> done)

@@ -16,21 +16,7 @@ using Xunit;
 public class PartsTests
 {
     /// <summary>A new Scenario 1 game on EASY, start region chosen and the clock running.</summary>
-    static void NewGame(string dataFolder = null)
-    {
-        Harness.Boot(dataFolder);
-        ScenarioManager.Instance.IsTutorialFinished = true;
-        Harness.Call("Panel_StartMenu.OnClickStart");
-        Harness.Frames(10);
-        ScenarioManager.Instance.UnLockScenario(EScenarioType.SCENARIO1);
-        Harness.Call("Panel_ScenarioSelect.OnClickScenario", "1");
-        Harness.Frames(10);
-        Harness.Call("Panel_DifficultySelect.OnClickEasy");
-        Harness.Frames(200);
-        WorldTests.ChooseStartRegion();
-        Harness.Frames(2);
-        Harness.Tap("playButton");
-    }
+    static void NewGame(string dataFolder = null) => WorldTests.PlayScenario1(dataFolder);
 
     /// <summary>Collects what the engine logs as exceptions while the action runs.</summary>
     static List<string> Errors(System.Action action)

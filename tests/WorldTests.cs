@@ -12,7 +12,7 @@ using Xunit;
 public class WorldTests
 {
     /// <summary>Start menu, scenario select, Scenario 1 at a difficulty (the lower ones passed first), then the game scene.</summary>
-    static void NewScenario1(GameDifficulty difficulty = GameDifficulty.EASY, string dataFolder = null)
+    internal static void NewScenario1(GameDifficulty difficulty = GameDifficulty.EASY, string dataFolder = null)
     {
         Harness.Boot(dataFolder);
         ScenarioManager.Instance.IsTutorialFinished = true;
@@ -27,6 +27,15 @@ public class WorldTests
     }
 
     /// <summary>The opening news' two clicks, a tap on a block (by default one of the region the news proposes), the start button.</summary>
+    /// <summary>A new Scenario 1 game on EASY, start region chosen and the clock running.</summary>
+    internal static void PlayScenario1(string dataFolder = null)
+    {
+        NewScenario1(GameDifficulty.EASY, dataFolder);
+        ChooseStartRegion();
+        Harness.Frames(2);
+        Harness.Tap("playButton");
+    }
+
     internal static void ChooseStartRegion(int blockId = 0)
     {
         Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
