@@ -70,7 +70,13 @@ namespace Assets.Script.Manager
             }
         }
 
-        private void Queue(TutorialType type)
+        public bool IsQueued(TutorialType type)
+        {
+            return _queued.Contains(type);
+        }
+
+        /// <summary>Adds the scripted news of a tutorial type once (the tutorial's steps come from Panel_TutorialObject).</summary>
+        public void Queue(TutorialType type)
         {
             if (_queued.Contains(type))
             {

@@ -287,7 +287,6 @@ public class Panel_Info : UIPanelBase {
         m_fCurrentScrollVelocity = 0;		prevPageForOrder = 0;
 		firstOpen = true;
 		isChange = false;
-		isTutorial = false;
 		for(int i = 0 ; i < btn_tabs.Length; i++){
 			btn_tabs[i].transform.FindChild("Text_selected").gameObject.SetActive(false);
 			btn_tabs[i].transform.FindChild("Selected_A").gameObject.SetActive(false);

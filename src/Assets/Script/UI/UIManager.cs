@@ -46,6 +46,7 @@ namespace Assets.Script.UI
         protected override UIPanelBase CreatePanel(UIPanelType type)
         {
             UIPanelBase panel = base.CreatePanel(type);
+            TutorialScene.Fill(panel);
             Panel_NewsHint newsHint = panel as Panel_NewsHint;
             if (newsHint != null)
             {
@@ -80,7 +81,7 @@ namespace Assets.Script.UI
             EScenarioType scenario = ScenarioManager.Instance.CurrentScenarioType;
             string suffix = scenario == EScenarioType.TUTORIAL ? "_Tutorial" : "_Scenario" + (int)scenario;
             Type variant = panel.Assembly.GetType(panel.FullName + suffix);
-            return variant != null && panel.IsAssignableFrom(variant) ? variant : panel;
+            return variant != null && typeof(UIPanelBase).IsAssignableFrom(variant) ? variant : panel;
         }
 
         /// <summary>The in-game music of the current game phase.</summary>

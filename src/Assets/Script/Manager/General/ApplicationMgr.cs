@@ -141,6 +141,7 @@ namespace Assets.Script.Manager.General
             Add(scene, typeof(LandscapeManager));
             Add(scene, typeof(UIManager));
             Add(scene, tutorial ? typeof(WorldManager_Tutorial) : scenario == 4 ? typeof(WorldManager_Scenario4) : typeof(WorldManager));
+            if (tutorial) TutorialScene.Fill((WorldManager_Tutorial)WorldManager.Instance);
             Add(scene, scenario == 2 ? typeof(AbilityManager_Scenario2) : typeof(AbilityManager));
             Add(scene, scenario == 2 ? typeof(DarkForceManager_Scenario2) : typeof(DarkForceManager));
             Add(scene, typeof(TimeManager));
