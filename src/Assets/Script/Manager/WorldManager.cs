@@ -171,7 +171,7 @@ namespace Assets.Script.Manager
             WorldTemperature = _lastTemperature = _upLimitTemperature = GlobalTable.InitialTempature;
             CurrentGamePhase = PrevGamePhase = GamePhase.Phase1;
             CurrentTemperaturePhase = TemperaturePhase.Phase1;
-            BioCCSResearchPoints = (float)GlobalTable.InitialBioccs;
+            BioCCSResearchPoints = GlobalTable.InitialBioccs;
             CopApproveTime = RRTime = EarthActionTotalTimes = EarthActionFailTimes = 0;
             IsSequenceStart = ChangingPhase = WaitRoundForCalcUpLimitTemperature = hasOpenedAbility = IsCCPStart = false;
             FobitDisasterButtonForTutorial = inAbilityTutorial = false;
@@ -209,17 +209,17 @@ namespace Assets.Script.Manager
             {
                 Region region;
                 m_regionDictionary.TryGetValue(group.Key, out region);
-                int k = 0;
+                int k = 0, rows = (group.Count() + 3) / 4;
                 foreach (var row in group.OrderBy(b => b.Id))
                 {
                     var go = new GameObject("Block_" + row.Id);
                     go.transform.SetParent(region != null ? region.transform : m_planetEarth, false);
-                    float latitude = (region != null ? -30f : 42f) + (k / 4) * blockAngle;
+                    float latitude = (region != null ? -(rows - 1) * blockAngle / 2 : 42f) + (k / 4) * blockAngle;
                     go.transform.position = _SurfacePoint((group.Key - 1) * 60f + 6f + (k % 4) * blockAngle, latitude, radius);
                     go.transform.LookAt(GameConstConfig.earthcenter);
                     go.layer = LayerMask.NameToLayer(row.Sea > 0 ? "Sea" : "MapRegion");
                     go.AddComponent<MeshRenderer>();
-                    go.AddComponent<SphereCollider>().radius = blockSpacing / 2;
+                    go.AddComponent<SphereCollider>().radius = blockSpacing * 0.75f;
                     var block = go.AddComponent<Block>();
                     block.blockId = row.Id;
                     block.regionId = group.Key;
@@ -340,6 +340,7 @@ namespace Assets.Script.Manager
             UIManager.ShowHideUIForGameStart(true);
             SwitchSourceIconCanvasBlock(true);
             TimeManager.Instance.OnUpdateDataFirstTime();
+            TimeManager.Instance.SetGameState(TimeManager.EGameState.GAME_ON);
         }
 
         public Region StartRegion { get { return TryGetRegionByRegionId(_startRegionId); } }
@@ -380,7 +381,7 @@ namespace Assets.Script.Manager
             foreach (var city in m_sourceNodeDictionary.Values.ToList()) city.OnUpdate();
             _carbonAmount += m_sourceNodeDictionary.Values.Sum(s => s.PollutionPoints);
             _UpdateTemperature();
-            BioCCSResearchPoints = Mathf.Min(MaxBioCCSResearchPoints, (float)GlobalTable.InitialBioccs + m_regionDictionary.Values.Sum(r => r.RegionBioResearchPoints));
+            BioCCSResearchPoints = Mathf.Min(MaxBioCCSResearchPoints, GlobalTable.InitialBioccs + m_regionDictionary.Values.Sum(r => r.RegionBioResearchPoints));
             foreach (var region in m_regionDictionary.Values)
             {
                 LearntAbility ability;
@@ -435,7 +436,7 @@ namespace Assets.Script.Manager
         protected void _UpdateTemperature()
         {
             float initial = GlobalTable.InitialTempature;
-            WorldTemperature = initial + _carbonAmount / (float)GlobalTable.MaxCarbonAmount;
+            WorldTemperature = initial + _carbonAmount / GlobalTable.MaxCarbonAmount;
             var phase = GamePhase.Phase1 + phaseTemperatureRise.Count(t => WorldTemperature - initial >= t);
             if (phase > CurrentGamePhase)
             {
@@ -463,7 +464,7 @@ namespace Assets.Script.Manager
                 WaitRoundForCalcUpLimitTemperature = false;
                 return;
             }
-            _upLimitTemperature = WorldTemperature + m_sourceNodeDictionary.Values.Sum(s => s.PollutionPoints) / (float)GlobalTable.MaxCarbonAmount;
+            _upLimitTemperature = WorldTemperature + m_sourceNodeDictionary.Values.Sum(s => s.PollutionPoints) / GlobalTable.MaxCarbonAmount;
         }
 
         public float GetUpLimitTemperatureForHUD() { return _upLimitTemperature; }
@@ -636,7 +637,7 @@ namespace Assets.Script.Manager
             hasOpenedAbility = Convert.ToBoolean(data["15"]);
             _UpdateTemperature();
             _upLimitTemperature = Convert.ToSingle(data["16"]);
-            BioCCSResearchPoints = Mathf.Min(MaxBioCCSResearchPoints, (float)GlobalTable.InitialBioccs + m_regionDictionary.Values.Sum(r => r.RegionBioResearchPoints));
+            BioCCSResearchPoints = Mathf.Min(MaxBioCCSResearchPoints, GlobalTable.InitialBioccs + m_regionDictionary.Values.Sum(r => r.RegionBioResearchPoints));
             foreach (var city in m_sourceNodeDictionary.Values) city.pollutionBehaviour.SetPollutionFromDeserialze();
             _currentSelectRegion = -1;
             if (StartRegionChoosed) SetCurrentSelectRegion(_startRegionId);
