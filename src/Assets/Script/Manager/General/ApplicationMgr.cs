@@ -138,7 +138,10 @@ namespace Assets.Script.Manager.General
 
             Add(scene, typeof(EventManager));
             Add(scene, typeof(GameDBViewer));
-            Add(scene, typeof(LandscapeManager));
+            var landscape = (LandscapeManager)Add(scene, typeof(LandscapeManager));
+            landscape.m_block_grayscale_list.Add(new Material { name = "block_grayscale_1" });
+            landscape.m_block_normal_list.Add(new Material { name = "block_normal_1" });
+            landscape.m_block_desert_list.Add(new Material { name = "block_desert_1" });
             Add(scene, typeof(UIManager));
             Add(scene, tutorial ? typeof(WorldManager_Tutorial) : scenario == 4 ? typeof(WorldManager_Scenario4) : typeof(WorldManager));
             if (tutorial) TutorialScene.Fill((WorldManager_Tutorial)WorldManager.Instance);
