@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using Assets.Script.Data;
+using Assets.Script.Localization;
 using Assets.Script.Manager;
 using Assets.Script.Manager.General;
 using Assets.Script.UI;
@@ -34,6 +35,20 @@ public class TutorialTests
         Harness.Call("Panel_StartNews_Tutorial.OnClickNewsButtonOk");
         Harness.Call("Panel_StartNews_Tutorial.OnClickNewsButtonOk");
         Harness.Frames(10);
+    }
+
+    /// <summary>Runs frames until the condition holds (at most max frames); whether it holds.</summary>
+    static bool Until(System.Func<bool> condition, int max = 1500)
+    {
+        for (int i = 0; i < max && !condition(); i++) Harness.Frames(1);
+        return condition();
+    }
+
+    /// <summary>Presses the news hint's OK, as often as a flow needs, until the condition holds.</summary>
+    static void OkUntil(System.Func<bool> condition)
+    {
+        for (int i = 0; i < 60 && !condition(); i++) { Harness.Call("Panel_NewsHint_Tutorial.OnClickOk"); Harness.Frames(10); }
+        Assert.True(condition());
     }
 
     [Fact]

@@ -54,9 +54,8 @@ namespace Assets.Script.UI
         void Update()
         {
             WorldManager world = WorldManager.Instance;
-            UIPanelBase news = UIManager.Instance.GetPanel(UIPanelType.InGame_NewsHint);
             if (world == null || !world.StartRegionChoosed || world.IsSequenceStart || NewsManager.Instance.HasMustHave()
-                || (news != null && news.gameObject.activeSelf))
+                || Shown(UIPanelType.InGame_NewsHint) || Shown(UIPanelType.InGame_TutorialHint))
             {
                 return;
             }
@@ -65,6 +64,12 @@ namespace Assets.Script.UI
             {
                 SequenceManager.Instance.Queue(next);
             }
+        }
+
+        private static bool Shown(UIPanelType type)
+        {
+            UIPanelBase panel = UIManager.Instance.GetPanel(type);
+            return panel != null && panel.gameObject.activeSelf;
         }
 
         /// <summary>The first step not queued yet whose moment has come, in the tutorial's order.</summary>
@@ -86,7 +91,8 @@ namespace Assets.Script.UI
                 return TutorialType.CCS_FIRST_APPEAR;
             if (!sequence.IsQueued(TutorialType.REDUCE_CCS) && sequence.IsCcsTutorialHappened)
                 return TutorialType.REDUCE_CCS;
-            if (!sequence.IsQueued(TutorialType.DISASTER_OPERATION_TUTORIAL) && sequence.IsDisasterButtonShow)
+            if (!sequence.IsQueued(TutorialType.DISASTER_OPERATION_TUTORIAL) && sequence.IsDisasterButtonShow
+                && DisasterManager.Instance.disasterPointManager.userAvailableDisasterCount > 0)
                 return TutorialType.DISASTER_OPERATION_TUTORIAL;
             if (!sequence.IsQueued(TutorialType.BUBBLE_PHASE_CHANGE) && sequence.IsQueued(TutorialType.DISASTER_OPERATION_TUTORIAL))
                 return TutorialType.BUBBLE_PHASE_CHANGE;
