@@ -20,9 +20,9 @@ public class LeoTests
         string data = Harness.Boot();
         Harness.Call("Panel_StartMenu.OnClickStart");
         Harness.Frames(60);
-        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
+        Harness.Call("Panel_StartNews_Tutorial.OnClickNewsButtonOk");
         Harness.Frames(5);
-        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
+        Harness.Call("Panel_StartNews_Tutorial.OnClickNewsButtonOk");
         Harness.Frames(30);
         Harness.Call("TimeManager.TimePlay");
         return data;

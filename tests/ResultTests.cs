@@ -125,9 +125,11 @@ public class ResultTests
     {
         string dir = Harness.Boot();
         Harness.Call("Panel_StartMenu.OnClickStart");
-        RunUntil(() => Harness.Active<Panel_StartNews>() != null, 400);
-        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
-        Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
+        RunUntil(() => Harness.Active<Panel_StartNews_Tutorial>() != null, 400);
+        Harness.Call("Panel_StartNews_Tutorial.OnClickNewsButtonOk");
+        Harness.Call("Panel_StartNews_Tutorial.OnClickNewsButtonOk");
+        RunUntil(() => Harness.Active<Panel_NewsHint>() != null, 100);
+        Harness.Call("Panel_InGameHUD.OnClickAbility");
         RaiseResearchToItsMaximum();
         Harness.Call("Panel_ResultPopup.OnClickClose");
         var rating = Harness.Active<Panel_RatingPanel>();

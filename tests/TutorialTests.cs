@@ -67,4 +67,83 @@ public class TutorialTests
         Assert.Equal(new[] { 2, 3, 4, 5, 6 }, locks.Keys.OrderBy(k => k));
         Assert.Equal(new[] { 201, 202, 203 }, Steps(dir));
     }
+
+    [Fact]
+    public void ScriptedFlowsRunInOrderAsTheGameReachesThem()
+    {
+        string dir = NewTutorial();
+        CloseStartNews();
+        Assert.True(Until(() => Shown(UIPanelType.InGame_NewsHint)));
+        Harness.Call("Panel_InGameHUD.OnClickAbility");
+        Harness.Frames(30);
+        var map = (Panel_AbilityMap_Tutorial)Panel(UIPanelType.InGame_Ability);
+        var locks = map.MainPanel.GetComponentsInChildren<Transform>(true).Where(t => t.name.StartsWith(map.lockIconPrefab.name)).ToList();
+        Assert.Equal(new[] { false, true, true, true, true, true }, locks.Select(l => l.gameObject.activeSelf));
+        OkUntil(() => !Shown(UIPanelType.InGame_Ability));
+        Assert.Contains(1101, AbilityManager.Instance.LearntAbilities);
+        Assert.Equal(new[] { 201, 202, 203, 204, 205, 206, 207, 208 }, Steps(dir));
+
+        var hint = (Panel_TutorialHint)Panel(UIPanelType.InGame_TutorialHint);
+        Assert.True(Until(() => Shown(UIPanelType.InGame_TutorialHint)));
+        Assert.Equal(LocalizationManager.Instance.GetText("LOC_Tutorial_Layout_1"), hint.hintText.text);
+        Harness.Call("Panel_TutorialHint.OnClick");
+        Assert.False(Shown(UIPanelType.InGame_TutorialHint));
+
+        Assert.True(Until(() => Shown(UIPanelType.InGame_NewsHint), 3000));
+        OkUntil(() => SequenceManager.Instance.IsCcsTutorialHappened);
+        Assert.True(Until(() => Shown(UIPanelType.InGame_TutorialHint)));
+        Assert.Equal(LocalizationManager.Instance.GetText("LOC_Tutorial_Layout_3"), hint.hintText.text);
+        Harness.Call("Panel_TutorialHint.OnClick");
+        Assert.True(Until(() => Shown(UIPanelType.InGame_TutorialHint)));
+        Assert.Equal(LocalizationManager.Instance.GetText("LOC_Tutorial_Layout_5"), hint.hintText.text);
+        Harness.Call("Panel_TutorialHint.OnClick");
+        Assert.Equal(LocalizationManager.Instance.GetText("LOC_Tutorial_Layout_6"), hint.hintText.text);
+        Harness.Call("Panel_TutorialHint.OnClick");
+
+        Assert.True(Until(() => SequenceManager.Instance.IsQueued(TutorialType.SHOW_DISASTER_BUTTON) && Shown(UIPanelType.InGame_NewsHint), 6000));
+        OkUntil(() => SequenceManager.Instance.IsDisasterButtonShow);
+        Assert.True(WorldManager.Instance.FobitDisasterButtonForTutorial);
+        Assert.True(Until(() => SequenceManager.Instance.IsQueued(TutorialType.ICEMELT_GREENLAND) && Shown(UIPanelType.InGame_NewsHint), 6000));
+        OkUntil(() => !Shown(UIPanelType.InGame_NewsHint));
+        Assert.Equal(new[] { 227, 228, 220, 221, 222, 230, 231 }, Steps(dir).Skip(8));
+
+        Assert.True(Until(() =>
+        {
+            if (Shown(UIPanelType.InGame_TutorialHint)) Harness.Call("Panel_TutorialHint.OnClick");
+            if (Shown(UIPanelType.InGame_NewsHint) && !SequenceManager.Instance.IsQueued(TutorialType.DISASTER_OPERATION_TUTORIAL)) Harness.Call("Panel_NewsHint_Tutorial.OnClickOk");
+            return SequenceManager.Instance.IsQueued(TutorialType.DISASTER_OPERATION_TUTORIAL) && Shown(UIPanelType.InGame_NewsHint);
+        }, 12000));
+        Assert.True(SequenceManager.Instance.IsQueued(TutorialType.BUBBLE_FIRST_APPEAR));
+        Harness.Frames(30);
+        Harness.Tap("_hurricaneIcon");
+        OkUntil(() => Steps(dir).Contains(225));
+        Assert.Equal(new[] { 223, 224, 225 }, Steps(dir).Skip(15));
+    }
+
+    [Fact]
+    public void DestroyingTheUnlockedRegionWinsAndTheNextNewGameOpensScenarioSelect()
+    {
+        string dir = NewTutorial();
+        CloseStartNews();
+        foreach (int region in new[] { 2, 1 })
+        {
+            foreach (SourceNode city in WorldManager.Instance[region].sourceNodeDictionary.Values.ToList()) city.SetIsDestroyed(true);
+            WinLoseManager.Instance.CheckGameResult();
+            Assert.Equal(region == 1, Shown(UIPanelType.InGame_ResultPopup));
+        }
+        Assert.True(WinLoseManager.Instance.IsWin);
+        Harness.Call("Panel_ResultPopup.OnClickClose");
+        if (Shown(UIPanelType.InGame_Rating)) Harness.Call("Panel_RatingPanel.OnClickLater");
+        Assert.True(Until(() => Shown(UIPanelType.InGame_NewsHint), 60));
+        Harness.Call("Panel_NewsHint_Tutorial.OnClickOk");
+        Assert.True(Until(() => UnitySceneManager.GetActiveScene().name == "StartScene", 600));
+        Harness.Frames(60);
+        Assert.True(ScenarioManager.Instance.IsTutorialFinished);
+        Assert.False(File.Exists(Path.Combine(dir, "save_game.json")));
+        Harness.Boot(dir);
+        Assert.True(ScenarioManager.Instance.IsTutorialFinished);
+        Harness.Call("Panel_StartMenu.OnClickStart");
+        Harness.Frames(5);
+        Assert.True(UIGeneralManager.Instance.GetPanel(UIPanelType.PopUp_Scenario_Select) is UIPanelBase s && s.gameObject.activeSelf);
+    }
 }
