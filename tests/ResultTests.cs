@@ -124,9 +124,13 @@ public class ResultTests
     {
         string dir = Harness.Boot();
         Harness.Call("Panel_StartMenu.OnClickStart");
-        RunUntil(() => Harness.Active<Panel_StartNews>() != null, 400);
-        ((WorldManager_Tutorial)WorldManager.Instance).unlockRegions = new System.Collections.Generic.List<int> { 1 }; // the tutorial scene's playable region
-        WorldTests.ChooseStartRegion();
+        RunUntil(() => Harness.Active<Panel_StartNews_Tutorial>() != null, 400);
+        Harness.Call("Panel_StartNews_Tutorial.OnClickNewsButtonOk");
+        Harness.Call("Panel_StartNews_Tutorial.OnClickNewsButtonOk");
+        WorldTests.TapBlock(1001);
+        Harness.Call("Panel_StartRegionButton.OnClickOK");
+        RunUntil(() => Harness.Active<Panel_NewsHint>() != null, 100);
+        Harness.Call("Panel_InGameHUD.OnClickAbility");
         RaiseResearchToItsMaximum();
         Harness.Call("Panel_ResultPopup.OnClickClose");
         var rating = Harness.Active<Panel_RatingPanel>();

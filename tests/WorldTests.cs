@@ -44,7 +44,7 @@ public class WorldTests
         Harness.Call("Panel_StartRegionButton.OnClickOK");
     }
 
-    static void TapBlock(int blockId)
+    internal static void TapBlock(int blockId)
     {
         Vector3 point = CameraControl.Instance.targetCamera.WorldToScreenPoint(WorldManager.Instance.GetBlockDictionary()[blockId].transform.position);
         Program.Run("tap " + point.x + " " + point.y);
