@@ -103,6 +103,30 @@ public class ScenarioTests
     }
 
     [Fact]
+    public void Scenarios2To4WinWithTheirOwnResultBoxesAndRedPlanets()
+    {
+        var boxes = new[] { null, null, "Disasters", "Actions countered", "Bribes" };
+        // Enter's 20 red planets, less the scenario's unlock price, plus its EASY win's pay (ScenarioRedPlanet).
+        var planets = new[] { 0, 0, 20 - 3 + 1, 20 - 5 + 2, 20 - 8 + 2 };
+        for (int scenario = 2; scenario <= 4; scenario++)
+        {
+            Enter(scenario);
+            foreach (var city in WorldManager.Instance.GetRegionDictionary().Values.SelectMany(r => r.sourceNodeDictionary.Values).ToList())
+                city.ApplyDisasterDamage(city.CityHealthPoint, EDisasterType.WAR);
+            RunUntilEnded();
+            var popup = Harness.Active<Panel_ResultPopup>();
+            Assert.True(WinLoseManager.Instance.IsWin);
+            Assert.Equal("The world has fallen. You win!", popup.winDescriptionText.text);
+            Assert.Equal(new[] { "Research", boxes[scenario], "Time played" }, popup.win_title_box_list.Select(t => t.text));
+
+            Harness.Call("Panel_ResultPopup.OnClickClose");
+            for (int i = 0; i < 400 && Harness.Active<Panel_ScenarioSelect>() == null; i++) Harness.Frames(1);
+            Assert.Equal(planets[scenario], ScenarioManager.Instance.CurrentRedPlanetsNum);
+            Assert.Equal(new[] { GameDifficulty.EASY }, ScenarioManager.Instance.GetPassDifficulty((EScenarioType)scenario));
+        }
+    }
+
+    [Fact]
     public void Scenario5LosesWhenEveryRegionIsDestroyed()
     {
         Enter(5);
