@@ -4,6 +4,7 @@ using Assets.Script.Data;
 using Assets.Script.Localization;
 using Assets.Script.Manager;
 using Assets.Script.Manager.General;
+using Assets.Script.Skill;
 using Assets.Script.UI;
 using UnityEngine;
 using Xunit;
@@ -120,6 +121,13 @@ public class TutorialTests
         Harness.Tap("_hurricaneIcon");
         OkUntil(() => Steps(dir).Contains(225));
         Assert.Equal(new[] { 223, 224, 225 }, Steps(dir).Skip(15));
+        Harness.Frames(30);
+        Assert.NotEqual(EDisasterType.NONE, ((Panel_InGameHUD)Panel(UIPanelType.InGame_HUD)).uiDisaterCreator.activeType);
+        int disasters = DisasterManager.Instance.userCreatedDisaterCount;
+        WorldTests.TapBlock(1001);
+        Assert.True(Until(() => Steps(dir).Contains(226), 60));
+        Assert.Equal(new[] { 223, 224, 225, 226 }, Steps(dir).Skip(15));
+        Assert.Equal(disasters + 1, DisasterManager.Instance.userCreatedDisaterCount);
     }
 
     [Fact]
