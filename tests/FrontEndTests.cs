@@ -325,6 +325,11 @@ public class FrontEndTests
             Assert.Equal(LocalizationManager.ELanguage.FRENCH, LocalizationManager.Instance.LocalizationLanguage);
             Assert.Equal("Chargement", LocalizationManager.Instance.GetText("loc_loading"));
             Assert.Equal("#missingtext#", LocalizationManager.Instance.GetText("LOC_No_Such_Key"));
+            // Every key a sheet names (its header row aside) or the code hands to GetText is in Localization.xml.
+            var files = Directory.GetFiles(Application.dataPath, "*.cs*", SearchOption.AllDirectories);
+            var keys = files.Where(f => f.EndsWith(".csv")).SelectMany(f => File.ReadLines(f).Skip(1)).SelectMany(l => System.Text.RegularExpressions.Regex.Matches(l, "LOC_\\w+")).Select(m => m.Value)
+                .Concat(files.Where(f => f.EndsWith(".cs")).SelectMany(f => System.Text.RegularExpressions.Regex.Matches(File.ReadAllText(f), "GetText\\(\"(LOC_\\w+)\"\\)")).Select(m => m.Groups[1].Value));
+            Assert.Empty(keys.Where(k => LocalizationManager.Instance.GetText(k) == "#missingtext#").Distinct());
         }
         finally { Application.systemLanguage = SystemLanguage.English; }
     }

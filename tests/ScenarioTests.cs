@@ -58,6 +58,7 @@ public class ScenarioTests
             map.OnClickActiveButton();
         }
         Assert.Equal(points - 45, DarkForceManager.Instance.DarkForcePoints);
+        Assert.Equal("Unrest 1301", map.TitleText.text);
         Assert.Equal(damage * 3 / 2, disasters.GetDisasterDamage(EDisasterType.HOTAIR, block));
         Assert.Equal(life + 2, disasters.GetDisasterLifeTime(EDisasterType.HOTAIR, 1));
         Assert.Equal(spread + 1, disasters.GetDisasterSpreadRange(EDisasterType.HOTAIR));
