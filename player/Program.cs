@@ -115,7 +115,7 @@ public static class Program
             h.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
     }
 
-    /// <summary>The active panels and the text each shows.</summary>
+    /// <summary>The active panels and the text each shows, then the selected UI element.</summary>
     public static string Show()
     {
         var panelBase = GameType("UIPanelBase");
@@ -126,6 +126,8 @@ public static class Program
             foreach (var text in panel.GetComponentsInChildren<UnityEngine.UI.Text>())
                 if (!string.IsNullOrEmpty(text.text)) sb.AppendLine($"  {text.name}: {text.text}");
         }
+        var selected = UnityEngine.EventSystems.EventSystem.current?.currentSelectedGameObject;
+        if (selected != null) sb.AppendLine("selected: " + selected.name);
         return sb.ToString();
     }
 }

@@ -29,7 +29,7 @@ public class PartsTests
     }
 
     [Fact]
-    public void TabMovesTheSelectionOnTheTitle()
+    public void TabMovesTheSelectionThroughTheTitlesButtons()
     {
         Harness.Boot();
         var menu = Harness.Active<Panel_StartMenu>();
@@ -37,6 +37,8 @@ public class PartsTests
         Program.Run("key Tab");
         Assert.False(menu.LoadButton.interactable);
         Assert.Same(menu.CloseButton.gameObject, EventSystem.current.currentSelectedGameObject);
+        Program.Run("key Tab");
+        Assert.Same(menu.NextButton.gameObject, EventSystem.current.currentSelectedGameObject);
     }
 
     [Fact]

@@ -54,7 +54,8 @@ namespace UnityEngine
         public Component GetComponent(Type type)
         {
             var c = m_components.FirstOrDefault(x => type.IsInstanceOfType(x) && !x.m_destroyed);
-            if (c == null && Engine.IsBuiltIn(type)) c = AddComponent(type);
+            // One Selectable to an object, as in Unity: a widget of another kind is absent and comes back null.
+            if (c == null && Engine.IsBuiltIn(type) && !(typeof(UI.Selectable).IsAssignableFrom(type) && GetComponents<UI.Selectable>().Length > 0)) c = AddComponent(type);
             return c;
         }
         public Component GetComponent(string type) => m_components.FirstOrDefault(x => x.GetType().Name == type && !x.m_destroyed);
