@@ -11,7 +11,7 @@ public class ScenarioTests
 {
     /// <summary>Scenario select (unlocked with red planets as the player does), the difficulty, then the scene; the
     /// opening news' two clicks choose the start region and the play button starts the clock.</summary>
-    static void Enter(int scenario, string difficulty = "Easy", bool play = true)
+    internal static void Enter(int scenario, string difficulty = "Easy", bool play = true)
     {
         Harness.Boot();
         ScenarioManager.Instance.IsTutorialFinished = true;

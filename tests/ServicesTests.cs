@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using Assets.Script.Manager.General;
 using Assets.Script.Plugin.Utilities;
 using Assets.Script.SaveLoad;
 using Assets.ServiceSocial;
@@ -59,7 +60,7 @@ public class ServicesTests
     }
 
     [Fact]
-    public void InAScenarioEventsAreLoggedAndPauseSavesItsReminderAndTheGameSummary()
+    public void InAScenarioEventsAreLoggedAndPauseSavesItsOwnReminderAndTheGameSummary()
     {
         string data = Harness.Boot();
         Harness.Call("Panel_StartMenu.OnClickAllowNotify");
@@ -92,6 +93,12 @@ public class ServicesTests
         Assert.True(summary.ContainsKey("GameStart"));
         Assert.Equal(1L, summary["ScenarioB"]);
         Assert.Equal(1L, summary["Session"]);
+
+        ScenarioTests.Enter(4, play: false);
+        ScenarioManager.Instance.lastNotifyWarningResult = true;
+        AndroidJavaClass.Calls.Clear();
+        Program.Run("pause");
+        Assert.Equal("Scenario 4 is waiting for your next move.", DeviceCalls("SetNotification")[0][3]);
     }
 
     [Fact]

@@ -82,11 +82,11 @@ namespace Assets.Script.Notifications
 		                    Notify(LocalizationManager.Instance.GetText(Loc_Scenario3), _timeNow.AddHours(12),
 		                        RepeatUnit.None);
 		                    break;
-		                case ESceneType.SCENARIO5:
+		                case ESceneType.SCENARIO4:
 		                    Notify(LocalizationManager.Instance.GetText(Loc_Scenario4), _timeNow.AddHours(12),
 		                        RepeatUnit.None);
 		                    break;
-		                case ESceneType.SCENARIO4:
+		                case ESceneType.SCENARIO5:
 		                    Notify(LocalizationManager.Instance.GetText(Loc_Scenario5), _timeNow.AddHours(12),
 		                        RepeatUnit.None);
 		                    break;
