@@ -102,12 +102,15 @@ public class ServicesTests
     }
 
     [Fact]
-    public void SignInsAreRefusedAndShowTheirErrors()
+    public void SignInsAskedByTheButtonsAreRefusedAndShowTheirErrors()
     {
         string data = Harness.Boot();
-        bool? signedIn = null;
-        SocialManager.Instance.Authenticate(ok => signedIn = ok);
-        Assert.False(signedIn);
+        Harness.Call("Panel_StartMenu.OnClickOption");
+        Harness.Call("Panel_Settings.OnClickGameCenter");
+        Harness.Frames(20);
+        Assert.Contains("[Panel_IngameLoading]\n  text_progress: ..", Harness.Show().Replace("\r", ""));
+        Harness.Frames(20);
+        Assert.DoesNotContain("[Panel_IngameLoading]", Harness.Show());
         Assert.Contains("_txtMessage: Could not connect. Please check your network.", Harness.Show());
 
         Harness.Call("Panel_StartMenu.OnClickFBConnect");

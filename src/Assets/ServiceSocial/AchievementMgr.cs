@@ -34,9 +34,11 @@ namespace Assets.ServiceSocial
             });
         }
 
+        /// <summary>The platform's achievements page; a user not signed in is asked to sign in first.</summary>
         public void ShowAchievementsUI()
         {
-            Social.ShowAchievementsUI();
+            if (Social.localUser.authenticated) Social.ShowAchievementsUI();
+            else SocialManager.Instance.Authenticate(ok => { if (ok) Social.ShowAchievementsUI(); });
         }
     }
 }

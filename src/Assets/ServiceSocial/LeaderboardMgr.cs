@@ -13,9 +13,11 @@ namespace Assets.ServiceSocial
             });
         }
 
+        /// <summary>The platform's leaderboard page; a user not signed in is asked to sign in first.</summary>
         public void ShowLeaderboardUI()
         {
-            Social.ShowLeaderboardUI();
+            if (Social.localUser.authenticated) Social.ShowLeaderboardUI();
+            else SocialManager.Instance.Authenticate(ok => { if (ok) Social.ShowLeaderboardUI(); });
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Social and UnityEngine.SocialPlatforms (the Unity engine and any game service are not
-// available here): the sign-in never succeeds, and achievement and score reports are recorded and answered false.
+// available here): the sign-in is refused a second after it is asked for, and achievement and score reports are
+// recorded and answered false.
 using System;
 using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
@@ -47,7 +48,14 @@ namespace UnityEngine.SocialPlatforms
             public string id => "0";
             public bool authenticated => false;
             public bool underage => false;
-            public void Authenticate(Action<bool> callback) { Debug.Log("Social: sign-in is not available"); callback?.Invoke(false); }
+            public void Authenticate(Action<bool> callback) => Refuse(callback, Time.realtimeSinceStartup + 1f);
+            // The refusal comes a second later, at the end of a frame, as a device's answer does.
+            static void Refuse(Action<bool> callback, float at) => Engine.s_endOfFrame.Add(() =>
+            {
+                if (Time.realtimeSinceStartup < at) { Refuse(callback, at); return; }
+                Debug.Log("Social: sign-in is not available");
+                callback?.Invoke(false);
+            });
         }
 
         /// <summary>Every report, achievement progress and score, in order ("progress id 100", "score board 12").</summary>
