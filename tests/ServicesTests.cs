@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using Assets.Script.Manager.General;
 using Assets.Script.Plugin.Utilities;
 using Assets.Script.SaveLoad;
 using Assets.ServiceSocial;
@@ -59,7 +60,7 @@ public class ServicesTests
     }
 
     [Fact]
-    public void InAScenarioEventsAreLoggedAndPauseSavesItsReminderAndTheGameSummary()
+    public void InAScenarioEventsAreLoggedAndPauseSavesItsOwnReminderAndTheGameSummary()
     {
         string data = Harness.Boot();
         Harness.Call("Panel_StartMenu.OnClickAllowNotify");
@@ -92,15 +93,24 @@ public class ServicesTests
         Assert.True(summary.ContainsKey("GameStart"));
         Assert.Equal(1L, summary["ScenarioB"]);
         Assert.Equal(1L, summary["Session"]);
+
+        ScenarioTests.Enter(4, play: false);
+        ScenarioManager.Instance.lastNotifyWarningResult = true;
+        AndroidJavaClass.Calls.Clear();
+        Program.Run("pause");
+        Assert.Equal("Scenario 4 is waiting for your next move.", DeviceCalls("SetNotification")[0][3]);
     }
 
     [Fact]
-    public void SignInsAreRefusedAndShowTheirErrors()
+    public void SignInsAskedByTheButtonsAreRefusedAndShowTheirErrors()
     {
         string data = Harness.Boot();
-        bool? signedIn = null;
-        SocialManager.Instance.Authenticate(ok => signedIn = ok);
-        Assert.False(signedIn);
+        Harness.Call("Panel_StartMenu.OnClickOption");
+        Harness.Call("Panel_Settings.OnClickGameCenter");
+        Harness.Frames(20);
+        Assert.Contains("[Panel_IngameLoading]\n  text_progress: ..", Harness.Show().Replace("\r", ""));
+        Harness.Frames(20);
+        Assert.DoesNotContain("[Panel_IngameLoading]", Harness.Show());
         Assert.Contains("_txtMessage: Could not connect. Please check your network.", Harness.Show());
 
         Harness.Call("Panel_StartMenu.OnClickFBConnect");
