@@ -168,7 +168,7 @@ public class AI_Leo : Agent {
 			result = true;
 		}
 		
-		if(TimeManager.Instance.gameTime - CharacterManager.Instance.LeoTravelTime < CharacterManager.Instance.LeoTravelInterval)
+		if(TimeManager.Instance.gameTime - CharacterManager.Instance.LeoTravelTime < CharacterManager.Instance.LeoTravelInterval * (1f + CharacterManager.Instance.Leo.Slowdown))
 		{
 			result = true;
 		}

@@ -1,10 +1,12 @@
 using System.Collections.Generic;
+using System.Linq;
 using Assets.Script.Cameras;
 using Assets.Script.Data;
 using Assets.Script.Manager;
 using Assets.Script.Manager.General;
 using Assets.Script.SaveLoad;
 using Assets.Script.UI;
+using UnityEngine;
 using Xunit;
 
 public class AbilityTests
@@ -37,6 +39,12 @@ public class AbilityTests
         Harness.Tap("AbilityIcon_1102");
         Assert.Contains("CostText: " + (40 + abilities.GenerateIncrease), Harness.Show());
         Assert.Contains("TitleText: Industry 1102", Harness.Show());
+        // A media campaign lowers its region's awareness by its value, never below 0.
+        var region1 = WorldManager.Instance.GetRegionDictionary()[1];
+        region1.UpdateDisasterAwarenessPoints(1f);
+        Harness.Tap("AbilityIcon_1301");
+        Harness.Call("Panel_AbilityMap.OnClickActiveButton");
+        Assert.Equal(1f - abilities.AbilityDictionary[1301].awarenessTotal, region1.GetRegionResearchAwarenessPoints(), 4);
         Harness.Call("Panel_AbilityMap.OnClickClose");
         Assert.Equal(TimeManager.EGameState.GAME_ON, State);
     }
@@ -63,6 +71,14 @@ public class AbilityTests
         Assert.Equal(points + abilities.DegenerateDFP, DarkForceManager.Instance.DarkForcePoints);
         Assert.False(abilities.LearntImpExpAbilities.ContainsKey(2));
         Assert.Equal(new List<int> { 1101 }, abilities.LearntAbilityDictionary[1]);
+        // A divested industry stops paying; a reaction's profit modifier changes what a learnt one pays.
+        abilities.GenerateAbility(3101);
+        abilities.DegenerateAbility(3101);
+        WorldManager.Instance.currentWorldReaction.abilityProfitModifierDic[1101] = 2;
+        NextMonth();
+        Assert.Equal(0, WorldManager.Instance.GetRegionDictionary()[3].CoinPopupTurns);
+        Assert.Equal(Mathf.CeilToInt(WorldManager.Instance.OneCoinValue / 4f), region1.CoinPopupTurns);
+        WorldManager.Instance.currentWorldReaction.abilityProfitModifierDic.Clear();
         SaveLoadManager.Instance.Save();
         Harness.Boot(data);
         ScenarioManager.Instance.IsStartNewGame = false;
@@ -131,8 +147,12 @@ public class AbilityTests
         Harness.Frames(15);
         Assert.Contains("TitleText: Second", Harness.Show());
         Harness.Call("Panel_NewsHint_Scenario1.OnClickOk");
+        // The last page flies into the news list before it closes.
         Harness.Frames(2);
+        Assert.Contains("[Panel_NewsHint_Scenario1]", Harness.Show());
+        Harness.Frames(40);
         Assert.DoesNotContain("[Panel_NewsHint_Scenario1]", Harness.Show());
+        Assert.True(NewsList.Instance.GetComponentInChildren<NewsListItem>().icons.transform.Find("COP").gameObject.activeSelf);
         Assert.Equal(TimeManager.EGameState.GAME_ON, State);
         Assert.Contains("Small text", Harness.Show());
         int month = TimeManager.Instance.gameTime;
@@ -177,8 +197,9 @@ public class AbilityTests
     public void LeoPageLearnsLeoAbilitiesInTurn()
     {
         StartScenario1();
-        var leo = (Panel_Leo)UIManager.Instance.ShowPanel(UIPanelType.InGame_Leo);
+        Harness.Tap("LeoButton");
         Harness.Frames(30);
+        var leo = Harness.Active<Panel_Leo>();
         Assert.Equal(TimeManager.EGameState.GAME_PAUSE, State);
         Assert.Equal(new[] { 7101, 7102 }, leo.behaviourAbilityButtons.Keys);
         var abilities = AbilityManager.Instance;
@@ -191,6 +212,16 @@ public class AbilityTests
         Assert.Equal(0.2f, abilities.LearntRumorLeoAbilities[1].leoReduce);
         Assert.Contains(7102, abilities.UnlockedAbilities);
         Assert.False(leo.ActiveButton.gameObject.activeSelf);
+        // "Slow Leo down" learnt in his region delays his next move by half the travel interval.
+        CharacterManager.Instance.ShowLeo(101);
+        var city = WorldManager.Instance.GetSourceNode(101);
+        city.LeoDecreasePollutionNumber = city.LeoCanDecreasePollutionPoints;
+        CharacterManager.Instance.LeoTravelTime = TimeManager.Instance.gameTime - (int)CharacterManager.Instance.LeoTravelInterval;
+        var ai = Assets.Script.AI.AIManager.Instance.GetLeoAI();
+        Assert.Equal(behaviac.EBTStatus.BT_SUCCESS, ai.IsLeoNeedTravel());
+        leo.behaviourAbilityButtons[7102].OnPointerClick(null);
+        Harness.Call("Panel_Leo.OnClickActiveButton");
+        Assert.Equal(behaviac.EBTStatus.BT_FAILURE, ai.IsLeoNeedTravel());
         Harness.Call("Panel_Leo.OnClickClose");
         Harness.Frames(60);
         Assert.False(leo.gameObject.activeSelf);
@@ -218,6 +249,10 @@ public class AbilityTests
         var map = Harness.Active<Panel_AbilityMap>();
         Assert.True(map.ThirdSelected.gameObject.activeSelf);
         Assert.Equal(TimeManager.EGameState.GAME_PAUSE, State);
+        Assert.Equal(new List<int> { 3101, 3102, 3201 }, WorldManager.Instance.currentWorldReaction.requireAbilities);
+        Harness.Frames(30);
+        Harness.Tap("AbilityIcon_3101");
+        Assert.Contains("requirementHintText: Required by the region", Harness.Show());
     }
 
     [Fact]
@@ -236,6 +271,6 @@ public class AbilityTests
             if (UIManager.Instance.GetPanel(UIPanelType.InGame_NewsHint)?.gameObject.activeSelf == true) Harness.Call("Panel_NewsHint_Scenario1.OnClickOk");
         }
         Assert.Equal(WorldReactionData.ResultType.SUCCESS, shelter.result);
-        Assert.All(region6.NewShelterCityList, id => Assert.True(WorldManager.Instance.GetSourceNode(id).ShelterCountDown > 0));
+        Assert.Equal(shelter.shelterNumber, region6.NewShelterCityList.Count(id => WorldManager.Instance.GetSourceNode(id).ShelterCountDown > 0));
     }
 }

@@ -182,6 +182,7 @@ public class DisasterTests
     {
         NewGame();
         var region = World[1];
+        region.NewShelterCityList.Add(101);
         region.BuildShelterInCities();
         var sheltered = World.GetSourceNode(region.NewShelterCityList[0]);
         Assert.Equal(World.GlobalTable.ShelterBuildTime, sheltered.ShelterCountDown);

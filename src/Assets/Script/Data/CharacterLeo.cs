@@ -46,6 +46,16 @@ namespace Assets.Script.Data
             }
         }
 
+        /// <summary>The slowdownLeo of the rumors learnt in the region Leo stays in: his next move waits that much longer (0.5: half the travel interval more).</summary>
+        public float Slowdown
+        {
+            get
+            {
+                LearntAbility rumor;
+                return AbilityManager.Instance.LearntRumorSlowdownLeo.TryGetValue(GetStayRegionId(), out rumor) ? rumor.slowdownLeo : 0f;
+            }
+        }
+
         public override void Reset()
         {
             currentState = LeoState.NOT_WORK;

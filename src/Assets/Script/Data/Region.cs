@@ -87,7 +87,18 @@ namespace Assets.Script.Data
             {
                 if (a == null) continue;
                 pollution += a.pollutionIncrease + a.pollutionPopulationModifier * WorldManager.Instance.PopulationGrowthTimes;
-                profit += a.profitOneTurn;
+            }
+            // Profit and awareness of each ability learnt here (exports: in their importing region), with the reactions' profit modifiers.
+            var reactions = WorldManager.Instance.currentWorldReaction;
+            foreach (int id in abilities.LearntAbilities)
+            {
+                LearntAbility a = abilities.AbilityDictionary[id];
+                if (a.skillType == SkillType.PRODUCT ? a.belongRegionId != regionId : a.skillType != SkillType.IMPORT_EXPORT || a.ImportRegionId != regionId) continue;
+                short modifier;
+                float percent;
+                reactions.abilityProfitModifierDic.TryGetValue(id, out modifier);
+                reactions.abilityProfitPercentDic.TryGetValue(id, out percent);
+                profit += a.profitOneTurn * (1 + percent) + modifier;
                 awareness += a.awarenessOneTurn;
             }
             float reduce;
@@ -190,18 +201,11 @@ namespace Assets.Script.Data
             }
         }
 
-        /// <summary>Starts shelters in the living cities with the highest shelter weight.</summary>
+        /// <summary>Starts shelters in the living cities the shelter reaction chose when it started.</summary>
         public void BuildShelterInCities()
         {
-            float number;
-            int count = WorldManager.Instance.currentWorldReaction.globalModifierDic.TryGetValue(WorldReactionModifiedType.BUILD_SHELTER_NUMBER, out number) ? (int)number : 1;
-            NewShelterCityList.Clear();
-            foreach (var city in sourceNodeDictionary.Values.Where(s => !s.GetIsDestroyed() && !s.IsShelterBuilt && s.ShelterCountDown == 0)
-                .OrderByDescending(s => s.GetShelterWeightPoints()).Take(Math.Max(1, count)))
-            {
-                NewShelterCityList.Add(city.m_sourceId);
-                city.StartCountDownForShelter();
-            }
+            foreach (int id in NewShelterCityList)
+                if (id != 0 && !sourceNodeDictionary[id].GetIsDestroyed()) sourceNodeDictionary[id].StartCountDownForShelter();
         }
 
         public void RemoveShelterCity(int sourceId)

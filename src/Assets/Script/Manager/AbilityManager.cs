@@ -289,6 +289,9 @@ namespace Assets.Script.Manager
             // With isCost false, nothing is charged, but the regional generate counter still
             // rises, so later prices in that region still go up.
             _AddAbility(abilityId, isCost);
+            // A media campaign lowers its region's awareness at once, as the map's preview shows.
+            if (AbilityDictionary[abilityId].skillType == SkillType.RUMOR_AWARENESS)
+                WorldManager.Instance.GetRegionDictionary()[AbilityDictionary[abilityId].belongRegionId].UpdateDisasterAwarenessPoints(-Mathf.Abs(AbilityDictionary[abilityId].awarenessTotal));
             // The tracking event and the generate event are sent only after the ability is fully
             // added.
             Dictionary<EDataTrackType, object> dic = new Dictionary<EDataTrackType, object>();

@@ -61,7 +61,7 @@ namespace Assets.Script.Manager
                 return false;
             }
             PanelNewsList.Remove(news);
-            panel.SetLayout(news.title, news.content, news.imgIndex, news.hostExpression, false, news.tutorialType, news.panelStyle, null, false);
+            panel.SetLayout(news.title, news.content, news.imgIndex, news.hostExpression, false, news.tutorialType, news.panelStyle, FlowTarget(news), false);
             return true;
         }
 
@@ -79,7 +79,7 @@ namespace Assets.Script.Manager
             {
                 PanelNewsList.RemoveAt(0);
                 Panel_NewsHint panel = UIManager.Instance.ShowPanel(UIPanelType.InGame_NewsHint) as Panel_NewsHint;
-                panel.SetLayout(news.title, news.content, news.imgIndex, news.hostExpression, false, news.tutorialType, news.panelStyle);
+                panel.SetLayout(news.title, news.content, news.imgIndex, news.hostExpression, false, news.tutorialType, news.panelStyle, FlowTarget(news));
             }
             else if (!IsShowing(UIPanelType.InGame_NewsSmall))
             {
@@ -87,6 +87,13 @@ namespace Assets.Script.Manager
                 Panel_NewsSmall panel = UIManager.Instance.ShowPanel(UIPanelType.InGame_NewsSmall) as Panel_NewsSmall;
                 panel.SetLayout(news.title, news.content, news.imgIndex, news.lastTime, 1, news.panelStyle);
             }
+        }
+
+        /// <summary>What the news is about, where its page flies and the camera goes: its city on the globe, or the news list for world news.</summary>
+        private static Transform FlowTarget(NewsPopup news)
+        {
+            string city = news.objNames == null ? null : news.objNames.Find(n => n.StartsWith("LOC_City_"));
+            return city != null ? WorldManager.Instance.GetSourceNode(int.Parse(city.Substring(9))).transform : NewsList.Instance.transform;
         }
 
         private static bool IsShowing(UIPanelType type)

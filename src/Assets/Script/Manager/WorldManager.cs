@@ -453,6 +453,7 @@ namespace Assets.Script.Manager
                             if (counters.governmentActionTimes == 0) counters.governmentActionTimes = 1;
                             break;
                         case WorldReactionType.REGION_REQUIREMENT:
+                            counters.requireAbilities.AddRange(reaction.modifyAblities);
                             if (counters.regionRequirementTimes == 0) counters.regionRequirementTimes = 1;
                             break;
                         case WorldReactionType.BUILD_SHELTER:

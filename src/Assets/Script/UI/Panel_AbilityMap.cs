@@ -1539,11 +1539,7 @@ namespace Assets.Script.UI
                 MediaWarningText.GetComponent<Text>().text = LocalizationManager.Instance.GetText("LOC_WorldReaction_Invest_Ban");
                 return;
             }
-            if (WorldManager.Instance.currentWorldReaction.requireAbilities.Contains(_selectedIcon.ID))
-            {
-                requirementHintText.SetActive(true);
-            }
-            requirementHintText.SetActive(false);
+            requirementHintText.SetActive(WorldManager.Instance.currentWorldReaction.requireAbilities.Contains(_selectedIcon.ID));
             // The warning shows if any price, carbon or profit modifier targets this ability. The
             // price marker appears only when the current cost exceeds the original; for example,
             // 60 against 50.

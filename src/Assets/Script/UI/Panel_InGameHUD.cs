@@ -74,6 +74,7 @@ namespace Assets.Script.UI
             CCS_panel.AddComponent<Canvas>();
             Child(AbilityHint.transform, "arrow");
             Child(RightContainer.transform, "AbilityButton").AddComponent<Button>().onClick.AddListener(OnClickAbility);
+            Child(RightContainer.transform, "LeoButton").AddComponent<Button>().onClick.AddListener(OnClickLeo);
             foreach (GameObject go in new[] { CCS_arrow, disaster_arrow, AbilityHint, disableButtonImage, startRegionObj, regionInfoObj, phaseChangeObj, precastBarObj, LosingCCSbar, CoinWinBar })
             {
                 go.SetActive(false);
@@ -180,6 +181,12 @@ namespace Assets.Script.UI
         {
             SoundManager.PlaySFX("ui_general_click");
             UIManager.Instance.ShowPanel(UIPanelType.InGame_Ability);
+        }
+
+        public void OnClickLeo()
+        {
+            SoundManager.PlaySFX("ui_general_click");
+            UIManager.Instance.ShowPanel(UIPanelType.InGame_Leo);
         }
 
         public void OnClickInfo()

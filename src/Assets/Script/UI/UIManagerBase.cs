@@ -26,6 +26,8 @@ namespace Assets.Script.UI
         {
             { "RPGetEffectSpeed", 800f }, { "mailTo", "mailto:" }, { "url", "support@example.com" },
         };
+        /// <summary>Static labels of the prefabs: (field name, localization key).</summary>
+        private static readonly Dictionary<string, string> s_labels = new Dictionary<string, string> { { "requirementHintText", "LOC_UI_Ability_Requirement_Hint" } };
 
         protected Dictionary<UIPanelType, UIPanelBase> allSpawnedPanelList = new Dictionary<UIPanelType, UIPanelBase>();
         protected List<UIPanelBase> activedPanelList = new List<UIPanelBase>();
@@ -134,6 +136,10 @@ namespace Assets.Script.UI
                 else if (s_prefabValues.TryGetValue(f.Name, out value) && f.FieldType == value.GetType())
                 {
                     f.SetValue(panel, value);
+                }
+                else if (s_labels.ContainsKey(f.Name) && f.GetValue(panel) is GameObject)
+                {
+                    ((GameObject)f.GetValue(panel)).AddComponent<Text>().text = Assets.Script.Localization.LocalizationManager.Instance.GetText(s_labels[f.Name]);
                 }
                 else if (f.Name.EndsWith("Sample") && f.GetValue(panel) is GameObject)
                 {
