@@ -204,6 +204,7 @@ public class Panel_Leo : UIPanelBase {
             num = Singleton<StaticDataManager>.GetInstance().Get<AbilityUIStatic>(ability.ID).UiPosition;
             AbilityIcon AbilityIconInstance = Instantiate(PrefabIcon);
             AbilityIconInstance.ID = ability.ID;
+            AbilityIconInstance.name = "AbilityIcon_" + ability.ID;
             AbilityIconInstance.ParentLeo = this;
             AbilityIconInstance.transform.position = IconTrans[num].position;
 
