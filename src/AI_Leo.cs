@@ -72,7 +72,7 @@ public class AI_Leo : Agent {
 	private static System.Comparison<Region> rd;
 
 	[MethodMetaInfo("SelectStartRegionForLeo", "SelectStartRegionForLeo")]
-	public void SelectStartRegionForLeo() {
+	public int SelectStartRegionForLeo() {
 		float pollutionPoint = 0;
 		int startSourceId = -1;
 		foreach (Region region in WorldManager.Instance.GetRegionDictionary().Values) {
@@ -98,11 +98,12 @@ public class AI_Leo : Agent {
 		}
 
 		SourceNode startSource = null;
-		if(startSourceId != -1 && !m_isLeoStartRegionSelected) {
+		if(startSourceId != -1 && !m_isLeoStartRegionSelected && CharacterManager.Instance.LeoShouldActive) {
 			startSource = WorldManager.Instance.GetSourceNode(startSourceId);
 			m_startRegionId_Leo = startSource.BelongedRegion.regionId;
 			m_isLeoStartRegionSelected = true;
 		}
+		return startSourceId;
 	}
 
 	[MethodMetaInfo("IsLeoNeedTravel", "IsLeoNeedTravel")]
@@ -192,7 +193,7 @@ public class AI_Leo : Agent {
 		// action.
 		if(WorldManager.Instance.GetSourceNode(NextCityId) != null) {
 
-			CharacterManager.Instance.SelectCharacterGoto(CharacterManager.Instance.Leo, NextCityId);
+			CharacterManager.Instance.SelectLeoGoto(NextCityId);
 
 			status = EBTStatus.BT_SUCCESS;
 		}
@@ -203,13 +204,7 @@ public class AI_Leo : Agent {
 	public EBTStatus IsLeoNeedAbility() {
 		EBTStatus status = EBTStatus.BT_FAILURE;
 
-		// Once per learning interval of the active phases, the first unlocked ability not yet learnt.
-		if(CharacterManager.Instance.LeoShouldActive && TimeManager.Instance.gameTime % (int)CharacterManager.Instance.LeoLearningInterval == 0) {
-			needLearnAbilityId = AbilityManager.Instance.UnlockedAbilities.Find(id => !AbilityManager.Instance.LearntAbilities.Contains(id));
-			if(needLearnAbilityId != 0) {
-				status = EBTStatus.BT_SUCCESS;
-			}
-		}
+
 		return status;
 	}
 

@@ -60,24 +60,24 @@ public class LeoTests
     }
 
     [Fact]
-    public void TheAiPicksAStartRegionOnceThenTravelsAndLearnsAbilities()
+    public void TheAiPicksLeosStartWhenDueThenTravelsWithoutThePlayersAbilities()
     {
         StartGame();
         AI_Leo ai = AIManager.Instance.GetLeoAI();
-        PlayUntil(() => Leo.ActiveState != CharacterState.Hide);
+        PlayUntil(() => Leo.ActiveState != CharacterState.Hide || ai.m_isLeoStartRegionSelected);
         SourceNode first = World.GetSourceNode(Leo.StaySourceId);
         Assert.True(ai.m_isLeoStartRegionSelected);
         Assert.Equal(first.BelongedRegion.regionId, ai.m_startRegionId_Leo);
 
         int appeared = Month;
-        PlayUntil(() => AbilityManager.Instance.LearntAbilities.Count > 0);
-        Assert.Equal(0, Month % (int)CharacterManager.Instance.LeoLearningInterval);
-        Assert.Single(AbilityManager.Instance.LearntAbilities);
-
         PlayUntil(() => Leo.StaySourceId != first.m_sourceId);
         Assert.True(first.LeoDecreasePollutionNumber >= first.LeoCanDecreasePollutionPoints);
         Assert.True(Month - appeared >= CharacterManager.Instance.LeoTravelInterval);
         Assert.Equal(CharacterManager.Instance.LeoMovingLimit - 2, Leo.MovingTimeLeft);
+        Assert.DoesNotContain(CityEventType.LEO, first.CityEventTypeList);
+        Assert.Contains(CityEventType.LEO, World.GetSourceNode(Leo.StaySourceId).CityEventTypeList);
+        Assert.Contains("LeoStartMove", System.IO.File.ReadAllText(DataTrack.DataTrackBase.LogPath));
+        Assert.Empty(AbilityManager.Instance.LearntAbilities);
     }
 
     [Fact]
@@ -119,7 +119,7 @@ public class LeoTests
     public void SaveAndLoadKeepLeoAndItsAi()
     {
         StartGame();
-        PlayUntil(() => Leo.ActiveState == CharacterState.Active && Leo.MovingTimeLeft < CharacterManager.Instance.LeoMovingLimit - 1);
+        PlayUntil(() => Leo.ActiveState == CharacterState.Active && Leo.MovingTimeLeft < CharacterManager.Instance.LeoMovingLimit - 1 && !Leo.IsTraveling);
         var saved = (Leo.StaySourceId, Leo.MovingTimeLeft, Leo.currentState, Leo.transform.position, World.PM_LeoActionMode, World.PM_LeoCurrentActionInterval, Month);
         int region = AIManager.Instance.GetLeoAI().m_startRegionId_Leo;
         Harness.Call("Panel_InGameHUD.OnClickSettings");

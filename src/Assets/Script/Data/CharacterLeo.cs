@@ -81,7 +81,7 @@ namespace Assets.Script.Data
             WorldManager world = WorldManager.Instance;
             if (ActiveState == CharacterState.Hide)
             {
-                int cityId = ReBirthTimeCount <= 0 && CharacterManager.Instance.LeoShouldActive ? _SelectStartCity() : -1;
+                int cityId = ReBirthTimeCount <= 0 && CharacterManager.Instance.LeoShouldActive ? Assets.Script.AI.AIManager.Instance.GetLeoAI().SelectStartRegionForLeo() : -1;
                 if (cityId != -1)
                 {
                     if (world.PM_LeoActionMode == 0)
@@ -116,31 +116,6 @@ namespace Assets.Script.Data
                 _DoAction();
                 world.PM_LeoCurrentActionInterval = ActionInterval;
             }
-        }
-
-        /// <summary>The living city with the highest pollution share times its region's preference, as the AI picks it.</summary>
-        private int _SelectStartCity()
-        {
-            float best = 0f;
-            int cityId = -1;
-            foreach (Region region in WorldManager.Instance.GetRegionDictionary().Values)
-            {
-                float preference;
-                if (!WorldManager.Instance.regionPreference.TryGetValue(region.regionId, out preference))
-                {
-                    preference = 1f;
-                }
-                foreach (SourceNode city in region.sourceNodeDictionary.Values)
-                {
-                    float score = city.GetIsDestroyed() ? 0f : city.GetCityPollutionPercent() * preference;
-                    if (score > best)
-                    {
-                        best = score;
-                        cityId = city.m_sourceId;
-                    }
-                }
-            }
-            return cityId;
         }
 
         private void _DoAction()
