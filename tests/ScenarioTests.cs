@@ -181,6 +181,18 @@ public class ScenarioTests
         Assert.Equal(points - world.GlobalTable.CarbonFollowerPrice, DarkForceManager.Instance.DarkForcePoints);
         Assert.Equal(1, world.BribeTimes);
         Assert.True(world.PM_LeoFollower_List[Leo_Follower_Type.CARBON_FOLLOWER_CORRUPTED].ContainsKey(city));
+
+        // Done, a follower cleans its city's carbon and a bribed one adds it, then both leave; region 1's rumor (7102) halves the pace.
+        AbilityManager.Instance.UnlockedAbilities.Add(7102);
+        AbilityManager.Instance.GenerateAbility(7102, false);
+        var calm = world.GetRegionDictionary().Values.Select(r => r.sourceNodeDictionary.Values.OrderBy(s => s.PollutionPoints).First()).Take(3).ToArray();
+        var kinds = new[] { Leo_Follower_Type.CARBON_FOLLOWER, Leo_Follower_Type.CARBON_FOLLOWER, Leo_Follower_Type.CARBON_FOLLOWER_CORRUPTED };
+        var before = calm.Select(c => c.LeoDecreasePollutionNumber).ToArray();
+        for (int i = 0; i < 3; i++) world.PM_RecruitFollower(calm[i].m_sourceId, kinds[i]);
+        for (int i = 0; i < 5000 && world.PM_LeoFollower_RecordList.Contains(calm[1].m_sourceId); i++) Harness.Frames(10);
+        Assert.Equal(new[] { before[0], before[1] + world.GlobalTable.LeoDecreaseCarbonP1, before[2] - world.GlobalTable.LeoDecreaseCarbonP1 }, calm.Select(c => c.LeoDecreasePollutionNumber));
+        Assert.Equal(world.GlobalTable.CarbonFollowerStrength / 2f, world.PM_LeoFollower_List[Leo_Follower_Type.CARBON_FOLLOWER][calm[0].m_sourceId]);
+        Assert.DoesNotContain(CityEventType.CARBON_FOLLOWER_CORRUPTED, calm[2].CityEventTypeList);
     }
 
     [Fact]

@@ -57,11 +57,42 @@ namespace Assets.Script.Manager
             PM_LeoFollower_RecordList.Remove(cityId);
         }
 
+        /// <summary>
+        /// Each month a follower works a month off, less the slowdownFollower of the region's rumors where they enable its
+        /// (normal) kind. When done it acts once in its city as Leo's mode that recruits it, at Leo's phase values: cleans
+        /// carbon, raises awareness, adds CCS research or (special) builds a lab; a corrupted one does the opposite for the
+        /// player. Then it leaves the city.
+        /// </summary>
         public override void OnUpdatePerPeriod()
         {
             base.OnUpdatePerPeriod();
-            foreach (var list in PM_LeoFollower_List.Values)
-                foreach (int city in list.Keys.ToList()) list[city] = Math.Max(0, list[city] - 1);
+            int phase = UnityEngine.Mathf.Clamp((int)CharacterManager.Instance.LeoCurrentPhase, 1, 3);
+            float carbon = phase == 1 ? GlobalTable.LeoDecreaseCarbonP1 : phase == 2 ? GlobalTable.LeoDecreaseCarbonP2 : GlobalTable.LeoDecreaseCarbonP3;
+            float awareness = phase == 1 ? GlobalTable.LeoIncreaseResearchAwarenessP1 : phase == 2 ? GlobalTable.LeoIncreaseResearchAwarenessP2 : GlobalTable.LeoIncreaseResearchAwarenessP3;
+            foreach (var pair in PM_LeoFollower_List)
+                foreach (int city in pair.Value.Keys.ToList())
+                {
+                    LearntAbility rumor;
+                    AbilityManager.Instance.LearntRumorSlowdownLeo.TryGetValue(GetSourceBelongRegionId(city), out rumor);
+                    float slow = rumor == null ? 0 : new[] { 0, rumor.enableAwarenessFollower, 0, rumor.enableCarbonFollower, 0, rumor.enableCCSFollower, 0, rumor.enableSpecialFollower, 0 }[(int)pair.Key] * rumor.slowdownFollower;
+                    if ((pair.Value[city] -= 1 - slow) > 0) continue;
+                    SourceNode node = GetSourceNode(city);
+                    float sign = (int)pair.Key % 2 == 1 ? 1 : -1;
+                    switch (pair.Key)
+                    {
+                        case Leo_Follower_Type.CARBON_FOLLOWER:
+                        case Leo_Follower_Type.CARBON_FOLLOWER_CORRUPTED: node.LeoDecreasePollutionNumber += sign * carbon; break;
+                        case Leo_Follower_Type.AWARENESS_FOLLOWER:
+                        case Leo_Follower_Type.AWARENESS_FOLLOWER_CORRUPTED: node.BelongedRegion.UpdateDisasterAwarenessPoints(sign * awareness); break;
+                        case Leo_Follower_Type.CCS_FOLLOWER:
+                        case Leo_Follower_Type.CCS_FOLLOWER_CORRUPTED: node.BelongedRegion.RegionBioResearchPoints += sign * awareness; break;
+                        default:
+                            if (sign > 0 && !_leoLabList.Contains(city)) _leoLabList.Add(city);
+                            if (sign < 0) _leoLabList.Remove(city);
+                            break;
+                    }
+                    RemoveCityFollower(city);
+                }
         }
 
         public override Dictionary<string, object> Serialize(SerializationContext context)
