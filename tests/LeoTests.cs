@@ -76,7 +76,12 @@ public class LeoTests
         Assert.Equal(CharacterManager.Instance.LeoMovingLimit - 2, Leo.MovingTimeLeft);
         Assert.DoesNotContain(CityEventType.LEO, first.CityEventTypeList);
         Assert.Contains(CityEventType.LEO, World.GetSourceNode(Leo.StaySourceId).CityEventTypeList);
-        Assert.Contains("LeoStartMove", System.IO.File.ReadAllText(DataTrack.DataTrackBase.LogPath));
+        // Out of moves, Leo stays: no more travel is logged and no other city gets its event.
+        PlayUntil(() => Leo.MovingTimeLeft == 0);
+        int stuck = Month;
+        PlayUntil(() => Month > stuck + 30);
+        Assert.Equal(CharacterManager.Instance.LeoMovingLimit - 1, System.IO.File.ReadAllLines(DataTrack.DataTrackBase.LogPath).Count(l => l.Contains("LeoStartMove")));
+        Assert.Single(World.GetRegionDictionary().Values.SelectMany(r => r.sourceNodeDictionary.Values), c => c.CityEventTypeList.Contains(CityEventType.LEO));
         Assert.Empty(AbilityManager.Instance.LearntAbilities);
     }
 

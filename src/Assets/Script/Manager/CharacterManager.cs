@@ -477,6 +477,8 @@ namespace Assets.Script.Manager {
 		}
 		public void SelectLeoGoto(int cityId)
         {
+            if (Leo.MovingTimeLeft <= 0)
+                return;
             Dictionary<EDataTrackType, System.Object> dta0 = new Dictionary<EDataTrackType, System.Object>();
 
             dta0.Add(EDataTrackType.LeoStartMove, cityId);
@@ -508,8 +510,6 @@ namespace Assets.Script.Manager {
 				}
 			}
 
-            // This and the LEO city event below are added even when SelectCharacterGoto returned
-            // early with no moves left.
             if (WorldManager.Instance.PM_LeoActionMode == LeoActionMode.Lab)
 			{
 				WorldManager.Instance.AddtoCityEvents(CityEventType.LAB, cityId);
