@@ -60,24 +60,29 @@ public class LeoTests
     }
 
     [Fact]
-    public void TheAiPicksAStartRegionOnceThenTravelsAndLearnsAbilities()
+    public void TheAiPicksLeosStartWhenDueThenTravelsWithoutThePlayersAbilities()
     {
         StartGame();
         AI_Leo ai = AIManager.Instance.GetLeoAI();
-        PlayUntil(() => Leo.ActiveState != CharacterState.Hide);
+        PlayUntil(() => Leo.ActiveState != CharacterState.Hide || ai.m_isLeoStartRegionSelected);
         SourceNode first = World.GetSourceNode(Leo.StaySourceId);
         Assert.True(ai.m_isLeoStartRegionSelected);
         Assert.Equal(first.BelongedRegion.regionId, ai.m_startRegionId_Leo);
 
         int appeared = Month;
-        PlayUntil(() => AbilityManager.Instance.LearntAbilities.Count > 0);
-        Assert.Equal(0, Month % (int)CharacterManager.Instance.LeoLearningInterval);
-        Assert.Single(AbilityManager.Instance.LearntAbilities);
-
         PlayUntil(() => Leo.StaySourceId != first.m_sourceId);
         Assert.True(first.LeoDecreasePollutionNumber >= first.LeoCanDecreasePollutionPoints);
         Assert.True(Month - appeared >= CharacterManager.Instance.LeoTravelInterval);
         Assert.Equal(CharacterManager.Instance.LeoMovingLimit - 2, Leo.MovingTimeLeft);
+        Assert.DoesNotContain(CityEventType.LEO, first.CityEventTypeList);
+        Assert.Contains(CityEventType.LEO, World.GetSourceNode(Leo.StaySourceId).CityEventTypeList);
+        // Out of moves, Leo stays: no more travel is logged and no other city gets its event.
+        PlayUntil(() => Leo.MovingTimeLeft == 0);
+        int stuck = Month;
+        PlayUntil(() => Month > stuck + 30);
+        Assert.Equal(CharacterManager.Instance.LeoMovingLimit - 1, System.IO.File.ReadAllLines(DataTrack.DataTrackBase.LogPath).Count(l => l.Contains("LeoStartMove")));
+        Assert.Single(World.GetRegionDictionary().Values.SelectMany(r => r.sourceNodeDictionary.Values), c => c.CityEventTypeList.Contains(CityEventType.LEO));
+        Assert.Empty(AbilityManager.Instance.LearntAbilities);
     }
 
     [Fact]
@@ -119,7 +124,7 @@ public class LeoTests
     public void SaveAndLoadKeepLeoAndItsAi()
     {
         StartGame();
-        PlayUntil(() => Leo.ActiveState == CharacterState.Active && Leo.MovingTimeLeft < CharacterManager.Instance.LeoMovingLimit - 1);
+        PlayUntil(() => Leo.ActiveState == CharacterState.Active && Leo.MovingTimeLeft < CharacterManager.Instance.LeoMovingLimit - 1 && !Leo.IsTraveling);
         var saved = (Leo.StaySourceId, Leo.MovingTimeLeft, Leo.currentState, Leo.transform.position, World.PM_LeoActionMode, World.PM_LeoCurrentActionInterval, Month);
         int region = AIManager.Instance.GetLeoAI().m_startRegionId_Leo;
         Harness.Call("Panel_InGameHUD.OnClickSettings");
