@@ -100,7 +100,8 @@ public class DisasterTests
         Assert.True(hud.precastTemperatureBar.fillAmount > hud.temperatureBar.fillAmount);
 
         TapBlock(1006);
-        Assert.True(DisasterManager.Instance.IsShowIllegalPlaceTip);
+        Harness.Frames(1);
+        Assert.Contains("hintText: Not here: tap one of the highlighted areas.", Harness.Show());
         Assert.Empty(DisasterManager.Instance.activeDisasterList);
         TapBlock(1001);
         var placed = DisasterManager.Instance.activeDisasterList[0];
@@ -189,6 +190,7 @@ public class DisasterTests
         Assert.True(sheltered.IsShelterBuilt);
         Assert.Equal(500, sheltered.GetRealDamage(1000, EDisasterType.FLOOD));
         Assert.Equal(1000, sheltered.GetRealDamage(1000, EDisasterType.WAR));
+        Assert.Equal(1000, region.sourceNodeDictionary.Values.First(c => !c.IsShelterBuilt).GetRealDamage(1000, EDisasterType.FLOOD));
 
         var rioting = World.GetSourceNode(103);
         rioting.ApplyDisasterDamage(rioting.CityHealthPoint - rioting.CityVulnerableHealthPoint + 1, EDisasterType.WAR);
@@ -200,12 +202,15 @@ public class DisasterTests
 
         UntilDisasterButton();
         var city = World.GetSourceNode(104);
+        float token = 0;
+        EventManager.Instance.OnDisasterPointIncreased += (s, e) => { if (e.points == city.CO2EffectBehaviour.OnCollectPollutionPoints) token = e.points; };
         city.ApplyDisasterDamage(city.CityHealthPoint, EDisasterType.WAR);
         Months(1);
         Assert.True(city.GetIsDestroyed());
         Assert.Contains(World.topNewsList, n => n.locType == ELocType.CITY_DESTROYED);
         Assert.Contains(Object.FindObjectsOfType<CurrencyCoin>(), c => c.comboProfit == 5 && c.ParentRegion == World[1]);
-        Assert.True(city.CO2EffectBehaviour.OnCollectPollutionPoints >= World.GlobalTable.Lv1PollutionBubble);
+        Assert.True(token >= World.GlobalTable.Lv1PollutionBubble);
+        Assert.Equal(0f, city.CO2EffectBehaviour.OnCollectPollutionPoints);
     }
 
     [Fact]

@@ -1330,15 +1330,15 @@ namespace Assets.Script.Data
         }
 
         /// <summary>
-        /// Shelter-affected disaster types lose the global and regional shelter percentages. For
-        /// example, 1000 damage with 0.3 and 0.1 leaves 600.
+        /// In a city whose shelter is built, shelter-affected disaster types lose the global and
+        /// regional shelter percentages. For example, 1000 damage with 0.3 and 0.1 leaves 600.
         /// </summary>
         public long GetRealDamage(long damage, EDisasterType type)
         {
             long realDamage = damage;
 
             //if sheltered city
-            if (DisasterManager.Instance.IsShelteredDisasterType(type))
+            if (IsShelterBuilt && DisasterManager.Instance.IsShelteredDisasterType(type))
             {
                 float shelterModifyPercentage = _belongedRegion.GetShelterModify();
                 realDamage = (long)((double)damage * (double)(1.0f - WorldManager.Instance.GlobalTable.ShelterReducePercentage - shelterModifyPercentage));

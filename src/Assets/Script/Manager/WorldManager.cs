@@ -265,11 +265,20 @@ namespace Assets.Script.Manager
                 var harbor = new HarborData();
                 harborDatas[region.regionId] = harbor;
                 harbor.Initialize(region.regionId, harborObj);
-                var line = new GameObject("LinkLine_" + region.regionId).AddComponent<RegionLinkLine>();
-                line.transform.SetParent(region.transform, false);
-                line.regionId = region.regionId;
-                m_linkLines[region.regionId] = line;
                 region.Initialize();
+            }
+
+            // One line per RegionLink row, from its region's link point to the linked (importing) region's, keyed by the latter.
+            foreach (var link in RegionLinkStatic.RegionLinks.Values.SelectMany(l => l).Distinct())
+            {
+                var line = new GameObject("LinkLine_" + link.Id).AddComponent<RegionLinkLine>();
+                line.transform.SetParent(m_planetEarth, false);
+                line.regionId = link.LinkRegionId;
+                var ends = line.gameObject.AddComponent<LineRenderer>();
+                ends.positionCount = 2;
+                ends.SetPosition(0, m_regionDictionary[link.RegionId].linkPointObject.transform.position);
+                ends.SetPosition(1, m_regionDictionary[link.LinkRegionId].linkPointObject.transform.position);
+                m_linkLines[link.LinkRegionId] = line;
             }
 
             for (int i = 1; i <= 3; i++)
@@ -593,7 +602,11 @@ namespace Assets.Script.Manager
 
         public virtual void ManuallyCreateBubble(int cityId, int token)
         {
-            GetSourceNode(cityId).CO2EffectBehaviour.OnUpdateBubbleCloud(token);
+            var bubble = GetSourceNode(cityId).CO2EffectBehaviour;
+            bubble.OnUpdateBubbleCloud(token);
+            // The city's bubble is hidden now, so its value reaches the gauge as a collected bubble's does.
+            DisasterManager.Instance.disasterPointManager.Increase(bubble.OnCollectPollutionPoints);
+            bubble.OnCollectPollutionPoints = 0f;
         }
 
         /// <summary>Scenario5: the held tokens mark as many random highlighted blocks, which strike after TokenCountDown months.</summary>

@@ -8,7 +8,8 @@ namespace Assets.Script.UI
     /// <summary>
     /// Tutorial hint box. It shows the layouts queued in WorldManager.tutorialLayoutOrder (while
     /// maxTutorialLayout allows any), one per click; with none queued it shows the disaster
-    /// placing hint, which closes once no disaster is selected.
+    /// placing hint (the illegal-place tip after a tap outside the highlighted blocks), which closes once no disaster
+    /// is selected.
     /// </summary>
     public class Panel_TutorialHint : UIPanelBase
     {
@@ -54,6 +55,10 @@ namespace Assets.Script.UI
             if (_isPlaceHint && hud != null && !hud.uiDisaterCreator.IsButtonSelected())
             {
                 OnClick();
+            }
+            else if (_isPlaceHint)
+            {
+                hintText.text = LocalizationManager.Instance.GetText(DisasterManager.Instance.IsShowIllegalPlaceTip ? "LOC_Hint_Content_IllegalPlace" : "LOC_Hint_Content_PlaceDisaster");
             }
         }
 
