@@ -73,6 +73,8 @@ public class WorldTests
         ChooseStartRegion();
         TapBlock(2001);
         Assert.Equal(2, world.GetCurrentSelectRegion());
+        AbilityManager.Instance.GenerateAbility(1101);
+        AbilityManager.Instance.GenerateAbility(1201);
 
         GamePhase raised = GamePhase.Phase1;
         EventManager.Instance.OnGamePhaseChange += (s, e) => raised = world.CurrentGamePhase;
@@ -80,6 +82,9 @@ public class WorldTests
         Harness.Frames(700);
         Assert.True(world.WorldTemperature > temperature);
         Assert.Equal(GamePhase.Phase2, raised);
+        var line = Assert.Single(Object.FindObjectsOfType<RegionLinkLine>()).GetComponent<LineRenderer>();
+        Assert.Equal(world[1].linkPointObject.transform.position, line.GetPosition(0));
+        Assert.Equal(world[2].linkPointObject.transform.position, line.GetPosition(1));
     }
 
     [Fact]
@@ -91,17 +96,25 @@ public class WorldTests
         Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
         Harness.Call("Panel_StartNews.OnClickNewsButtonOk");
         Assert.DoesNotContain("[Panel_StartNews]", Harness.Show());
+        Assert.Contains("startRegionHintText: Tap a region of the globe, then confirm it as your start region.", Harness.Show());
+        var hud = (Panel_InGameHUD)UIManager.Instance.GetPanel(UIPanelType.InGame_HUD);
+        Assert.False(hud.playButton.gameObject.activeInHierarchy || hud.pauseButton.gameObject.activeInHierarchy);
         TapBlock(2001);
         Assert.Equal(2, WorldManager.Instance.GetCurrentSelectRegion());
         Assert.Contains("[Panel_StartRegionButton]", Harness.Show());
         Assert.False(WorldManager.Instance.StartRegionChoosed);
         Assert.Equal(TimeManager.EGameState.GAME_PAUSE, TimeManager.Instance.GetGameState());
+        hud.startRegionObj.SetActive(true); // the tutorial's start-region preview
         Harness.Call("Panel_StartRegionButton.OnClickOK");
         Harness.Frames(2);
         Assert.Equal(2, WorldManager.Instance.StartRegion.regionId);
         Assert.True(WorldManager.Instance.StartRegionChoosed);
         Assert.Equal(TimeManager.EGameState.GAME_ON, TimeManager.Instance.GetGameState());
         Assert.DoesNotContain("[Panel_StartRegionButton]", Harness.Show());
+        Assert.DoesNotContain("startRegion", Harness.Show());
+        Assert.True(hud.accelerateButton.gameObject.activeInHierarchy && !hud.startRegionObj.activeSelf);
+        Harness.Tap("dateText");
+        Assert.Contains("[Panel_ShowTime]", Harness.Show());
         var billboard = (Panel_SourceBillboard)UIManager.Instance.GetPanel(UIPanelType.InGame_SourceBillboard);
         Assert.Equal(30, billboard.GetSourceIconDic.Count);
         Assert.Contains("populationText: 25,350,000", Harness.Show());
@@ -140,6 +153,9 @@ public class WorldTests
         int turns = TimeManager.Instance.PassTurns;
         float temperature = WorldManager.Instance.WorldTemperature;
         int start = WorldManager.Instance.StartRegion.regionId;
+        CameraControl.Instance.SetCameraLookAt(WorldManager.Instance.GetBlockDictionary()[4001].transform.position, 30f, false);
+        Vector3 camera = CameraControl.Instance.targetCamera.transform.position;
+        NewsManager.Instance.PanelNewsList.Add(new NewsPopup { title = "Pending", content = "", lastTime = 5 });
         Harness.Call("Panel_InGameHUD.OnClickSettings");
         Harness.Call("Panel_Settings.OnClickSaveAndQuiteGame");
         Harness.Frames(200);
@@ -151,8 +167,10 @@ public class WorldTests
         Assert.Equal(turns, TimeManager.Instance.PassTurns);
         Assert.Equal(temperature, WorldManager.Instance.WorldTemperature, 3);
         Assert.Equal(start, WorldManager.Instance.StartRegion.regionId);
+        Assert.True((CameraControl.Instance.targetCamera.transform.position - camera).magnitude < 0.01f);
         Harness.Frames(1);
         Assert.Contains("regionNameText: Region " + start, Harness.Show());
+        Assert.Contains("TextNewsTitle: Pending", Harness.Show());
         Assert.Equal(TimeManager.EGameState.GAME_ON, TimeManager.Instance.GetGameState());
     }
 }

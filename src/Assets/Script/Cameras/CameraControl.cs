@@ -1,8 +1,11 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 using Assets.Script.Data;
 using Assets.Script.Manager;
+using Assets.Script.SaveLoad;
 using Assets.Script.Skill;
+using Assets.Script.Utilities;
 
 namespace Assets.Script.Cameras
 {
@@ -11,7 +14,7 @@ namespace Assets.Script.Cameras
     /// camera looks at the centre from cameraDistance. A drag turns it, a tap picks the block under the pointer; the
     /// field of view stays between MinSize and MaxSize. Moves to a point are eased over moveTime.
     /// </summary>
-    public class CameraControl : MonoBehaviour
+    public class CameraControl : MonoBehaviour, ISerializableData
     {
         public enum ECameraType { EarthCamera, EarthUICamera }
 
@@ -34,6 +37,7 @@ namespace Assets.Script.Cameras
         float _longitude, _latitude;
         float _fromLongitude, _fromLatitude, _fromSize, _toLongitude, _toLatitude, _toSize, _moveProgress = 1f;
         float _shakeTime;
+        float[] _loaded;
         bool _abilityPageShown, _dragging, _inSeaLevelSequence;
         Vector3 _pressPosition, _lastMousePosition;
 
@@ -80,6 +84,7 @@ namespace Assets.Script.Cameras
             _shakeTime = 0;
             _longitude = _latitude = 0;
             targetCamera.fieldOfView = MaxSize;
+            _loaded = new[] { 0f, 0f, MaxSize };
             _Apply(Vector3.zero);
         }
 
@@ -201,12 +206,25 @@ namespace Assets.Script.Cameras
             IsInCameraOperation = true;
         }
 
-        /// <summary>Back to the start region after a load.</summary>
+        /// <summary>Back to the saved position after a load.</summary>
         public void SetLoadGamePos()
         {
             IsInGame = true;
-            Region region = WorldManager.Instance.StartRegion;
-            if (region != null) _MoveTo(region.linkPointObject.transform.position, MaxSize, false);
+            _longitude = _loaded[0];
+            _latitude = _loaded[1];
+            targetCamera.fieldOfView = _loaded[2];
+            _Apply(Vector3.zero);
+        }
+
+        /// <summary>"0" longitude, "1" latitude, "2" zoom (field of view).</summary>
+        public Dictionary<string, object> Serialize(SerializationContext context)
+        {
+            return new Dictionary<string, object> { { "0", _longitude }, { "1", _latitude }, { "2", targetCamera.fieldOfView } };
+        }
+
+        public void Deserialize(SerializationContext context, CWDictionary<string, object> data)
+        {
+            _loaded = new[] { System.Convert.ToSingle(data["0"]), System.Convert.ToSingle(data["1"]), System.Convert.ToSingle(data["2"]) };
         }
 
         public void ShakeScreen(bool isStrong)

@@ -1,5 +1,8 @@
+using System;
 using System.Collections.Generic;
+using Assets.Script.SaveLoad;
 using Assets.Script.UI;
+using Assets.Script.Utilities;
 using UnityEngine;
 
 namespace Assets.Script.Manager
@@ -9,7 +12,7 @@ namespace Assets.Script.Manager
     /// time: must-show items in the news hint panel (paged with Next), the others in the small
     /// news banner.
     /// </summary>
-    public class NewsManager : MonoBehaviour
+    public class NewsManager : MonoBehaviour, ISerializableData
     {
         private static NewsManager _instance;
         public static NewsManager Instance
@@ -86,6 +89,24 @@ namespace Assets.Script.Manager
                 PanelNewsList.RemoveAt(0);
                 Panel_NewsSmall panel = UIManager.Instance.ShowPanel(UIPanelType.InGame_NewsSmall) as Panel_NewsSmall;
                 panel.SetLayout(news.title, news.content, news.imgIndex, news.lastTime, 1, news.panelStyle);
+            }
+        }
+
+        /// <summary>"0" the pending news, each as priority, tutorial type, title, content, last time, picture, host expression, style.</summary>
+        public Dictionary<string, object> Serialize(SerializationContext context)
+        {
+            return new Dictionary<string, object> { { "0", PanelNewsList.ConvertAll(n => (object)new List<object> {
+                n.priorityType.ToString(), n.tutorialType.ToString(), n.title, n.content, n.lastTime, n.imgIndex, n.hostExpression, n.panelStyle }) } };
+        }
+
+        public void Deserialize(SerializationContext context, CWDictionary<string, object> data)
+        {
+            PanelNewsList.Clear();
+            foreach (List<object> n in (List<object>)data["0"])
+            {
+                PanelNewsList.Add(new NewsPopup { priorityType = (SequencePriorityType)Enum.Parse(typeof(SequencePriorityType), (string)n[0]),
+                    tutorialType = (TutorialType)Enum.Parse(typeof(TutorialType), (string)n[1]), title = (string)n[2], content = (string)n[3],
+                    lastTime = Convert.ToInt32(n[4]), imgIndex = Convert.ToInt32(n[5]), hostExpression = Convert.ToInt32(n[6]), panelStyle = Convert.ToInt32(n[7]), objNames = new List<string>() });
             }
         }
 

@@ -59,7 +59,7 @@ namespace Assets.Script.UI
 
         public bool ShowStartRegionHint
         {
-            set { startRegionHintText.gameObject.SetActive(value); }
+            set { startRegionHintText.text = LocalizationManager.Instance.GetText(UIManager.Instance.Loc_Start_Hint_2); startRegionHintText.gameObject.SetActive(value); }
         }
 
         void Awake()
@@ -82,6 +82,7 @@ namespace Assets.Script.UI
             playButton.onClick.AddListener(OnClickPlay);
             pauseButton.onClick.AddListener(OnClickPause);
             accelerateButton.onClick.AddListener(OnClickAccelerate);
+            dateText.gameObject.AddComponent<Button>().onClick.AddListener(OnClickDate);
         }
 
         private static GameObject Child(Transform parent, string name)
@@ -160,6 +161,12 @@ namespace Assets.Script.UI
             SoundManager.PlaySFX("ui_general_click");
             TimeManager.Instance.TimeAccelerate();
             SetTimeButtons(accelerateButton);
+        }
+
+        /// <summary>The date, tapped: shown in full for a few seconds.</summary>
+        public void OnClickDate()
+        {
+            UIManager.Instance.ShowPanel(UIPanelType.InGame_ShowTime);
         }
 
         /// <summary>Shows the clock as paused (the state TimeManager.Reset leaves).</summary>
@@ -351,7 +358,8 @@ namespace Assets.Script.UI
         {
             RightContainer.SetActive(show);
             TopContainer.SetActive(show);
-            if (show) ShowStartRegionHint = false;
+            foreach (Button b in new[] { playButton, pauseButton, accelerateButton }) b.gameObject.SetActive(show);
+            if (show) { ShowStartRegionHint = false; startRegionObj.SetActive(false); }
         }
     }
 }
