@@ -112,7 +112,7 @@ public class WorldTests
         Assert.Equal(TimeManager.EGameState.GAME_ON, TimeManager.Instance.GetGameState());
         Assert.DoesNotContain("[Panel_StartRegionButton]", Harness.Show());
         Assert.DoesNotContain("startRegion", Harness.Show());
-        Assert.True(hud.accelerateButton.gameObject.activeInHierarchy && !hud.startRegionObj.activeSelf);
+        Assert.True(hud.accelerateButton.gameObject.activeInHierarchy && !hud.startRegionText.gameObject.activeInHierarchy);
         Harness.Tap("dateText");
         Assert.Contains("[Panel_ShowTime]", Harness.Show());
         var billboard = (Panel_SourceBillboard)UIManager.Instance.GetPanel(UIPanelType.InGame_SourceBillboard);

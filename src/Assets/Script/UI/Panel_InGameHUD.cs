@@ -79,6 +79,7 @@ namespace Assets.Script.UI
                 go.SetActive(false);
             }
             startRegionHintText.gameObject.SetActive(false);
+            startRegionText.transform.SetParent(startRegionObj.transform, false);
             playButton.onClick.AddListener(OnClickPlay);
             pauseButton.onClick.AddListener(OnClickPause);
             accelerateButton.onClick.AddListener(OnClickAccelerate);
