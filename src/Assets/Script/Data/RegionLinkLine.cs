@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace Assets.Script.Data
 {
-    /// <summary>The trade line from a region to its harbor; on while the region has a learnt import/export ability.</summary>
+    /// <summary>The trade line of a RegionLink row, between its two regions' link points; on while the linked region (regionId) has a learnt import/export ability.</summary>
     public class RegionLinkLine : MonoBehaviour
     {
         public int regionId;
