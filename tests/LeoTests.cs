@@ -136,7 +136,8 @@ public class LeoTests
         Assert.Equal(saved, (Leo.StaySourceId, Leo.MovingTimeLeft, Leo.currentState, Leo.transform.position, World.PM_LeoActionMode, World.PM_LeoCurrentActionInterval, Month));
         Assert.True(AIManager.Instance && AIManager.Instance.GetLeoAI() && AIManager.Instance.GetLeoAI().m_isLeoStartRegionSelected);
         Assert.Equal(region, AIManager.Instance.GetLeoAI().m_startRegionId_Leo);
-        Assert.True(Harness.Active<LeoIcon>().iconContainer.activeSelf);
+        // On the globe, or as the edge hint where the restored camera faces away from him.
+        Assert.True(Harness.Active<LeoIcon>().iconContainer.activeSelf || Harness.Active<LeoIcon>().hintContainer.activeSelf);
         PlayUntil(() => Month > saved.Item7);
         Harness.Frames(2);
         Assert.Equal(region, AIManager.Instance.GetLeoAI().m_startRegionId_Leo);
