@@ -104,6 +104,7 @@ public class LeoTests
         Assert.Equal("Leo cleans carbon in " + World.PM_LeoCurrentActionInterval + " months", icon.panelText.text);
         Assert.Equal(Leo.Influence, icon.panelBarProgress.fillAmount);
 
+        Harness.Tap("pauseButton"); // no month turns: a story flow (Leo's rumor) would turn the camera to Leo
         CameraControl.Instance.SetCameraLookEarthPosition(-Leo.transform.position, CameraControl.Instance.targetCamera.fieldOfView);
         Harness.Frames(120);
         Assert.True(icon.hintContainer.activeSelf);
@@ -120,6 +121,7 @@ public class LeoTests
     {
         StartGame();
         PlayUntil(() => Leo.ActiveState == CharacterState.Active && Leo.MovingTimeLeft < CharacterManager.Instance.LeoMovingLimit - 1);
+        Harness.Frames(10); // Leo lands in its city
         var saved = (Leo.StaySourceId, Leo.MovingTimeLeft, Leo.currentState, Leo.transform.position, World.PM_LeoActionMode, World.PM_LeoCurrentActionInterval, Month);
         int region = AIManager.Instance.GetLeoAI().m_startRegionId_Leo;
         Harness.Call("Panel_InGameHUD.OnClickSettings");

@@ -61,7 +61,7 @@ namespace Assets.Script.Manager
                 return false;
             }
             PanelNewsList.Remove(news);
-            panel.SetLayout(news.title, news.content, news.imgIndex, news.hostExpression, false, news.tutorialType, news.panelStyle, null, false);
+            panel.SetLayout(news.title, news.content, news.imgIndex, news.hostExpression, false, news.tutorialType, news.panelStyle, news.flowTransform, false);
             return true;
         }
 
@@ -79,7 +79,7 @@ namespace Assets.Script.Manager
             {
                 PanelNewsList.RemoveAt(0);
                 Panel_NewsHint panel = UIManager.Instance.ShowPanel(UIPanelType.InGame_NewsHint) as Panel_NewsHint;
-                panel.SetLayout(news.title, news.content, news.imgIndex, news.hostExpression, false, news.tutorialType, news.panelStyle);
+                panel.SetLayout(news.title, news.content, news.imgIndex, news.hostExpression, false, news.tutorialType, news.panelStyle, news.flowTransform);
             }
             else if (!IsShowing(UIPanelType.InGame_NewsSmall))
             {

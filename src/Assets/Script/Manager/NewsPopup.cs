@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace Assets.Script.Manager
 {
@@ -17,5 +18,7 @@ namespace Assets.Script.Manager
         public int imgIndex;
         public int hostExpression;
         public int panelStyle;
+        /// <summary>What the news' flow looks at (a story news' city), or null.</summary>
+        public Transform flowTransform;
     }
 }

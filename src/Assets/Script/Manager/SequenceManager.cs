@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using Assets.Script.Data;
+using Assets.Script.Localization;
+using Assets.Script.Manager.General;
 using Assets.Script.SaveLoad;
 using Assets.Script.Utilities;
 using UnityEngine;
@@ -8,7 +11,9 @@ namespace Assets.Script.Manager
 {
     /// <summary>
     /// Story sequencer: holds the story flags and, as the game phase rises, queues the scripted
-    /// news that show the disaster button (phase 2) and melt the ice (phases 3 and 4). Saved with the game.
+    /// news that show the disaster button (phase 2) and melt the ice (phases 3 and 4), and the story news of what first
+    /// appears (Leo, its rumor and lab, the first reactions, the first automatic disaster, Scenario4's first follower).
+    /// Saved with the game.
     /// </summary>
     public class SequenceManager : MonoBehaviour, ISerializableData
     {
@@ -29,6 +34,19 @@ namespace Assets.Script.Manager
         public bool IsDisasterButtonShow { get; set; }
 
         private readonly List<TutorialType> _queued = new List<TutorialType>();
+
+        /// <summary>The title and content keys of the queued types whose flow shows the news text.</summary>
+        private static readonly Dictionary<TutorialType, string[]> _texts = new Dictionary<TutorialType, string[]>
+        {
+            { TutorialType.CCS_FIRST_APPEAR, new[] { "LOC_Sequence_Title_CCS", "LOC_Sequence_Content_CCS" } },
+            { TutorialType.SHOW_DISASTER_BUTTON, new[] { "LOC_Sequence_Title_DisasterButton", "LOC_Sequence_Content_DisasterButton" } },
+            { TutorialType.ICEMELT_GREENLAND, new[] { "LOC_News_Title_Disaster_017", "LOC_News_Content_Disaster_017" } },
+            { TutorialType.ICELMELT_SOUTHPOLE, new[] { "LOC_News_Title_Disaster_018", "LOC_News_Content_Disaster_018" } },
+            { TutorialType.LEO_APPEAR, new[] { "LOC_Sequence_Title_LeoAppear", "LOC_Sequence_Content_LeoAppear" } },
+            { TutorialType.COP_APPEAR, new[] { "LOC_Sequence_Title_COP", "LOC_Sequence_Content_COP" } },
+            { TutorialType.GOVERNMENT_ACTION_APPEAR, new[] { "LOC_Sequence_Title_GovernmentAction", "LOC_Sequence_Content_GovernmentAction" } },
+            { TutorialType.REGION_REQUIREMENT_APPEAR, new[] { "LOC_Sequence_Title_Requirement", "LOC_Sequence_Content_Requirement" } },
+        };
 
         void Awake()
         {
@@ -68,6 +86,47 @@ namespace Assets.Script.Manager
             {
                 Queue(TutorialType.ICELMELT_SOUTHPOLE);
             }
+            if (ScenarioManager.Instance.CurrentScenarioType == EScenarioType.SCENARIO1)
+            {
+                CharacterLeo leo = CharacterManager.Instance.Leo;
+                AbilityManager abilities = AbilityManager.Instance;
+                // The rumor comes a month after Leo's news at the earliest, once an unlocked rumor ability is in Leo's region.
+                if (IsQueued(TutorialType.LEO_APPEAR) && leo.ActiveState != CharacterState.Hide && abilities.UnlockedAbilities.Exists(id =>
+                    abilities.AbilityDictionary[id].skillType == SkillType.RUMOR_LEO && abilities.AbilityDictionary[id].belongRegionId == leo.GetStayRegionId()))
+                {
+                    Queue(TutorialType.LEO_RUMOR);
+                }
+                if (leo.ActiveState != CharacterState.Hide)
+                {
+                    Queue(TutorialType.LEO_APPEAR);
+                }
+                if (WorldManager.Instance.PM_GetLeoLabList().Count > 0)
+                {
+                    Queue(TutorialType.LEO_BUILD_LAB);
+                }
+                QueueOnReaction(WorldReactionType.COP_VOTE, TutorialType.COP_APPEAR);
+                QueueOnReaction(WorldReactionType.GOVERNMENT_ACTION, TutorialType.GOVERNMENT_ACTION_APPEAR);
+                QueueOnReaction(WorldReactionType.REGION_REQUIREMENT, TutorialType.REGION_REQUIREMENT_APPEAR);
+                if (DisasterManager.Instance.createdDisaterCount > DisasterManager.Instance.userCreatedDisaterCount)
+                {
+                    Queue(TutorialType.AUTO_DISASTER);
+                }
+            }
+            WorldManager_Scenario4 world4 = WorldManager.Instance as WorldManager_Scenario4;
+            if (world4 != null && world4.PM_LeoFollower_RecordList.Count > 0)
+            {
+                Queue(TutorialType.LEO_FOLLOWER_CREATE);
+            }
+        }
+
+        /// <summary>Queues a reaction's story news when the first reaction of its type runs; its flow looks at the reaction's city.</summary>
+        private void QueueOnReaction(WorldReactionType reactionType, TutorialType type)
+        {
+            WorldReactionData reaction = WorldManager.Instance.activeReactionList.Find(r => r.type == reactionType);
+            if (reaction != null)
+            {
+                Queue(type, WorldManager.Instance.GetSourceNode(reaction.holdCityId).transform);
+            }
         }
 
         public bool IsQueued(TutorialType type)
@@ -75,8 +134,9 @@ namespace Assets.Script.Manager
             return _queued.Contains(type);
         }
 
-        /// <summary>Adds the scripted news of a tutorial type once (the tutorial's steps come from Panel_TutorialObject).</summary>
-        public void Queue(TutorialType type)
+        /// <summary>Adds the scripted news of a tutorial type once (the tutorial's steps come from Panel_TutorialObject);
+        /// flowTransform is what its flow looks at.</summary>
+        public void Queue(TutorialType type, Transform flowTransform = null)
         {
             if (_queued.Contains(type))
             {
@@ -86,10 +146,13 @@ namespace Assets.Script.Manager
             NewsPopup news = new NewsPopup();
             news.priorityType = SequencePriorityType.MUST_SHOW;
             news.tutorialType = type;
-            news.title = string.Empty;
-            news.content = string.Empty;
+            string[] keys;
+            _texts.TryGetValue(type, out keys);
+            news.title = keys != null ? LocalizationManager.Instance.GetText(keys[0]) : string.Empty;
+            news.content = keys != null ? LocalizationManager.Instance.GetText(keys[1]) : string.Empty;
             news.lastTime = 10;
             news.objNames = new List<string>();
+            news.flowTransform = flowTransform;
             NewsManager.Instance.PanelNewsList.Add(news);
         }
 

@@ -77,6 +77,8 @@ namespace Assets.Script.Manager
         public int GetMonth { get; set; }
         public float blockSpacing { get { return GameConstConfig.earthRadius * blockAngle * Mathf.Deg2Rad; } }
         public List<TopNews> topNewsList = new List<TopNews>();
+        /// <summary>The HUD news list's rows, newest first: kind (its icon) and caption; saved, so a loaded HUD shows them again.</summary>
+        public List<string[]> newsListRows = new List<string[]>();
         public GlobalTableStatic GlobalTable { get { return StaticDataManager.Instance.Get<GlobalTableStatic>(GlobalTableReadLine); } }
         public Region this[int regionId] { get { return m_regionDictionary[regionId]; } }
 
@@ -106,6 +108,16 @@ namespace Assets.Script.Manager
             public ELocType locType;
             public ENewsArea newsArea;
             public DateTime time;
+
+            /// <summary>The line as shown: its type's text with its placeholders, the region's name in front or behind.</summary>
+            public string GetText()
+            {
+                var loc = Assets.Script.Localization.LocalizationManager.Instance;
+                string text = string.Format(loc.GetText("LOC_TopNews_" + locType), (locParams ?? new List<string>()).Select(p => (object)loc.GetText(p)).ToArray());
+                if (namePosition != ENamePosition.FRONT && namePosition != ENamePosition.BEHIND) return text;
+                string name = loc.GetText("LOC_UI_Ability_Tab_" + regionId);
+                return namePosition == ENamePosition.FRONT ? name + ": " + text : text + " (" + name + ")";
+            }
         }
 
         #region Leo proxies
@@ -179,6 +191,7 @@ namespace Assets.Script.Manager
             _awarenessPreventTurns.Clear();
             _leoLabList.Clear();
             topNewsList.Clear();
+            newsListRows.Clear();
             _ShowHideFogMask(false);
             CheckAtmosphereHalo();
         }
@@ -623,8 +636,10 @@ namespace Assets.Script.Manager
 
         public void AddToTopNewsList(int regionId, List<string> locParams, ENewsType newsType, ENamePosition namePosition, ELocType locType, ENewsArea newsArea, DateTime time)
         {
-            topNewsList.Add(new TopNews { regionId = regionId, locParams = locParams, newsType = newsType, namePosition = namePosition, locType = locType, newsArea = newsArea, time = time });
+            var news = new TopNews { regionId = regionId, locParams = locParams, newsType = newsType, namePosition = namePosition, locType = locType, newsArea = newsArea, time = time };
+            topNewsList.Add(news);
             if (topNewsList.Count > 20) topNewsList.RemoveAt(0);
+            NewsList.Instance.AddRow(newsType.ToString(), news.GetText());
         }
 
         /// <summary>Plays a spawned effect's animations at the game speed.</summary>
@@ -673,6 +688,9 @@ namespace Assets.Script.Manager
             data["14"] = _awarenessPreventTurns.ToDictionary(kv => kv.Key.ToString(), kv => (object)new List<object> { kv.Value[0], kv.Value[1] });
             data["15"] = hasOpenedAbility;
             data["16"] = _upLimitTemperature;
+            data["17"] = topNewsList.Select(n => (object)new List<object> { n.regionId, new List<object>((n.locParams ?? new List<string>()).Cast<object>()),
+                (int)n.newsType, (int)n.namePosition, (int)n.locType, (int)n.newsArea, n.time.ToString("o") }).ToList();
+            data["18"] = newsListRows.Select(r => (object)new List<object>(r.Cast<object>())).ToList();
             return data;
         }
 
@@ -707,6 +725,13 @@ namespace Assets.Script.Manager
             hasOpenedAbility = Convert.ToBoolean(data["15"]);
             _UpdateTemperature();
             _upLimitTemperature = Convert.ToSingle(data["16"]);
+            topNewsList = ((data["17"] as List<object>) ?? new List<object>()).Cast<List<object>>().Select(n => new TopNews
+            {
+                regionId = Convert.ToInt32(n[0]), locParams = ((List<object>)n[1]).Select(Convert.ToString).ToList(), newsType = (ENewsType)Convert.ToInt32(n[2]),
+                namePosition = (ENamePosition)Convert.ToInt32(n[3]), locType = (ELocType)Convert.ToInt32(n[4]), newsArea = (ENewsArea)Convert.ToInt32(n[5]),
+                time = DateTime.Parse(Convert.ToString(n[6]), null, System.Globalization.DateTimeStyles.RoundtripKind),
+            }).ToList();
+            newsListRows = ((data["18"] as List<object>) ?? new List<object>()).Cast<List<object>>().Select(r => r.Select(Convert.ToString).ToArray()).ToList();
             BioCCSResearchPoints = Mathf.Min(MaxBioCCSResearchPoints, GlobalTable.InitialBioccs + m_regionDictionary.Values.Sum(r => r.RegionBioResearchPoints));
             foreach (var city in m_sourceNodeDictionary.Values) city.pollutionBehaviour.SetPollutionFromDeserialze();
             _currentSelectRegion = -1;

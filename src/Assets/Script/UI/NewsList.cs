@@ -1,9 +1,10 @@
 using System.Collections.Generic;
+using Assets.Script.Manager;
 using UnityEngine;
 
 namespace Assets.Script.UI
 {
-    /// <summary>The HUD news list: the latest news rows, newest first.</summary>
+    /// <summary>The HUD news list: the latest news rows, newest first (WorldManager.newsListRows keeps them with the game).</summary>
     public class NewsList : MonoBehaviour
     {
         public static NewsList Instance;
@@ -15,11 +16,28 @@ namespace Assets.Script.UI
         void Awake()
         {
             Instance = this;
+            List<string[]> rows = WorldManager.Instance.newsListRows;
+            for (int i = rows.Count - 1; i >= 0; i--)
+            {
+                AddItem().Setup(rows[i][0], rows[i][1]);
+            }
         }
 
         public void AddNewsListItem(NewsListType type, int id)
         {
-            AddItem().Setup(type.ToString(), NewsListItem.CaptionFor(type, id));
+            AddRow(type.ToString(), NewsListItem.CaptionFor(type, id));
+        }
+
+        /// <summary>A row with the icon of kind (a NewsListType, or an ENewsType for a top news line) and its caption.</summary>
+        public void AddRow(string kind, string caption)
+        {
+            List<string[]> rows = WorldManager.Instance.newsListRows;
+            rows.Insert(0, new[] { kind, caption });
+            if (rows.Count > maxItems)
+            {
+                rows.RemoveAt(maxItems);
+            }
+            AddItem().Setup(kind, caption);
         }
 
         /// <summary>A new row for a news popup flying into the list (its "COP" icon is the target).</summary>

@@ -1,10 +1,12 @@
+using System;
+using System.Linq;
 using Assets.Script.Localization;
 using UnityEngine;
 using UnityEngine.UI;
 
 namespace Assets.Script.UI
 {
-    /// <summary>One row of the HUD news list: an icon per news kind (and "COP") and a caption.</summary>
+    /// <summary>One row of the HUD news list: an icon per news kind (and "COP", and one per top news type) and a caption.</summary>
     public class NewsListItem : MonoBehaviour
     {
         public GameObject icons;
@@ -12,7 +14,7 @@ namespace Assets.Script.UI
 
         void Awake()
         {
-            foreach (string n in new[] { "COP", NewsListType.LEO.ToString(), NewsListType.BUILD_SHELTER.ToString() })
+            foreach (string n in new[] { "COP", NewsListType.LEO.ToString(), NewsListType.BUILD_SHELTER.ToString() }.Concat(Enum.GetNames(typeof(ENewsType))))
             {
                 GameObject icon = new GameObject(n);
                 icon.transform.SetParent(icons.transform, false);

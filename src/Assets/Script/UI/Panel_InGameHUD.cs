@@ -112,6 +112,10 @@ namespace Assets.Script.UI
             }
             uiDisaterCreator.gameObject.SetActive(SequenceManager.Instance.IsDisasterButtonShow);
             _lastGameTime = -1;
+            if (WorldManager.Instance.CurrentGamePhase > GamePhase.Phase1)
+            {
+                SetPhaseText();
+            }
             ResetTimeButtonVisualState();
             DisplayRegionInform(WorldManager.Instance.GetCurrentSelectRegion());
         }
@@ -295,8 +299,13 @@ namespace Assets.Script.UI
 
         public void PlayChangePhaseAnimation()
         {
-            phaseText.text = string.Format(LocalizationManager.Instance.GetText("LOC_UI_Hint_StartPhase"), (int)WorldManager.Instance.CurrentGamePhase);
+            SetPhaseText();
             StartCoroutine(ShowFor(phaseChangeObj, 2f, null));
+        }
+
+        private void SetPhaseText()
+        {
+            phaseText.text = string.Format(LocalizationManager.Instance.GetText("LOC_UI_Hint_StartPhase"), (int)WorldManager.Instance.CurrentGamePhase);
         }
 
         /// <summary>kind 1 = entering phase 3, 2 = phase 4; onOver runs when the coin has flown.</summary>

@@ -52,7 +52,7 @@ namespace Assets.Script.UI
             switch (tutorialType)
             {
                 // Hint-panel types hide both of this panel's sub-panels. They then open one
-                // tutorial hint entry and show this panel again.
+                // tutorial hint entry and close this panel.
                 case TutorialType.AUTO_DISASTER:
                     HintPanel.SetActive(false);
                     NewsPanel.SetActive(false);
@@ -61,7 +61,7 @@ namespace Assets.Script.UI
                     WorldManager.Instance.tutorialLayoutOrder.Add(8);
                     Panel_TutorialHint ath = UIManager.Instance.ShowPanel(UIPanelType.InGame_TutorialHint, true, true) as Panel_TutorialHint;
                     WorldManager.Instance.maxTutorialLayout--;
-                    UIManager.Instance.ShowPanel(GetPanelType());
+                    UIManager.Instance.ShowPanel(GetPanelType(), false, false);
                     break;
 
                 // The hint entry and the camera move happen only after the player clicks, inside
@@ -81,7 +81,7 @@ namespace Assets.Script.UI
                     WorldManager.Instance.tutorialLayoutOrder.Add(12);
                     Panel_TutorialHint lrh = UIManager.Instance.ShowPanel(UIPanelType.InGame_TutorialHint, true, true) as Panel_TutorialHint;
                     WorldManager.Instance.maxTutorialLayout--;
-                    UIManager.Instance.ShowPanel(GetPanelType());
+                    UIManager.Instance.ShowPanel(GetPanelType(), false, false);
                     SourceNode LeoStayCity = WorldManager.Instance.GetSourceNode(CharacterManager.Instance.Leo.StaySourceId);
                     // The camera target is 13 world units above the city. For example, a city at
                     // (10, 0, 5) gives (10, 13, 5).
@@ -96,7 +96,7 @@ namespace Assets.Script.UI
                     WorldManager.Instance.tutorialLayoutOrder.Add(13);
                     Panel_TutorialHint lbh = UIManager.Instance.ShowPanel(UIPanelType.InGame_TutorialHint, true, true) as Panel_TutorialHint;
                     WorldManager.Instance.maxTutorialLayout--;
-                    UIManager.Instance.ShowPanel(GetPanelType());
+                    UIManager.Instance.ShowPanel(GetPanelType(), false, false);
                     // The lab list needs at least one entry. Indexing an empty list throws.
                     SourceNode LeoLabCity = WorldManager.Instance.GetSourceNode(WorldManager.Instance.PM_GetLeoLabList()[0]);
                     CameraControl.Instance.SetCameraLookAt(LeoLabCity.transform.position + 13f * Vector3.up, CameraControl.Instance.MinSize);
@@ -188,7 +188,7 @@ namespace Assets.Script.UI
             WorldManager.Instance.tutorialLayoutOrder.Add(11);
             Panel_TutorialHint leoHint = UIManager.Instance.ShowPanel(UIPanelType.InGame_TutorialHint, true, true) as Panel_TutorialHint;
             WorldManager.Instance.maxTutorialLayout--;
-            UIManager.Instance.ShowPanel(GetPanelType());
+            UIManager.Instance.ShowPanel(GetPanelType(), false, false);
             // Camera control
             SourceNode LeoStayCity = WorldManager.Instance.GetSourceNode(CharacterManager.Instance.Leo.StaySourceId);
             CameraControl.Instance.SetCameraLookAt(LeoStayCity.transform.position + 13f * Vector3.up, CameraControl.Instance.MinSize);
@@ -497,7 +497,7 @@ namespace Assets.Script.UI
             WorldManager.Instance.tutorialLayoutOrder.Add(15);
             Panel_TutorialHint hint = UIManager.Instance.ShowPanel(UIPanelType.InGame_TutorialHint, true, true) as Panel_TutorialHint;
             WorldManager.Instance.maxTutorialLayout--;
-            UIManager.Instance.ShowPanel(GetPanelType());
+            UIManager.Instance.ShowPanel(GetPanelType(), false, false);
 
             // yOffset is added on world y after the local x shift.
             CameraControl.Instance.SetCameraLookAt(newPos.transform.position + Vector3.up * yOffset, CameraControl.Instance.MinSize);
@@ -520,7 +520,7 @@ namespace Assets.Script.UI
             WorldManager.Instance.tutorialLayoutOrder.Add(10);
             Panel_TutorialHint hint = UIManager.Instance.ShowPanel(UIPanelType.InGame_TutorialHint, true, true) as Panel_TutorialHint;
             WorldManager.Instance.maxTutorialLayout--;
-            UIManager.Instance.ShowPanel(GetPanelType());
+            UIManager.Instance.ShowPanel(GetPanelType(), false, false);
 
             // The camera target is 5.5 world units above flowTransform.
             CameraControl.Instance.SetCameraLookAt(flowTransform.position + Vector3.up * 5.5f, CameraControl.Instance.MinSize);
@@ -542,7 +542,7 @@ namespace Assets.Script.UI
             WorldManager.Instance.tutorialLayoutOrder.Add(9);
             Panel_TutorialHint hint = UIManager.Instance.ShowPanel(UIPanelType.InGame_TutorialHint, true, true) as Panel_TutorialHint;
             WorldManager.Instance.maxTutorialLayout--;
-            UIManager.Instance.ShowPanel(GetPanelType());
+            UIManager.Instance.ShowPanel(GetPanelType(), false, false);
 
             CameraControl.Instance.SetCameraLookAt(flowTransform.position + Vector3.up * 5.5f, CameraControl.Instance.MinSize);
         }

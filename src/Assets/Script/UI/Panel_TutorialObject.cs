@@ -91,11 +91,11 @@ namespace Assets.Script.UI
                 return TutorialType.CCS_FIRST_APPEAR;
             if (!sequence.IsQueued(TutorialType.REDUCE_CCS) && sequence.IsCcsTutorialHappened)
                 return TutorialType.REDUCE_CCS;
+            if (!sequence.IsQueued(TutorialType.BUBBLE_PHASE_CHANGE) && sequence.IsDisasterButtonShow)
+                return TutorialType.BUBBLE_PHASE_CHANGE;
             if (!sequence.IsQueued(TutorialType.DISASTER_OPERATION_TUTORIAL) && sequence.IsDisasterButtonShow
                 && DisasterManager.Instance.disasterPointManager.userAvailableDisasterCount > 0)
                 return TutorialType.DISASTER_OPERATION_TUTORIAL;
-            if (!sequence.IsQueued(TutorialType.BUBBLE_PHASE_CHANGE) && sequence.IsQueued(TutorialType.DISASTER_OPERATION_TUTORIAL))
-                return TutorialType.BUBBLE_PHASE_CHANGE;
             if (!sequence.IsQueued(TutorialType.MONEY_RETURN) && cities.Any(c => c.GetIsDestroyed()))
                 return TutorialType.MONEY_RETURN;
             return TutorialType.NONE;
