@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using Assets.Script.Cameras;
 using Assets.Script.Data;
@@ -81,8 +82,7 @@ public class AbilityTests
         {
             world.GetRegionDictionary()[id].UpdateDisasterAwarenessPoints(60f);
         }
-        int month = TimeManager.Instance.gameTime;
-        while (TimeManager.Instance.gameTime == month) Harness.Frames(10);
+        NextMonth();
         WorldReactionData cop = world.activeReactionList.Find(r => r.type == WorldReactionType.COP_VOTE);
         Assert.NotNull(cop);
         Assert.Equal(1, cop.affectRegionId);
@@ -94,10 +94,7 @@ public class AbilityTests
         Harness.Frames(2);
         Assert.True(icon.copContainer.GetComponent<Panel_COP>().isActiveAndEnabled);
         for (int i = 0; i <= countdown && world.activeReactionList.Contains(cop); i++)
-        {
-            month = TimeManager.Instance.gameTime;
-            while (TimeManager.Instance.gameTime == month) Harness.Frames(10);
-        }
+            NextMonth();
         Assert.Equal(WorldReactionData.ResultType.SUCCESS, cop.result);
         Assert.Equal(1, world.CopApproveTime);
 
@@ -197,10 +194,15 @@ public class AbilityTests
         Assert.Equal(TimeManager.EGameState.GAME_ON, State);
     }
 
+    /// <summary>Plays to the next month, closing the news hints (the story news) that stop the clock on the way.</summary>
     static void NextMonth()
     {
         int month = TimeManager.Instance.gameTime;
-        while (TimeManager.Instance.gameTime == month) Harness.Frames(10);
+        while (TimeManager.Instance.gameTime == month)
+        {
+            if (UIManager.Instance.GetPanel(UIPanelType.InGame_NewsHint)?.gameObject.activeSelf == true) Harness.Call("Panel_NewsHint.OnClickOk");
+            Harness.Frames(10);
+        }
     }
 
     [Fact]
@@ -237,5 +239,47 @@ public class AbilityTests
         }
         Assert.Equal(WorldReactionData.ResultType.SUCCESS, shelter.result);
         Assert.All(region6.NewShelterCityList, id => Assert.True(WorldManager.Instance.GetSourceNode(id).ShelterCountDown > 0));
+    }
+}
+
+public class StoryNewsTests
+{
+    static string T(string key) => Assets.Script.Localization.LocalizationManager.Instance.GetText(key);
+
+    /// <summary>The regions grow aware and the world warms until Leo comes: each first-appearance story opens once and closes on its
+    /// OK; then a war destroys city 205. The top news go into the HUD's news list, which comes back after a load with the phase text.</summary>
+    [Fact]
+    public void TopNewsAndFirstAppearanceStoriesShowOnceAndTheNewsListIsSaved()
+    {
+        string data = Harness.NewDataFolder();
+        WorldTests.PlayScenario1(data);
+        var world = WorldManager.Instance;
+        foreach (var region in world.GetRegionDictionary().Values) region.UpdateDisasterAwarenessPoints(35f);
+        world.UpdatePollutionTotalAmount(world.GlobalTable.MaxCarbonAmount * (CharacterManager.Instance.LeoPhase1Temp - world.WorldTemperature));
+        string[] stories = new[] { "LeoAppear", "COP", "GovernmentAction", "Requirement" }.Select(k => T("LOC_Sequence_Title_" + k)).ToArray();
+        var clicked = new List<string>();
+        for (int i = 0; i < 2000 && !stories.All(clicked.Contains); i++)
+        {
+            Harness.Frames(2);
+            string shown = Harness.Show();
+            if (world.IsSequenceStart || !shown.Contains("[Panel_NewsHint")) continue;
+            clicked.Add(System.Text.RegularExpressions.Regex.Match(shown, "TitleText: (.*)").Groups[1].Value);
+            Harness.Call("Panel_NewsHint.OnClickOk");
+            Harness.Frames(15);
+        }
+        Assert.All(stories, t => Assert.Single(clicked, t));
+        var city = world.GetSourceNode(205);
+        city.ApplyDisasterDamage(city.CityHealthPoint, Assets.Script.Skill.EDisasterType.WAR);
+        int month = TimeManager.Instance.gameTime;
+        while (TimeManager.Instance.gameTime == month) Harness.Frames(10);
+        string[] rows = { "text: Region 2: City 205 is destroyed", "text: Leo appears in City ", "phaseText: Phase 4" };
+        Assert.All(rows, r => Assert.Contains(r, Harness.Show()));
+        SaveLoadManager.Instance.Save();
+        Harness.Boot(data);
+        ScenarioManager.Instance.IsStartNewGame = false;
+        Harness.Call("Panel_StartMenu.OnClickLoad");
+        Harness.Frames(300);
+        Assert.All(rows, r => Assert.Contains(r, Harness.Show()));
+        Assert.Contains(WorldManager.Instance.topNewsList, n => n.locType == ELocType.CITY_DESTROYED);
     }
 }

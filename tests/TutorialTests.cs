@@ -93,6 +93,7 @@ public class TutorialTests
         Assert.False(Shown(UIPanelType.InGame_TutorialHint));
 
         Assert.True(Until(() => Shown(UIPanelType.InGame_NewsHint), 3000));
+        Assert.Contains("TextHintContent: " + LocalizationManager.Instance.GetText("LOC_Sequence_Content_CCS"), Harness.Show());
         OkUntil(() => SequenceManager.Instance.IsCcsTutorialHappened);
         Assert.True(Until(() => Shown(UIPanelType.InGame_TutorialHint)));
         Assert.Equal(LocalizationManager.Instance.GetText("LOC_Tutorial_Layout_3"), hint.hintText.text);
@@ -104,8 +105,12 @@ public class TutorialTests
         Harness.Call("Panel_TutorialHint.OnClick");
 
         Assert.True(Until(() => SequenceManager.Instance.IsQueued(TutorialType.SHOW_DISASTER_BUTTON) && Shown(UIPanelType.InGame_NewsHint), 6000));
+        Assert.True(Until(() => Harness.Show().Contains("TitleText: " + LocalizationManager.Instance.GetText("LOC_Sequence_Title_DisasterButton"))));
         OkUntil(() => SequenceManager.Instance.IsDisasterButtonShow);
         Assert.True(WorldManager.Instance.FobitDisasterButtonForTutorial);
+        // The phase-change bubble step follows in Phase 2: bubbles over cities 101 to 103.
+        Assert.True(Until(() => WorldManager.Instance.GetSourceNode(101).CO2EffectBehaviour.CO2VFX?.IsBubbleCloudOn == true, 60));
+        Assert.Equal(GamePhase.Phase2, WorldManager.Instance.CurrentGamePhase);
         Assert.True(Until(() => SequenceManager.Instance.IsQueued(TutorialType.ICEMELT_GREENLAND) && Shown(UIPanelType.InGame_NewsHint), 6000));
         OkUntil(() => !Shown(UIPanelType.InGame_NewsHint));
         Assert.Equal(new[] { 227, 228, 220, 221, 222, 230, 231 }, Steps(dir).Skip(8));

@@ -104,9 +104,6 @@ namespace Assets.Script.Manager
                 {
                     Queue(TutorialType.LEO_BUILD_LAB);
                 }
-                QueueOnReaction(WorldReactionType.COP_VOTE, TutorialType.COP_APPEAR);
-                QueueOnReaction(WorldReactionType.GOVERNMENT_ACTION, TutorialType.GOVERNMENT_ACTION_APPEAR);
-                QueueOnReaction(WorldReactionType.REGION_REQUIREMENT, TutorialType.REGION_REQUIREMENT_APPEAR);
                 if (DisasterManager.Instance.createdDisaterCount > DisasterManager.Instance.userCreatedDisaterCount)
                 {
                     Queue(TutorialType.AUTO_DISASTER);
@@ -119,11 +116,14 @@ namespace Assets.Script.Manager
             }
         }
 
-        /// <summary>Queues a reaction's story news when the first reaction of its type runs; its flow looks at the reaction's city.</summary>
-        private void QueueOnReaction(WorldReactionType reactionType, TutorialType type)
+        /// <summary>Scenario1: the first summit, government action and regional requirement queue their story news as they start;
+        /// its flow looks at the reaction's city.</summary>
+        public void OnWorldReactionStart(WorldReactionData reaction)
         {
-            WorldReactionData reaction = WorldManager.Instance.activeReactionList.Find(r => r.type == reactionType);
-            if (reaction != null)
+            TutorialType type = reaction.type == WorldReactionType.COP_VOTE ? TutorialType.COP_APPEAR
+                : reaction.type == WorldReactionType.GOVERNMENT_ACTION ? TutorialType.GOVERNMENT_ACTION_APPEAR
+                : reaction.type == WorldReactionType.REGION_REQUIREMENT ? TutorialType.REGION_REQUIREMENT_APPEAR : TutorialType.NONE;
+            if (type != TutorialType.NONE && ScenarioManager.Instance.CurrentScenarioType == EScenarioType.SCENARIO1)
             {
                 Queue(type, WorldManager.Instance.GetSourceNode(reaction.holdCityId).transform);
             }

@@ -453,6 +453,7 @@ namespace Assets.Script.Manager
                         lastTime = 5, objNames = new List<string>(), imgIndex = reaction.pictureStartSmall,
                         hostExpression = reaction.hostExpressionStart, panelStyle = 1,
                     });
+                    SequenceManager.Instance.OnWorldReactionStart(reaction);
                     var counters = currentWorldReaction;
                     switch (reaction.type)
                     {

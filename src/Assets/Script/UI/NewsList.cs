@@ -4,12 +4,13 @@ using UnityEngine;
 
 namespace Assets.Script.UI
 {
-    /// <summary>The HUD news list: the latest news rows, newest first (WorldManager.newsListRows keeps them with the game).</summary>
+    /// <summary>The HUD news list: the latest news rows, newest first, as many as the top news list keeps (WorldManager.newsListRows
+    /// keeps them with the game).</summary>
     public class NewsList : MonoBehaviour
     {
         public static NewsList Instance;
 
-        public int maxItems = 5;
+        public int maxItems = 20;
 
         private readonly List<NewsListItem> _items = new List<NewsListItem>();
 
