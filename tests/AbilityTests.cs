@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Script.Cameras;
@@ -97,8 +98,7 @@ public class AbilityTests
         {
             world.GetRegionDictionary()[id].UpdateDisasterAwarenessPoints(60f);
         }
-        int month = TimeManager.Instance.gameTime;
-        while (TimeManager.Instance.gameTime == month) Harness.Frames(10);
+        NextMonth();
         WorldReactionData cop = world.activeReactionList.Find(r => r.type == WorldReactionType.COP_VOTE);
         Assert.NotNull(cop);
         Assert.Equal(1, cop.affectRegionId);
@@ -110,10 +110,7 @@ public class AbilityTests
         Harness.Frames(2);
         Assert.True(icon.copContainer.GetComponent<Panel_COP>().isActiveAndEnabled);
         for (int i = 0; i <= countdown && world.activeReactionList.Contains(cop); i++)
-        {
-            month = TimeManager.Instance.gameTime;
-            while (TimeManager.Instance.gameTime == month) Harness.Frames(10);
-        }
+            NextMonth();
         Assert.Equal(WorldReactionData.ResultType.SUCCESS, cop.result);
         Assert.Equal(1, world.CopApproveTime);
 
@@ -197,6 +194,8 @@ public class AbilityTests
     public void LeoPageLearnsLeoAbilitiesInTurn()
     {
         StartScenario1();
+        CharacterManager.Instance.ShowLeo(101);
+        NextMonth(); // closes Leo's story news
         Harness.Tap("LeoButton");
         Harness.Frames(30);
         var leo = Harness.Active<Panel_Leo>();
@@ -213,7 +212,6 @@ public class AbilityTests
         Assert.Contains(7102, abilities.UnlockedAbilities);
         Assert.False(leo.ActiveButton.gameObject.activeSelf);
         // "Slow Leo down" learnt in his region delays his next move by half the travel interval.
-        CharacterManager.Instance.ShowLeo(101);
         var city = WorldManager.Instance.GetSourceNode(101);
         city.LeoDecreasePollutionNumber = city.LeoCanDecreasePollutionPoints;
         CharacterManager.Instance.LeoTravelTime = TimeManager.Instance.gameTime - (int)CharacterManager.Instance.LeoTravelInterval;
@@ -228,10 +226,15 @@ public class AbilityTests
         Assert.Equal(TimeManager.EGameState.GAME_ON, State);
     }
 
+    /// <summary>Plays to the next month, closing the news hints (the story news) that stop the clock on the way.</summary>
     static void NextMonth()
     {
         int month = TimeManager.Instance.gameTime;
-        while (TimeManager.Instance.gameTime == month) Harness.Frames(10);
+        while (TimeManager.Instance.gameTime == month)
+        {
+            if (UIManager.Instance.GetPanel(UIPanelType.InGame_NewsHint)?.gameObject.activeSelf == true) Harness.Call("Panel_NewsHint.OnClickOk");
+            Harness.Frames(10);
+        }
     }
 
     [Fact]
@@ -272,5 +275,47 @@ public class AbilityTests
         }
         Assert.Equal(WorldReactionData.ResultType.SUCCESS, shelter.result);
         Assert.Equal(shelter.shelterNumber, region6.NewShelterCityList.Count(id => WorldManager.Instance.GetSourceNode(id).ShelterCountDown > 0));
+    }
+}
+
+public class StoryNewsTests
+{
+    static string T(string key) => Assets.Script.Localization.LocalizationManager.Instance.GetText(key);
+
+    /// <summary>The regions grow aware and the world warms until Leo comes: each first-appearance story opens once and closes on its
+    /// OK; then a war destroys city 205. The top news go into the HUD's news list, which comes back after a load with the phase text.</summary>
+    [Fact]
+    public void TopNewsAndFirstAppearanceStoriesShowOnceAndTheNewsListIsSaved()
+    {
+        string data = Harness.NewDataFolder();
+        WorldTests.PlayScenario1(data);
+        var world = WorldManager.Instance;
+        foreach (var region in world.GetRegionDictionary().Values) region.UpdateDisasterAwarenessPoints(35f);
+        world.UpdatePollutionTotalAmount(world.GlobalTable.MaxCarbonAmount * (CharacterManager.Instance.LeoPhase1Temp - world.WorldTemperature));
+        string[] stories = new[] { "LeoAppear", "COP", "GovernmentAction", "Requirement" }.Select(k => T("LOC_Sequence_Title_" + k)).ToArray();
+        var clicked = new List<string>();
+        for (int i = 0; i < 2000 && !stories.All(clicked.Contains); i++)
+        {
+            Harness.Frames(2);
+            string shown = Harness.Show();
+            if (world.IsSequenceStart || !shown.Contains("[Panel_NewsHint")) continue;
+            clicked.Add(System.Text.RegularExpressions.Regex.Match(shown, "TitleText: (.*)").Groups[1].Value);
+            Harness.Call("Panel_NewsHint.OnClickOk");
+            Harness.Frames(15);
+        }
+        Assert.All(stories, t => Assert.Single(clicked, t));
+        var city = world.GetSourceNode(205);
+        city.ApplyDisasterDamage(city.CityHealthPoint, Assets.Script.Skill.EDisasterType.WAR);
+        int month = TimeManager.Instance.gameTime;
+        while (TimeManager.Instance.gameTime == month) Harness.Frames(10);
+        string[] rows = { "text: Region 2: City 205 is destroyed", "text: Leo appears in City ", "phaseText: Phase 4" };
+        Assert.All(rows, r => Assert.Contains(r, Harness.Show()));
+        SaveLoadManager.Instance.Save();
+        Harness.Boot(data);
+        ScenarioManager.Instance.IsStartNewGame = false;
+        Harness.Call("Panel_StartMenu.OnClickLoad");
+        Harness.Frames(300);
+        Assert.All(rows, r => Assert.Contains(r, Harness.Show()));
+        Assert.Contains(WorldManager.Instance.topNewsList, n => n.locType == ELocType.CITY_DESTROYED);
     }
 }

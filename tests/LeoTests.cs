@@ -109,6 +109,7 @@ public class LeoTests
         Assert.Equal("Leo cleans carbon in " + World.PM_LeoCurrentActionInterval + " months", icon.panelText.text);
         Assert.Equal(Leo.Influence, icon.panelBarProgress.fillAmount);
 
+        Harness.Tap("pauseButton"); // no month turns: a story flow (Leo's rumor) would turn the camera to Leo
         CameraControl.Instance.SetCameraLookEarthPosition(-Leo.transform.position, CameraControl.Instance.targetCamera.fieldOfView);
         Harness.Frames(120);
         Assert.True(icon.hintContainer.activeSelf);

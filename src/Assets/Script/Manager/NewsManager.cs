@@ -92,9 +92,10 @@ namespace Assets.Script.Manager
             }
         }
 
-        /// <summary>What the news is about, where its page flies and the camera goes: its city on the globe, or the news list for world news.</summary>
+        /// <summary>What the news is about, where its page flies and the camera goes: a story flow's own target, else its city on the globe, or the news list for world news.</summary>
         private static Transform FlowTarget(NewsPopup news)
         {
+            if (news.flowTransform != null || news.tutorialType != TutorialType.NONE) return news.flowTransform;
             string city = news.objNames == null ? null : news.objNames.Find(n => n.StartsWith("LOC_City_"));
             return city != null ? WorldManager.Instance.GetSourceNode(int.Parse(city.Substring(9))).transform : NewsList.Instance.transform;
         }
