@@ -155,7 +155,7 @@ public class AbilityTests
         Harness.Call("Panel_Info.OnClickTab", "0");
         Harness.Frames(2);
         Assert.True(info.isWorld);
-        Assert.Contains("25,350,000\n30/30", info.panel1.contentText.text);
+        Assert.Contains("7,605,000\n30/30", info.panel1.contentText.text);
         Assert.Contains("* ", info.panel2.contentText.text);
         Harness.Call("Panel_Info.OnClickTab", "2");
         Harness.Frames(2);

@@ -80,6 +80,29 @@ public class ResultTests
         Assert.Empty(Local.Reports);
     }
 
+    /// <summary>A Scenario 1 game left alone: the skills Leo learns and the melting ice raise the regions' awareness (percent
+    /// points of MaxRegionAwareness), a region's requirement starts, and the research loses the game within ten years; a region
+    /// wiped out on the way does no more research.</summary>
+    [Fact]
+    public void LeftAloneAwarenessStartsARequirementAndTheResearchLosesWithinTenYears()
+    {
+        StartScenario1();
+        var region6 = WorldManager.Instance.GetRegionDictionary()[6];
+        bool requirement = false;
+        for (int i = 0; i < 120 * 60 && !Ended(); i++)
+        {
+            Harness.Frames(1);
+            if (Harness.Active<Panel_NewsHint>() != null && !WorldManager.Instance.IsSequenceStart) Harness.Call("Panel_NewsHint.OnClickOk");
+            requirement |= WorldManager.Instance.activeReactionList.Exists(r => r.type == WorldReactionType.REGION_REQUIREMENT);
+            if (TimeManager.Instance.gameTime == 60 && !region6.GetRegionDestroyed())
+                foreach (var city in region6.sourceNodeDictionary.Values.ToList()) city.ApplyDisasterDamage(city.CityHealthPoint, EDisasterType.WAR);
+        }
+        Assert.True(requirement);
+        Assert.True(Ended() && !WinLoseManager.Instance.IsWin);
+        Assert.Equal(WorldManager.Instance.MaxBioCCSResearchPoints, WorldManager.Instance.BioCCSResearchPoints);
+        Assert.True(region6.GetRegionDestroyed() && region6.GetAwarenessPercent > 0 && region6.RegionBioResearchPoints == 0);
+    }
+
     [Fact]
     public void DestroyingEveryRegionWinsWithItsAchievementsAndScore()
     {

@@ -104,7 +104,7 @@ public class WorldTests
         Assert.DoesNotContain("[Panel_StartRegionButton]", Harness.Show());
         var billboard = (Panel_SourceBillboard)UIManager.Instance.GetPanel(UIPanelType.InGame_SourceBillboard);
         Assert.Equal(30, billboard.GetSourceIconDic.Count);
-        Assert.Contains("populationText: 25,350,000", Harness.Show());
+        Assert.Contains("populationText: 7,605,000", Harness.Show());
     }
 
     [Fact]

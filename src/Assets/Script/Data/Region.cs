@@ -103,7 +103,7 @@ namespace Assets.Script.Data
 
             if (!WorldManager.Instance.IsInAwarenessPreventCountDown(regionId))
                 UpdateDisasterAwarenessPoints(awareness);
-            RegionBioResearchPoints += _awareness / WorldManager.Instance.MaxRegionAwareness;
+            if (!_isDestroyed) RegionBioResearchPoints += _awareness / WorldManager.Instance.MaxRegionAwareness;
 
             if (_isDestroyed) profit = 0;
             float coinValue = WorldManager.Instance.OneCoinValue;
