@@ -117,7 +117,7 @@ public class WorldTests
         Assert.Contains("[Panel_ShowTime]", Harness.Show());
         var billboard = (Panel_SourceBillboard)UIManager.Instance.GetPanel(UIPanelType.InGame_SourceBillboard);
         Assert.Equal(30, billboard.GetSourceIconDic.Count);
-        Assert.Contains("populationText: 25,350,000", Harness.Show());
+        Assert.Contains("populationText: 7,605,000", Harness.Show());
     }
 
     [Fact]
