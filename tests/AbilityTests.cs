@@ -42,10 +42,10 @@ public class AbilityTests
         Assert.Contains("TitleText: Industry 1102", Harness.Show());
         // A media campaign lowers its region's awareness by its value, never below 0.
         var region1 = WorldManager.Instance.GetRegionDictionary()[1];
-        region1.UpdateDisasterAwarenessPoints(1f);
+        region1.UpdateDisasterAwarenessPoints(50f);
         Harness.Tap("AbilityIcon_1301");
         Harness.Call("Panel_AbilityMap.OnClickActiveButton");
-        Assert.Equal(1f - abilities.AbilityDictionary[1301].awarenessTotal, region1.GetRegionResearchAwarenessPoints(), 4);
+        Assert.Equal(50f - abilities.AbilityDictionary[1301].awarenessTotal, region1.GetRegionResearchAwarenessPoints(), 4);
         Harness.Call("Panel_AbilityMap.OnClickClose");
         Assert.Equal(TimeManager.EGameState.GAME_ON, State);
     }

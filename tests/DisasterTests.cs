@@ -24,7 +24,12 @@ public class DisasterTests
     static void Months(int n)
     {
         int end = TimeManager.Instance.PassTurns + n;
-        for (int f = 0; f < n * 200 && TimeManager.Instance.PassTurns < end; f++) Harness.Frames(1);
+        for (int f = 0; f < n * 200 && TimeManager.Instance.PassTurns < end; f++)
+        {
+            // The story news (a first summit, the first automatic disaster) stop the clock until their OK.
+            if (f % 10 == 0 && !WorldManager.Instance.IsSequenceStart && UIManager.Instance.GetPanel(UIPanelType.InGame_NewsHint)?.gameObject.activeSelf == true) Harness.Call("Panel_NewsHint.OnClickOk");
+            Harness.Frames(1);
+        }
     }
 
     /// <summary>Months pass until the phase 2 news has shown the HUD's disaster button.</summary>

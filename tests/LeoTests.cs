@@ -22,9 +22,11 @@ public class LeoTests
     static void PlayUntil(Func<bool> done)
     {
         int end = Month + 150;
-        while (!done() && Month < end)
+        while (!done() && Month < end && TimeManager.Instance.GetGameState() != TimeManager.EGameState.GAME_END)
         {
             Harness.Frames(30);
+            // A neglected game is lost by research in about eight years; Leo's tests play longer.
+            foreach (var region in World.GetRegionDictionary().Values) region.RegionBioResearchPoints = 0;
             if (!World.IsSequenceStart && Harness.Show().Contains("[Panel_NewsHint")) Harness.Call("Panel_NewsHint.OnClickOk");
         }
         Assert.True(done(), "month " + Month + "\n" + Harness.Show());

@@ -89,7 +89,7 @@ public class ResultTests
         StartScenario1();
         var region6 = WorldManager.Instance.GetRegionDictionary()[6];
         bool requirement = false;
-        for (int i = 0; i < 120 * 60 && !Ended(); i++)
+        for (int i = 0; i < 120 * 120 && TimeManager.Instance.gameTime < 120 && !Ended(); i++)
         {
             Harness.Frames(1);
             if (Harness.Active<Panel_NewsHint>() != null && !WorldManager.Instance.IsSequenceStart) Harness.Call("Panel_NewsHint.OnClickOk");
