@@ -27,7 +27,7 @@ public class DisasterTests
         for (int f = 0; f < n * 200 && TimeManager.Instance.PassTurns < end; f++)
         {
             // The story news (a first summit, the first automatic disaster) stop the clock until their OK.
-            if (f % 10 == 0 && !WorldManager.Instance.IsSequenceStart && UIManager.Instance.GetPanel(UIPanelType.InGame_NewsHint)?.gameObject.activeSelf == true) Harness.Call("Panel_NewsHint.OnClickOk");
+            if (f % 10 == 0) Harness.CloseNewsHint();
             Harness.Frames(1);
         }
     }

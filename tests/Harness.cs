@@ -48,4 +48,10 @@ public static class Harness
     public static object Call(string target, params string[] args) => Program.Call(target, args);
     public static void Tap(string name) { Program.TapUI(name); Frames(2); }
     public static T Active<T>() where T : UnityEngine.Object => (T)Engine.FindActive(typeof(T));
+
+    /// <summary>Presses OK on an open news hint (the news and story news that stop the clock), unless a scripted sequence runs it.</summary>
+    public static void CloseNewsHint()
+    {
+        if (Active<Assets.Script.UI.Panel_NewsHint>() != null && !Assets.Script.Manager.WorldManager.Instance.IsSequenceStart) Call("Panel_NewsHint.OnClickOk");
+    }
 }

@@ -27,7 +27,7 @@ public class LeoTests
             Harness.Frames(30);
             // A neglected game is lost by research in about eight years; Leo's tests play longer.
             foreach (var region in World.GetRegionDictionary().Values) region.RegionBioResearchPoints = 0;
-            if (!World.IsSequenceStart && Harness.Show().Contains("[Panel_NewsHint")) Harness.Call("Panel_NewsHint.OnClickOk");
+            Harness.CloseNewsHint();
         }
         Assert.True(done(), "month " + Month + "\n" + Harness.Show());
     }

@@ -92,7 +92,7 @@ public class ResultTests
         for (int i = 0; i < 120 * 120 && TimeManager.Instance.gameTime < 120 && !Ended(); i++)
         {
             Harness.Frames(1);
-            if (Harness.Active<Panel_NewsHint>() != null && !WorldManager.Instance.IsSequenceStart) Harness.Call("Panel_NewsHint.OnClickOk");
+            Harness.CloseNewsHint();
             requirement |= WorldManager.Instance.activeReactionList.Exists(r => r.type == WorldReactionType.REGION_REQUIREMENT);
             if (TimeManager.Instance.gameTime == 60 && !region6.GetRegionDestroyed())
                 foreach (var city in region6.sourceNodeDictionary.Values.ToList()) city.ApplyDisasterDamage(city.CityHealthPoint, EDisasterType.WAR);
