@@ -115,7 +115,10 @@ public static class Program
             h.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
     }
 
-    /// <summary>The active panels and the text each shows, then the selected UI element.</summary>
+    static bool InPanel(Transform t, Type panel) => t != null && (t.GetComponent(panel) != null || InPanel(t.parent, panel));
+    static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+
+    /// <summary>The active panels and the text each shows, the globe's lines and world texts, then the selected UI element.</summary>
     public static string Show()
     {
         var panelBase = GameType("UIPanelBase");
@@ -126,6 +129,12 @@ public static class Program
             foreach (var text in panel.GetComponentsInChildren<UnityEngine.UI.Text>())
                 if (!string.IsNullOrEmpty(text.text)) sb.AppendLine($"  {text.name}: {text.text}");
         }
+        // What the globe draws: its lit lines, and the texts on world-space canvases (a city's floating damage number).
+        var live = Engine.AllObjects().Where(g => g.activeInHierarchy).ToList();
+        foreach (var line in live.SelectMany(g => g.GetComponents<LineRenderer>()).Where(l => l.enabled && l.positionCount > 1))
+            sb.AppendLine($"[line] {line.name}: {line.GetPosition(0)} to {line.GetPosition(line.positionCount - 1)}");
+        foreach (var text in live.SelectMany(g => g.GetComponents<UnityEngine.UI.Text>()).Where(t => !string.IsNullOrEmpty(t.text) && !InPanel(t.transform, panelBase)))
+            sb.AppendLine($"[world] {PathOf(text.transform)}: {text.text}");
         var selected = UnityEngine.EventSystems.EventSystem.current?.currentSelectedGameObject;
         if (selected != null) sb.AppendLine("selected: " + selected.name);
         return sb.ToString();
