@@ -123,14 +123,14 @@ public static class Program
     {
         var panelBase = GameType("UIPanelBase");
         var sb = new System.Text.StringBuilder();
-        foreach (var panel in Engine.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents(panelBase)))
+        var live = Engine.AllObjects().Where(g => g.activeInHierarchy).ToList();
+        foreach (var panel in live.SelectMany(g => g.GetComponents(panelBase)))
         {
             sb.AppendLine($"[{panel.GetType().Name}]");
             foreach (var text in panel.GetComponentsInChildren<UnityEngine.UI.Text>())
                 if (!string.IsNullOrEmpty(text.text)) sb.AppendLine($"  {text.name}: {text.text}");
         }
         // What the globe draws: its lit lines, and the texts on world-space canvases (a city's floating damage number).
-        var live = Engine.AllObjects().Where(g => g.activeInHierarchy).ToList();
         foreach (var line in live.SelectMany(g => g.GetComponents<LineRenderer>()).Where(l => l.enabled && l.positionCount > 1))
             sb.AppendLine($"[line] {line.name}: {line.GetPosition(0)} to {line.GetPosition(line.positionCount - 1)}");
         foreach (var text in live.SelectMany(g => g.GetComponents<UnityEngine.UI.Text>()).Where(t => !string.IsNullOrEmpty(t.text) && !InPanel(t.transform, panelBase)))
