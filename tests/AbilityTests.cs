@@ -51,6 +51,22 @@ public class AbilityTests
     }
 
     [Fact]
+    public void ClosingTheMapTurnsTheCameraToARegionInvestedInOutOfView()
+    {
+        StartScenario1();
+        Harness.Call("Panel_InGameHUD.OnClickAbility");
+        Harness.Frames(10);
+        Harness.Call("Panel_AbilityMap.OnClickTab", "4");
+        Harness.Frames(80);
+        Harness.Tap("AbilityIcon_4101");
+        Harness.Call("Panel_AbilityMap.OnClickActiveButton");
+        Harness.Call("Panel_AbilityMap.OnClickClose");
+        Harness.Frames(40);
+        var camera = CameraControl.Instance;
+        Assert.True(Vector3.Angle(camera.vectorEarthToCamera, WorldManager.Instance[4].linkPointObject.transform.position - camera.EarthCenterPosition) < 1f);
+    }
+
+    [Fact]
     public void LearntAbilitiesPolluteAndPayTheirRegionDivestRefundsAndAreSaved()
     {
         string data = Harness.NewDataFolder();

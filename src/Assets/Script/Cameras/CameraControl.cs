@@ -10,8 +10,8 @@ using Assets.Script.Utilities;
 namespace Assets.Script.Cameras
 {
     /// <summary>
-    /// Orbit camera around the globe: the container turns about the earth centre by longitude and latitude and the
-    /// camera looks at the centre from cameraDistance. A drag turns it, a tap picks the block under the pointer; the
+    /// Orbit camera around the globe: the container sits cameraDistance from the earth centre at the longitude and
+    /// latitude, the camera at its origin looking at the centre. A drag turns it, a tap picks the block under the pointer; the
     /// field of view stays between MinSize and MaxSize. Moves to a point are eased over moveTime.
     /// </summary>
     public class CameraControl : MonoBehaviour, ISerializableData
@@ -121,9 +121,9 @@ namespace Assets.Script.Cameras
 
         void _Apply(Vector3 shake)
         {
-            cameraContainer.transform.position = EarthCenterPosition;
             cameraContainer.transform.rotation = Quaternion.Euler(-_latitude, _longitude, 0);
-            targetCamera.transform.localPosition = new Vector3(0, 0, cameraDistance) + shake;
+            cameraContainer.transform.position = EarthCenterPosition + cameraContainer.transform.rotation * new Vector3(0, 0, cameraDistance);
+            targetCamera.transform.localPosition = shake;
             targetCamera.transform.localRotation = Quaternion.Euler(0, 180f, 0);
         }
 
