@@ -81,6 +81,7 @@ namespace Assets.Script.UI
             }
             startRegionHintText.gameObject.SetActive(false);
             startRegionText.transform.SetParent(startRegionObj.transform, false);
+            foreach (Text t in new[] { regionNameText, regionInfoText }) t.transform.SetParent(regionInfoObj.transform, false);
             playButton.onClick.AddListener(OnClickPlay);
             pauseButton.onClick.AddListener(OnClickPause);
             accelerateButton.onClick.AddListener(OnClickAccelerate);
@@ -144,6 +145,7 @@ namespace Assets.Script.UI
                 _lastGameTime = TimeManager.Instance.gameTime;
                 dateText.text = TimeManager.Instance.GameTime.ToString("yyyy/MM");
                 RefreshPopulation();
+                DisplayRegionInform(WorldManager.Instance.GetCurrentSelectRegion());
             }
         }
 
