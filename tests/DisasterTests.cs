@@ -128,6 +128,24 @@ public class DisasterTests
     }
 
     [Fact]
+    public void TheHudCountsTheCitiesDestroyedBeforeALoad()
+    {
+        string data = Harness.NewDataFolder();
+        WorldTests.PlayScenario1(data);
+        foreach (int id in new[] { 101, 102 }) World.GetSourceNode(id).ApplyDisasterDamage(World.GetSourceNode(id).CityHealthPoint, EDisasterType.WAR);
+        Months(1);
+        Harness.Call("Panel_InGameHUD.OnClickSettings");
+        Harness.Call("Panel_Settings.OnClickSaveAndQuiteGame");
+        Harness.Frames(200);
+        Harness.Call("Panel_StartMenu.OnClickLoad");
+        for (int i = 0; i < 300 && !(World != null && World.StartRegionChoosed); i++) Harness.Frames(1);
+        var third = World.GetSourceNode(103);
+        third.ApplyDisasterDamage(third.CityHealthPoint, EDisasterType.WAR);
+        Months(1);
+        Assert.Contains("destroyedCityText: City 103 (3)", Harness.Show());
+    }
+
+    [Fact]
     public void APlacedDisasterHurtsItsCityGrantsItsTokenFadesAndEnhanceLengthensAFollowOn()
     {
         NewGame();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Linq;
 using Assets.Script.Data;
 using Assets.Script.Localization;
 using Assets.Script.Manager;
@@ -54,7 +55,6 @@ namespace Assets.Script.UI
         private bool _fading;
         private float _precastTemperature;
         private int _lastGameTime = -1;
-        private int _destroyedCityCount;
         private long _maxPopulation;
 
         public bool ShowStartRegionHint
@@ -298,8 +298,8 @@ namespace Assets.Script.UI
 
         public void AddCityDestroyDisplay(int cityId)
         {
-            _destroyedCityCount++;
-            destroyedCityText.text = LocalizationManager.Instance.GetText("LOC_City_" + cityId) + " (" + _destroyedCityCount + ")";
+            int destroyedCityCount = WorldManager.Instance.GetRegionDictionary().Values.Sum(r => r.sourceNodeDictionary.Values.Count(s => s.GetIsDestroyed()));
+            destroyedCityText.text = LocalizationManager.Instance.GetText("LOC_City_" + cityId) + " (" + destroyedCityCount + ")";
         }
 
         public void DeactiveDescriptionPanel()
