@@ -255,7 +255,7 @@ public class AbilityTests
         Assert.Equal(new List<int> { 3101, 3102, 3201 }, WorldManager.Instance.currentWorldReaction.requireAbilities);
         Harness.Frames(30);
         Harness.Tap("AbilityIcon_3101");
-        Assert.Contains("requirementHintText: Required by the region", Harness.Show());
+        Assert.Contains("requirementHintText: Tied to a requirement of the region", Harness.Show());
     }
 
     [Fact]

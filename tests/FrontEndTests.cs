@@ -316,7 +316,7 @@ public class FrontEndTests
     }
 
     [Fact]
-    public void LocalizationFollowsTheSystemLanguageOnTheFirstRunAndMarksUnknownKeys()
+    public void LocalizationFollowsTheSystemLanguageOnTheFirstRunMarksUnknownKeysAndHasEveryKeyInEveryLanguage()
     {
         try
         {
@@ -330,6 +330,17 @@ public class FrontEndTests
             var keys = files.Where(f => f.EndsWith(".csv")).SelectMany(f => File.ReadLines(f).Skip(1)).SelectMany(l => System.Text.RegularExpressions.Regex.Matches(l, "LOC_\\w+")).Select(m => m.Value)
                 .Concat(files.Where(f => f.EndsWith(".cs")).SelectMany(f => System.Text.RegularExpressions.Regex.Matches(File.ReadAllText(f), "GetText\\(\"(LOC_\\w+)\"\\)")).Select(m => m.Groups[1].Value));
             Assert.Empty(keys.Where(k => LocalizationManager.Instance.GetText(k) == "#missingtext#").Distinct());
+            // Every key has a text in each language the settings offer, with the English text's placeholders.
+            var loc = LocalizationManager.Instance;
+            var ids = System.Text.RegularExpressions.Regex.Matches(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "config.ab", "Localization.xml")), "ID=\"(\\w+)\"").Select(m => m.Groups[1].Value).ToList();
+            Func<string, string> marks = k => string.Join(" ", System.Text.RegularExpressions.Regex.Matches(loc.GetText(k), "\\{\\d\\}").Select(m => m.Value).Order());
+            loc.OnUpdateLanguageSetting(LocalizationManager.ELanguage.ENGLISH);
+            var english = ids.ToDictionary(k => k, marks);
+            for (var language = LocalizationManager.ELanguage.CHINESE_SIMPLIFIED; language < LocalizationManager.ELanguage.NUM; language++)
+            {
+                loc.OnUpdateLanguageSetting(language);
+                Assert.Empty(ids.Where(k => loc.GetText(k) == "" || marks(k) != english[k]).Select(k => language + " " + k));
+            }
         }
         finally { Application.systemLanguage = SystemLanguage.English; }
     }
