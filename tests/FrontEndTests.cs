@@ -227,7 +227,7 @@ public class FrontEndTests
     }
 
     [Fact]
-    public void SettingsOnTheTitleKeepSoundAcrossARestartAndRefuseFacebook()
+    public void SettingsOnTheTitleKeepSoundAndQualityAcrossARestartAndRefuseFacebook()
     {
         string dir = Harness.Boot();
         Harness.Call("Panel_StartMenu.OnClickOption");
@@ -253,6 +253,7 @@ public class FrontEndTests
         Harness.Boot(dir);
         Assert.True(SoundManager.Instance.mutedMusic);
         Assert.True(SoundManager.Instance.mutedSFX);
+        Assert.False(GlobalSettings.Instance.IsUseHighQuality);
     }
 
     [Fact]

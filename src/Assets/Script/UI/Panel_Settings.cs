@@ -254,11 +254,12 @@ namespace Assets.Script.UI
         public void OnClickQualitySetting()
         {
             SoundManager.PlaySFX("ui_general_click");
-            // Quality is flipped and applied through RefreshShaderLOD but is not saved here,
-            // unlike the sound toggles.
+            // Quality is flipped, applied through RefreshShaderLOD and saved straight away, like
+            // the sound toggles.
             GlobalSettings.Instance.IsUseHighQuality = !GlobalSettings.Instance.IsUseHighQuality;
             txt_quality.text = GlobalSettings.Instance.IsUseHighQuality ? LocalizationManager.Instance.GetText("LOC_Setting_GraphicHigh") : LocalizationManager.Instance.GetText("LOC_Setting_GraphicLow");
             ApplicationMgr.Instance.RefreshShaderLOD();
+            SaveLoadManager.Instance.Save(true);
         }
 
         public void OnClickSaveAndQuiteGame()

@@ -62,6 +62,8 @@ namespace Assets.Script.Manager.General
             UIGeneralManager.Instance.Initialize();
             m_booted = true;
 
+            // The global settings exist before the saves are read, so the global file restores the quality.
+            GlobalSettings.GetInstance();
             ScenarioManager.Instance.Initialize();
             LocalizationManager.Instance.LoadData();
             SocialManager.Instance.Initialize();
