@@ -106,10 +106,11 @@ public static class Program
         return method.ReturnType == typeof(void) ? "ok" : result ?? "null";
     }
 
-    /// <summary>A pointer click on the active UI element of that name (the topmost one), as the event system sends it.</summary>
+    /// <summary>A pointer click on the active UI element of that name (the topmost one), as the event system sends it;
+    /// a name with '/' is the end of the element's hierarchy path, e.g. City_105/Icon/Button.</summary>
     public static void TapUI(string name)
     {
-        var target = Engine.AllObjects().LastOrDefault(g => g.name == name && g.activeInHierarchy && g.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>().Length > 0)
+        var target = Engine.AllObjects().LastOrDefault(g => (name.Contains('/') ? ("/" + PathOf(g.transform)).EndsWith("/" + name) : g.name == name) && g.activeInHierarchy && g.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>().Length > 0)
             ?? throw new ArgumentException("no active UI element " + name);
         foreach (var h in target.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>())
             h.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));

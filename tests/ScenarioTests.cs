@@ -178,7 +178,7 @@ public class ScenarioTests
         Harness.Frames(2);
         Assert.True(icon.CarbonFollower.activeSelf);
         int points = DarkForceManager.Instance.DarkForcePoints;
-        icon.OnClickBride();
+        Harness.Tap("City_" + city + "_Follower_Icon/BrideButton");
         Assert.Equal(points - world.GlobalTable.CarbonFollowerPrice, DarkForceManager.Instance.DarkForcePoints);
         Assert.Equal(1, world.BribeTimes);
         Assert.True(world.PM_LeoFollower_List[Leo_Follower_Type.CARBON_FOLLOWER_CORRUPTED].ContainsKey(city));

@@ -114,6 +114,8 @@ namespace Assets.Script.UI
                         followerIcon.SpecialFollowerPrice = globalTableRow.SpecialFollowerPrice;
                         followerIcon.gameObject.name = "City_" + sourceNode.m_sourceId + "_Follower_Icon";
                         followerIcon.Initialize();
+                        followerIcon.iconContainer.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(followerIcon.OnClick);
+                        followerIcon.BrideButton.onClick.AddListener(followerIcon.OnClickBride);
                         // The follower is registered before the source sprite is moved and the
                         // source icon initialised.
                         _LeoFollowerDictionary.Add(sourceNode.m_sourceId, followerIcon);
