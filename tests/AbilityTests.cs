@@ -237,6 +237,31 @@ public class AbilityTests
         }
     }
 
+    /// <summary>A learnt industry raises its region by its AwarenessOneTurn a month until it has given its AwarenessTotal, counted
+    /// over a save and load; divested and bought again, it gives from nothing again.</summary>
+    [Fact]
+    public void AnAbilityGivesItsAwarenessTotalAndNoMoreOverALoad()
+    {
+        string data = Harness.NewDataFolder();
+        StartScenario1(data);
+        AbilityManager.Instance.GenerateAbility(2101);
+        for (int i = 0; i < 4; i++) NextMonth();
+        Assert.Equal(4f, WorldManager.Instance.GetRegionDictionary()[2].GetRegionResearchAwarenessPoints(), 4);
+        SaveLoadManager.Instance.Save();
+        Harness.Boot(data);
+        ScenarioManager.Instance.IsStartNewGame = false;
+        Harness.Call("Panel_StartMenu.OnClickLoad");
+        Harness.Frames(300);
+        Harness.Tap("playButton");
+        for (int i = 0; i < 8; i++) NextMonth();
+        var region2 = WorldManager.Instance.GetRegionDictionary()[2];
+        Assert.Equal(AbilityManager.Instance.AbilityDictionary[2101].awarenessTotal, region2.GetRegionResearchAwarenessPoints(), 4);
+        AbilityManager.Instance.DegenerateAbility(2101);
+        AbilityManager.Instance.GenerateAbility(2101);
+        NextMonth();
+        Assert.Equal(11f, region2.GetRegionResearchAwarenessPoints(), 4);
+    }
+
     [Fact]
     public void RequirementMarkerShortcutOpensTheAbilityMapOnItsRegion()
     {

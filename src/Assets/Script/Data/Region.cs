@@ -29,6 +29,8 @@ namespace Assets.Script.Data
         public float PotentialAwareness;
         public List<int> NewShelterCityList = new List<int>();
         public List<int> comboProfitList = new List<int>();
+        /// <summary>The awareness each learnt ability has given this region so far (by ability id); it stops at the ability's AwarenessTotal.</summary>
+        public Dictionary<int, float> abilityAwarenessGiven = new Dictionary<int, float>();
 
         protected float _awareness;
         protected float _moneyCounter;
@@ -43,6 +45,8 @@ namespace Assets.Script.Data
             moneyPackVFX.transform.SetParent(linkPointObject.transform, false);
             moneyPackVFX.icon.AddComponent<MeshRenderer>();
             moneyPackVFX.Initialize();
+            // A divested ability gives its awareness again from nothing when it is bought again.
+            EventManager.Instance.OnAbilityDegenerated += (sender, args) => abilityAwarenessGiven.Remove(args.abilityId);
             Reset();
         }
 
@@ -58,6 +62,7 @@ namespace Assets.Script.Data
             PotentialAwareness = 0;
             NewShelterCityList.Clear();
             comboProfitList.Clear();
+            abilityAwarenessGiven.Clear();
             foreach (var coin in _coins) if (coin != null) Destroy(coin.gameObject);
             _coins.Clear();
             RegionHealthPoint = sourceNodeDictionary.Values.Sum(s => s.CityHealthPoint);
@@ -83,12 +88,14 @@ namespace Assets.Script.Data
             IsPollutionAbilityLearned = product != null;
 
             float pollution = 0, profit = 0, awareness = 0;
+            var given = new Dictionary<int, float>();
             foreach (var a in new[] { product, impExp })
             {
                 if (a == null) continue;
                 pollution += a.pollutionIncrease + a.pollutionPopulationModifier * WorldManager.Instance.PopulationGrowthTimes;
             }
-            // Profit and awareness of each ability learnt here (exports: in their importing region), with the reactions' profit modifiers.
+            // Profit and awareness of each ability learnt here (exports: in their importing region), with the reactions' profit modifiers;
+            // an ability's awareness comes AwarenessOneTurn a month until it has given its AwarenessTotal.
             var reactions = WorldManager.Instance.currentWorldReaction;
             foreach (int id in abilities.LearntAbilities)
             {
@@ -99,7 +106,10 @@ namespace Assets.Script.Data
                 reactions.abilityProfitModifierDic.TryGetValue(id, out modifier);
                 reactions.abilityProfitPercentDic.TryGetValue(id, out percent);
                 profit += a.profitOneTurn * (1 + percent) + modifier;
-                awareness += a.awarenessOneTurn;
+                float sofar;
+                abilityAwarenessGiven.TryGetValue(id, out sofar);
+                given[id] = sofar + Mathf.Min(a.awarenessOneTurn, a.awarenessTotal - sofar);
+                awareness += given[id] - sofar;
             }
             float reduce;
             if (WorldManager.Instance.currentWorldReaction.carbonReducePercentDic.TryGetValue(regionId, out reduce))
@@ -113,7 +123,10 @@ namespace Assets.Script.Data
             RegionHealthPoint = totalHP;
 
             if (!WorldManager.Instance.IsInAwarenessPreventCountDown(regionId))
+            {
                 UpdateDisasterAwarenessPoints(awareness);
+                foreach (var g in given) abilityAwarenessGiven[g.Key] = g.Value;
+            }
             if (!_isDestroyed) RegionBioResearchPoints += _awareness / WorldManager.Instance.MaxRegionAwareness;
 
             if (_isDestroyed) profit = 0;
@@ -254,6 +267,7 @@ namespace Assets.Script.Data
             data["5"] = new List<object>(comboProfitList.Cast<object>());
             data["6"] = moneyPackVFX.Serialize(context);
             data["7"] = IsPollutionAbilityLearned;
+            data["8"] = abilityAwarenessGiven.ToDictionary(kv => kv.Key.ToString(), kv => (object)kv.Value);
             return data;
         }
 
@@ -266,6 +280,7 @@ namespace Assets.Script.Data
             NewShelterCityList = ((data["4"] as List<object>) ?? new List<object>()).Select(o => Convert.ToInt32(o)).ToList();
             comboProfitList = ((data["5"] as List<object>) ?? new List<object>()).Select(o => Convert.ToInt32(o)).ToList();
             IsPollutionAbilityLearned = Convert.ToBoolean(data["7"]);
+            abilityAwarenessGiven = ((data["8"] as Dictionary<string, object>) ?? new Dictionary<string, object>()).ToDictionary(kv => int.Parse(kv.Key), kv => Convert.ToSingle(kv.Value));
             var vfx = data["6"] as Dictionary<string, object>;
             if (vfx != null) moneyPackVFX.Deserialize(context, vfx);
         }
