@@ -3,6 +3,8 @@ using Assets.Script.Cameras;
 using Assets.Script.Data;
 using Assets.Script.Manager;
 using Assets.Script.Manager.General;
+using Assets.Script.Plugin.Models;
+using Assets.Script.Plugin.StaticSync;
 using Assets.Script.Skill;
 using Assets.Script.UI;
 using UnityEngine;
@@ -157,6 +159,24 @@ public class DisasterTests
         Months((int)life);
         Assert.DoesNotContain(hotAir, DisasterManager.Instance.activeDisasterList);
         Assert.Contains(1f, tokens);
+    }
+
+    /// <summary>A placed disaster raises the awareness of its block's region by its own value for the phase, every other region
+    /// by the global one.</summary>
+    [Fact]
+    public void APlacedDisasterGivesItsRegionItsOwnAwarenessAndTheOthersTheGlobal()
+    {
+        NewGame();
+        UntilDisasterButton();
+        float hit = World[2].GetRegionResearchAwarenessPoints(), other = World[4].GetRegionResearchAwarenessPoints();
+        Place(2001);
+        // The hot air and the follow-on it starts on the same block.
+        var started = DisasterManager.Instance.activeDisasterList;
+        Assert.Equal(2, started.Count);
+        Assert.All(started, d => Assert.Equal(2001, d.affectBlock.blockId));
+        Assert.Equal(hit + started.Sum(d => DisasterManager.Instance.GetDisasterIncreaseAwareness(d.type)), World[2].GetRegionResearchAwarenessPoints(), 4);
+        Assert.Equal(other + started.Sum(d => StaticDataManager.Instance.Filter<DisasterTableStatic>(t => t.DisasterId == (int)d.type)[0].IncreaseAwarenessGlobal),
+            World[4].GetRegionResearchAwarenessPoints(), 4);
     }
 
     [Fact]

@@ -547,10 +547,9 @@ namespace Assets.Script.Skill
                 foreach (Region region in WorldManager.Instance.GetRegionDictionary().Values)
                 {
                     float increaseAwareness = 0f;
-                    // The region whose regionId equals the affected block's blockId gets the
-                    // type-specific awareness from the manager; every other region gets the
-                    // table's IncreaseAwarenessGlobal.
-                    if (affectBlock.blockId == region.regionId)
+                    // The region that holds the affected block gets the type-specific awareness
+                    // from the manager; every other region gets the table's IncreaseAwarenessGlobal.
+                    if (affectBlock.regionId == region.regionId)
                     {
                         increaseAwareness = DisasterManager.Instance.GetDisasterIncreaseAwareness(type);
                     }
