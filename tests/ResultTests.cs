@@ -80,9 +80,9 @@ public class ResultTests
         Assert.Empty(Local.Reports);
     }
 
-    /// <summary>A Scenario 1 game left alone: the skills Leo learns and the melting ice raise the regions' awareness (percent
-    /// points of MaxRegionAwareness), a region's requirement starts, and the research loses the game within ten years; a region
-    /// wiped out on the way does no more research.</summary>
+    /// <summary>A Scenario 1 game left alone: the melting ice raises every region's awareness twice by 12 percent points of
+    /// MaxRegionAwareness, a region's requirement starts, and the research loses the game within ten years (play shows seven
+    /// years and nine months); a region wiped out on the way does no more research.</summary>
     [Fact]
     public void LeftAloneAwarenessStartsARequirementAndTheResearchLosesWithinTenYears()
     {
