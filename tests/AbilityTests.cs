@@ -103,7 +103,7 @@ public class AbilityTests
         Assert.NotNull(cop);
         Assert.Equal(1, cop.affectRegionId);
         Harness.Frames(2);
-        Assert.Contains("Climate summit begins", Harness.Show());
+        Assert.Contains("TitleText: A climate summit", Harness.Show());
         int countdown = cop.countdownTurn;
         var icon = ((Panel_SourceBillboard)UIManager.Instance.GetPanel(UIPanelType.InGame_SourceBillboard)).GetSourceIconDic[cop.holdCityId];
         icon.OnClickCOP();
@@ -130,13 +130,14 @@ public class AbilityTests
     }
 
     [Fact]
-    public void NewsHintPagesMustShowNewsThenSmallNewsClosesByItself()
+    public void NewsHintPagesMustShowNewsAheadOfSmallNewsThatThenCloseByThemselvesInTurn()
     {
         StartScenario1();
         var news = NewsManager.Instance;
+        news.PanelNewsList.Add(News("Small", SequencePriorityType.NORMAL));
+        news.PanelNewsList.Add(News("Later", SequencePriorityType.NORMAL));
         news.PanelNewsList.Add(News("First", SequencePriorityType.MUST_SHOW));
         news.PanelNewsList.Add(News("Second", SequencePriorityType.MUST_SHOW));
-        news.PanelNewsList.Add(News("Small", SequencePriorityType.NORMAL));
         Harness.Frames(2);
         Assert.Contains("TitleText: First", Harness.Show());
         Assert.Equal(TimeManager.EGameState.GAME_PAUSE, State);
@@ -155,7 +156,7 @@ public class AbilityTests
         int month = TimeManager.Instance.gameTime;
         while (TimeManager.Instance.gameTime < month + 3) Harness.Frames(10);
         Harness.Frames(40);
-        Assert.DoesNotContain("[Panel_NewsSmall]", Harness.Show());
+        Assert.Contains("Later text", Harness.Show());
         Assert.Empty(news.PanelNewsList);
     }
 
@@ -268,13 +269,22 @@ public class AbilityTests
         Assert.NotNull(shelter);
         var region6 = WorldManager.Instance.GetRegionDictionary()[6];
         Assert.NotEmpty(region6.NewShelterCityList);
-        while (WorldManager.Instance.activeReactionList.Contains(shelter))
-        {
-            NextMonth();
-            if (UIManager.Instance.GetPanel(UIPanelType.InGame_NewsHint)?.gameObject.activeSelf == true) Harness.Call("Panel_NewsHint_Scenario1.OnClickOk");
-        }
+        while (WorldManager.Instance.activeReactionList.Contains(shelter)) NextMonth();
         Assert.Equal(WorldReactionData.ResultType.SUCCESS, shelter.result);
         Assert.Equal(shelter.shelterNumber, region6.NewShelterCityList.Count(id => WorldManager.Instance.GetSourceNode(id).ShelterCountDown > 0));
+        // Its news, paged after the month's other headlines, names both cities and flies to the first.
+        for (int i = 0; i < 5 && !Harness.Show().Contains("TitleText: Shelter building succeeds"); i++)
+        {
+            Harness.Frames(30);
+            Harness.Call("Panel_NewsHint.OnClickOk");
+            Harness.Frames(15);
+        }
+        Assert.Contains("TitleText: Shelter building succeeds", Harness.Show());
+        Harness.Frames(30);
+        Harness.Call("Panel_NewsHint.OnClickOk");
+        Harness.Frames(60);
+        Vector3 city = WorldManager.Instance.GetSourceNode(region6.NewShelterCityList[0]).transform.position;
+        Assert.True(Vector3.Angle(CameraControl.Instance.vectorEarthToCamera, city - CameraControl.Instance.EarthCenterPosition) < 1f);
     }
 }
 
@@ -317,5 +327,23 @@ public class StoryNewsTests
         Harness.Frames(300);
         Assert.All(rows, r => Assert.Contains(r, Harness.Show()));
         Assert.Contains(WorldManager.Instance.topNewsList, n => n.locType == ELocType.CITY_DESTROYED);
+    }
+
+    /// <summary>A government's story news still waiting at a save comes back on load; its OK closes it and turns the camera above its city.</summary>
+    [Fact]
+    public void StoryNewsPendingAtASaveClosesAfterTheLoadAndLooksAtItsCity()
+    {
+        string data = Harness.NewDataFolder();
+        WorldTests.PlayScenario1(data);
+        SequenceManager.Instance.Queue(TutorialType.GOVERNMENT_ACTION_APPEAR, WorldManager.Instance.GetSourceNode(205).transform);
+        SaveLoadManager.Instance.Save();
+        Harness.Boot(data);
+        Harness.Call("Panel_StartMenu.OnClickLoad");
+        for (int i = 0; i < 300 && Harness.Active<Panel_NewsHint>() == null; i++) Harness.Frames(1);
+        Harness.Frames(30);
+        Harness.Call("Panel_NewsHint.OnClickOk");
+        Harness.Frames(60);
+        Vector3 city = WorldManager.Instance.GetSourceNode(205).transform.position + Vector3.up * 5.5f;
+        Assert.True(Vector3.Angle(CameraControl.Instance.vectorEarthToCamera, city - CameraControl.Instance.EarthCenterPosition) < 1f);
     }
 }

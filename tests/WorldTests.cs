@@ -155,7 +155,7 @@ public class WorldTests
         int start = WorldManager.Instance.StartRegion.regionId;
         CameraControl.Instance.SetCameraLookAt(WorldManager.Instance.GetBlockDictionary()[4001].transform.position, 30f, false);
         Vector3 camera = CameraControl.Instance.targetCamera.transform.position;
-        NewsManager.Instance.PanelNewsList.Add(new NewsPopup { title = "Pending", content = "", lastTime = 5 });
+        NewsManager.Instance.PanelNewsList.Add(new NewsPopup { title = "Pending", content = "", lastTime = 5, objNames = new System.Collections.Generic.List<string>() });
         Harness.Call("Panel_InGameHUD.OnClickSettings");
         Harness.Call("Panel_Settings.OnClickSaveAndQuiteGame");
         Harness.Frames(200);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Assets.Script.Data;
 using Assets.Script.SaveLoad;
 using Assets.Script.UI;
 using Assets.Script.Utilities;
@@ -8,9 +9,9 @@ using UnityEngine;
 namespace Assets.Script.Manager
 {
     /// <summary>
-    /// Queues news popups and shows them one at a time once play has started and no panel stops
-    /// time: must-show items in the news hint panel (paged with Next), the others in the small
-    /// news banner.
+    /// Queues news popups and shows them once play has started and no panel stops
+    /// time: must-show items first, in the news hint panel (paged with Next), the others in turn
+    /// in the small news banner.
     /// </summary>
     public class NewsManager : MonoBehaviour, ISerializableData
     {
@@ -77,10 +78,10 @@ namespace Assets.Script.Manager
             {
                 return;
             }
-            NewsPopup news = PanelNewsList[0];
+            NewsPopup news = PanelNewsList.Find(n => n.priorityType == SequencePriorityType.MUST_SHOW) ?? PanelNewsList[0];
             if (news.priorityType == SequencePriorityType.MUST_SHOW)
             {
-                PanelNewsList.RemoveAt(0);
+                PanelNewsList.Remove(news);
                 Panel_NewsHint panel = UIManager.Instance.ShowPanel(UIPanelType.InGame_NewsHint) as Panel_NewsHint;
                 panel.SetLayout(news.title, news.content, news.imgIndex, news.hostExpression, false, news.tutorialType, news.panelStyle, FlowTarget(news));
             }
@@ -92,19 +93,22 @@ namespace Assets.Script.Manager
             }
         }
 
-        /// <summary>What the news is about, where its page flies and the camera goes: a story flow's own target, else its city on the globe, or the news list for world news.</summary>
+        /// <summary>What the news is about, where its page flies and the camera goes: a story flow's own target, else the first city it names on the globe (a shelter
+        /// news names several, a city lost meanwhile as LOC_City_0), or the news list for world news.</summary>
         private static Transform FlowTarget(NewsPopup news)
         {
             if (news.flowTransform != null || news.tutorialType != TutorialType.NONE) return news.flowTransform;
             string city = news.objNames == null ? null : news.objNames.Find(n => n.StartsWith("LOC_City_"));
-            return city != null ? WorldManager.Instance.GetSourceNode(int.Parse(city.Substring(9))).transform : NewsList.Instance.transform;
+            string[] ids = city == null ? null : city.Substring(9).Split(new[] { ", LOC_City_" }, StringSplitOptions.None);
+            return city != null ? WorldManager.Instance.GetSourceNode(int.Parse(Array.Find(ids, id => id != "0"))).transform : NewsList.Instance.transform;
         }
 
-        /// <summary>"0" the pending news, each as priority, tutorial type, title, content, last time, picture, host expression, style.</summary>
+        /// <summary>"0" the pending news, each as priority, tutorial type, title, content, last time, picture, host expression, style, object names, the city its flow looks at (0 for none).</summary>
         public Dictionary<string, object> Serialize(SerializationContext context)
         {
             return new Dictionary<string, object> { { "0", PanelNewsList.ConvertAll(n => (object)new List<object> {
-                n.priorityType.ToString(), n.tutorialType.ToString(), n.title, n.content, n.lastTime, n.imgIndex, n.hostExpression, n.panelStyle }) } };
+                n.priorityType.ToString(), n.tutorialType.ToString(), n.title, n.content, n.lastTime, n.imgIndex, n.hostExpression, n.panelStyle, n.objNames,
+                n.flowTransform == null ? 0 : n.flowTransform.GetComponent<SourceNode>().m_sourceId }) } };
         }
 
         public void Deserialize(SerializationContext context, CWDictionary<string, object> data)
@@ -114,7 +118,8 @@ namespace Assets.Script.Manager
             {
                 PanelNewsList.Add(new NewsPopup { priorityType = (SequencePriorityType)Enum.Parse(typeof(SequencePriorityType), (string)n[0]),
                     tutorialType = (TutorialType)Enum.Parse(typeof(TutorialType), (string)n[1]), title = (string)n[2], content = (string)n[3],
-                    lastTime = Convert.ToInt32(n[4]), imgIndex = Convert.ToInt32(n[5]), hostExpression = Convert.ToInt32(n[6]), panelStyle = Convert.ToInt32(n[7]), objNames = new List<string>() });
+                    lastTime = Convert.ToInt32(n[4]), imgIndex = Convert.ToInt32(n[5]), hostExpression = Convert.ToInt32(n[6]), panelStyle = Convert.ToInt32(n[7]), objNames = ((List<object>)n[8]).ConvertAll(o => (string)o),
+                    flowTransform = Convert.ToInt32(n[9]) == 0 ? null : WorldManager.Instance.GetSourceNode(Convert.ToInt32(n[9])).transform });
             }
         }
 
