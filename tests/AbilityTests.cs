@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Collections.Generic;
-using System.Linq;
 using Assets.Script.Cameras;
 using Assets.Script.Data;
 using Assets.Script.Manager;
