@@ -108,8 +108,9 @@ namespace Assets.Script.Data
                 profit += a.profitOneTurn * (1 + percent) + modifier;
                 float sofar;
                 abilityAwarenessGiven.TryGetValue(id, out sofar);
-                given[id] = sofar + Mathf.Min(a.awarenessOneTurn, a.awarenessTotal - sofar);
-                awareness += given[id] - sofar;
+                float add = Mathf.Min(a.awarenessOneTurn, a.awarenessTotal - sofar);
+                given[id] = sofar + add;
+                awareness += add;
             }
             float reduce;
             if (WorldManager.Instance.currentWorldReaction.carbonReducePercentDic.TryGetValue(regionId, out reduce))

@@ -99,8 +99,9 @@ namespace Assets.Script.Manager
         {
             if (news.flowTransform != null || news.tutorialType != TutorialType.NONE) return news.flowTransform;
             string city = news.objNames == null ? null : news.objNames.Find(n => n.StartsWith("LOC_City_"));
-            string[] ids = city == null ? null : city.Substring(9).Split(new[] { ", LOC_City_" }, StringSplitOptions.None);
-            return city != null ? WorldManager.Instance.GetSourceNode(int.Parse(Array.Find(ids, id => id != "0"))).transform : NewsList.Instance.transform;
+            if (city == null) return NewsList.Instance.transform;
+            string id = Array.Find(city.Substring(9).Split(new[] { ", LOC_City_" }, StringSplitOptions.None), i => i != "0");
+            return WorldManager.Instance.GetSourceNode(int.Parse(id)).transform;
         }
 
         /// <summary>"0" the pending news, each as priority, tutorial type, title, content, last time, picture, host expression, style, object names, the city its flow looks at (0 for none).</summary>
