@@ -178,7 +178,13 @@ public class ScenarioTests
         Harness.Frames(2);
         Assert.True(icon.CarbonFollower.activeSelf);
         int points = DarkForceManager.Instance.DarkForcePoints;
-        Harness.Tap("City_" + city + "_Follower_Icon/BrideButton");
+        // The bribe button lies inside the popup: while it is closed a tap finds nothing; opened by its icon, it bribes.
+        string bribe = "City_" + city + "_Follower_Icon/panelContainer/panelContent/panelButton/BrideButton";
+        Assert.Throws<System.ArgumentException>(() => Harness.Tap(bribe));
+        Assert.Equal((points, 0), (DarkForceManager.Instance.DarkForcePoints, world.BribeTimes));
+        for (int i = 0; i < 5000 && CharacterManager.Instance.Leo.StaySourceId == city; i++) Harness.Frames(10); // no bribe while Leo stays
+        Harness.Tap("City_" + city + "_Follower_Icon/iconContainer");
+        Harness.Tap(bribe);
         Assert.Equal(points - world.GlobalTable.CarbonFollowerPrice, DarkForceManager.Instance.DarkForcePoints);
         Assert.Equal(1, world.BribeTimes);
         Assert.True(world.PM_LeoFollower_List[Leo_Follower_Type.CARBON_FOLLOWER_CORRUPTED].ContainsKey(city));
@@ -186,12 +192,13 @@ public class ScenarioTests
         // Done, a follower cleans its city's carbon and a bribed one adds it, then both leave; region 1's rumor (7102) halves the pace.
         AbilityManager.Instance.UnlockedAbilities.Add(7102);
         AbilityManager.Instance.GenerateAbility(7102, false);
-        var calm = world.GetRegionDictionary().Values.Select(r => r.sourceNodeDictionary.Values.OrderBy(s => s.PollutionPoints).First()).Take(3).ToArray();
+        var calm = world.GetRegionDictionary().Values.Select(r => r.sourceNodeDictionary.Values.Where(s => s.m_sourceId != city).OrderBy(s => s.PollutionPoints).First()).Take(3).ToArray();
+        float carbon = new[] { 0, world.GlobalTable.LeoDecreaseCarbonP1, world.GlobalTable.LeoDecreaseCarbonP2, world.GlobalTable.LeoDecreaseCarbonP3 }[(int)CharacterManager.Instance.LeoCurrentPhase];
         var kinds = new[] { Leo_Follower_Type.CARBON_FOLLOWER, Leo_Follower_Type.CARBON_FOLLOWER, Leo_Follower_Type.CARBON_FOLLOWER_CORRUPTED };
         var before = calm.Select(c => c.LeoDecreasePollutionNumber).ToArray();
         for (int i = 0; i < 3; i++) world.PM_RecruitFollower(calm[i].m_sourceId, kinds[i]);
         for (int i = 0; i < 5000 && world.PM_LeoFollower_RecordList.Contains(calm[1].m_sourceId); i++) Harness.Frames(10);
-        Assert.Equal(new[] { before[0], before[1] + world.GlobalTable.LeoDecreaseCarbonP1, before[2] - world.GlobalTable.LeoDecreaseCarbonP1 }, calm.Select(c => c.LeoDecreasePollutionNumber));
+        Assert.Equal(new[] { before[0], before[1] + carbon, before[2] - carbon }, calm.Select(c => c.LeoDecreasePollutionNumber));
         Assert.Equal(world.GlobalTable.CarbonFollowerStrength / 2f, world.PM_LeoFollower_List[Leo_Follower_Type.CARBON_FOLLOWER][calm[0].m_sourceId]);
         Assert.DoesNotContain(CityEventType.CARBON_FOLLOWER_CORRUPTED, calm[2].CityEventTypeList);
     }

@@ -71,7 +71,12 @@ public class WorldTests
         Assert.All(world.GetRegionDictionary().Values, r => Assert.NotEmpty(r.sourceNodeDictionary));
         Assert.Equal(6, world.harborDatas.Count);
         ChooseStartRegion();
-        TapBlock(2001);
+        Assert.NotEqual(2, world.GetCurrentSelectRegion());
+        // A tap at a region's centre, between four of its blocks, lands on its land.
+        CameraControl.Instance.SetCameraLookAt(world[2].linkPointObject.transform.position, CameraControl.Instance.MinSize, false);
+        Harness.Frames(2);
+        Vector3 centre = CameraControl.Instance.targetCamera.WorldToScreenPoint(world[2].linkPointObject.transform.position);
+        Program.Run("tap " + centre.x + " " + centre.y);
         Assert.Equal(2, world.GetCurrentSelectRegion());
         AbilityManager.Instance.GenerateAbility(1101);
         AbilityManager.Instance.GenerateAbility(1201);

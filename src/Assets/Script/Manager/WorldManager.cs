@@ -235,8 +235,9 @@ namespace Assets.Script.Manager
                     go.transform.LookAt(GameConstConfig.earthcenter);
                     go.layer = LayerMask.NameToLayer(row.Sea > 0 ? "Sea" : "MapRegion");
                     go.AddComponent<MeshRenderer>();
-                    // Under 10, the height from which a disaster casts down to find its block.
-                    go.AddComponent<SphereCollider>().radius = blockSpacing * 0.7f;
+                    // Past half the diagonal between block centres (about 0.71 of the spacing), so the blocks
+                    // cover the land between them; under 10, the height from which a disaster casts down to find its block.
+                    go.AddComponent<SphereCollider>().radius = blockSpacing * 0.74f;
                     var block = go.AddComponent<Block>();
                     block.blockId = row.Id;
                     block.regionId = group.Key;

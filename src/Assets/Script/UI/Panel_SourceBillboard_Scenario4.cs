@@ -113,6 +113,16 @@ namespace Assets.Script.UI
                         followerIcon.CCSFollowerPrice = globalTableRow.CCSFollowerPrice;
                         followerIcon.SpecialFollowerPrice = globalTableRow.SpecialFollowerPrice;
                         followerIcon.gameObject.name = "City_" + sourceNode.m_sourceId + "_Follower_Icon";
+                        // The popup's parts sit inside its container as the prefab holds them, so its bribe
+                        // button shows, and takes a tap, only while the popup is open.
+                        followerIcon.panelContent.transform.SetParent(followerIcon.panelContainer.transform, false);
+                        foreach (Component part in new Component[] { followerIcon.panelTitle.transform, followerIcon.panelText, followerIcon.panelImage.transform, followerIcon.panelButton.transform })
+                            part.transform.SetParent(followerIcon.panelContent.transform, false);
+                        followerIcon.titleText.transform.SetParent(followerIcon.panelTitle.transform, false);
+                        followerIcon.BrideButton.transform.SetParent(followerIcon.panelButton.transform, false);
+                        followerIcon.BrideText.transform.SetParent(followerIcon.BrideButton.transform, false);
+                        followerIcon.CostObj.transform.SetParent(followerIcon.panelButton.transform, false);
+                        followerIcon.CostText.transform.SetParent(followerIcon.CostObj.transform, false);
                         followerIcon.Initialize();
                         followerIcon.iconContainer.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(followerIcon.OnClick);
                         followerIcon.BrideButton.onClick.AddListener(followerIcon.OnClickBride);
