@@ -121,7 +121,7 @@ namespace Assets.Script.UI
                         followerIcon.titleText.transform.SetParent(followerIcon.panelTitle.transform, false);
                         followerIcon.BrideButton.transform.SetParent(followerIcon.panelButton.transform, false);
                         followerIcon.BrideText.transform.SetParent(followerIcon.BrideButton.transform, false);
-                        followerIcon.CostObj.transform.SetParent(followerIcon.panelButton.transform, false);
+                        followerIcon.CostObj.transform.SetParent(followerIcon.BrideButton.transform, false);
                         followerIcon.CostText.transform.SetParent(followerIcon.CostObj.transform, false);
                         followerIcon.Initialize();
                         followerIcon.iconContainer.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(followerIcon.OnClick);
