@@ -78,6 +78,10 @@ public class WorldTests
         Vector3 centre = CameraControl.Instance.targetCamera.WorldToScreenPoint(world[2].linkPointObject.transform.position);
         Program.Run("tap " + centre.x + " " + centre.y);
         Assert.Equal(2, world.GetCurrentSelectRegion());
+        // Above them, where the region has no block, the tap meets the globe's body, not a block on the far side.
+        Vector3 bare = CameraControl.Instance.targetCamera.WorldToScreenPoint(Quaternion.Euler(-6f, 90f, 0f) * Vector3.forward * GameConstConfig.earthRadius);
+        Program.Run("tap " + bare.x + " " + bare.y);
+        Assert.Equal(-1, world.GetCurrentSelectRegion());
         AbilityManager.Instance.GenerateAbility(1101);
         AbilityManager.Instance.GenerateAbility(1201);
 

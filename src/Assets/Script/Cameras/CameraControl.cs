@@ -153,12 +153,12 @@ namespace Assets.Script.Cameras
             }
         }
 
-        /// <summary>A tap on the globe: the block (and its region) under the pointer is clicked and selected.</summary>
+        /// <summary>A tap on the globe: the block (and its region) under the pointer is clicked and selected; the globe's body hides the far side.</summary>
         void _OnTap(Vector3 screenPoint)
         {
             RaycastHit hit;
             Ray ray = targetCamera.ScreenPointToRay(screenPoint);
-            int mask = 1 << LayerMask.NameToLayer("MapRegion") | 1 << LayerMask.NameToLayer("Sea");
+            int mask = 1 << LayerMask.NameToLayer("MapRegion") | 1 << LayerMask.NameToLayer("Sea") | 1 << LayerMask.NameToLayer("Earth");
             Block block = Physics.Raycast(ray, out hit, Mathf.Infinity, mask) ? hit.transform.GetComponent<Block>() : null;
             Region region = block != null ? block.belongRegion : null;
             EventManager.Instance.DispatchEvent(new EarthClickEventArgs(region, block));
