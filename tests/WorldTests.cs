@@ -82,6 +82,10 @@ public class WorldTests
         Vector3 bare = CameraControl.Instance.targetCamera.WorldToScreenPoint(Quaternion.Euler(-6f, 90f, 0f) * Vector3.forward * GameConstConfig.earthRadius);
         Program.Run("tap " + bare.x + " " + bare.y);
         Assert.Equal(-1, world.GetCurrentSelectRegion());
+        // Nor does a tap beside the rim, where region 4's sea block lies past it.
+        Vector3 rim = CameraControl.Instance.targetCamera.WorldToScreenPoint(Quaternion.Euler(-18.4f, 178f, 0f) * Vector3.forward * 68.5f);
+        Program.Run("tap " + rim.x + " " + rim.y);
+        Assert.Equal(-1, world.GetCurrentSelectRegion());
         AbilityManager.Instance.GenerateAbility(1101);
         AbilityManager.Instance.GenerateAbility(1201);
 

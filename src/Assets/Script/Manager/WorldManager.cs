@@ -243,9 +243,13 @@ namespace Assets.Script.Manager
                     go.transform.LookAt(GameConstConfig.earthcenter);
                     go.layer = LayerMask.NameToLayer(row.Sea > 0 ? "Sea" : "MapRegion");
                     go.AddComponent<MeshRenderer>();
-                    // Past half the diagonal between block centres (about 0.71 of the spacing), so the blocks
-                    // cover the land between them; under 10, the height from which a disaster casts down to find its block.
-                    go.AddComponent<SphereCollider>().radius = blockSpacing * 0.74f;
+                    // A sphere sunk below the surface (local forward points to the centre): its cap reaches past half the
+                    // diagonal between block centres, so the blocks cover the land between them, yet rises only about 7
+                    // above the globe, under 10, the height from which a disaster casts down, and low enough that the
+                    // blocks of a region past the rim stay behind the globe's body. A neighbour's cast line passes clear of it.
+                    var shape = go.AddComponent<SphereCollider>();
+                    shape.center = Vector3.forward * blockSpacing * 0.3f;
+                    shape.radius = blockSpacing * 0.82f;
                     var block = go.AddComponent<Block>();
                     block.blockId = row.Id;
                     block.regionId = group.Key;
