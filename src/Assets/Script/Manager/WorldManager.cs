@@ -219,13 +219,14 @@ namespace Assets.Script.Manager
                 regionPreference[row.Id] = 1f;
             }
 
-            // The globe's body, on its own layer: a tap that meets it where no block stands selects nothing, and a
-            // disaster's cast down (MapRegion, then Sea) passes it by.
-            var body = new GameObject("EarthBody");
+            // The globe's body with its pointer relay, on its own layer: a tap that meets it where no block stands
+            // selects nothing, and a disaster's cast down (MapRegion, then Sea) passes it by.
+            var body = new GameObject("Earth");
             body.transform.SetParent(m_planetEarth, false);
             body.transform.position = GameConstConfig.earthcenter;
             body.layer = LayerMask.NameToLayer("Earth");
             body.AddComponent<SphereCollider>().radius = radius;
+            body.AddComponent<Earth>();
 
             foreach (var group in data.Filter<BlockListStatic>(b => true).GroupBy(b => b.Id / 1000))
             {
