@@ -55,8 +55,7 @@ public class DisasterTests
         Vector3 position = World.GetBlockDictionary()[blockId].transform.position;
         CameraControl.Instance.SetCameraLookAt(position, CameraControl.Instance.MinSize, false);
         Harness.Frames(2);
-        Vector3 point = CameraControl.Instance.targetCamera.WorldToScreenPoint(position);
-        Program.Run("tap " + point.x + " " + point.y);
+        WorldTests.Tap(position);
     }
 
     [Fact]

@@ -44,9 +44,12 @@ public class WorldTests
         Harness.Call("Panel_StartRegionButton.OnClickOK");
     }
 
-    internal static void TapBlock(int blockId)
+    internal static void TapBlock(int blockId) => Tap(WorldManager.Instance.GetBlockDictionary()[blockId].transform.position);
+
+    /// <summary>A tap on the screen point where the camera sees that world position.</summary>
+    internal static void Tap(Vector3 position)
     {
-        Vector3 point = CameraControl.Instance.targetCamera.WorldToScreenPoint(WorldManager.Instance.GetBlockDictionary()[blockId].transform.position);
+        Vector3 point = CameraControl.Instance.targetCamera.WorldToScreenPoint(position);
         Program.Run("tap " + point.x + " " + point.y);
     }
 
@@ -75,16 +78,13 @@ public class WorldTests
         // A tap at a region's centre, between four of its blocks, lands on its land.
         CameraControl.Instance.SetCameraLookAt(world[2].linkPointObject.transform.position, CameraControl.Instance.MinSize, false);
         Harness.Frames(2);
-        Vector3 centre = CameraControl.Instance.targetCamera.WorldToScreenPoint(world[2].linkPointObject.transform.position);
-        Program.Run("tap " + centre.x + " " + centre.y);
+        Tap(world[2].linkPointObject.transform.position);
         Assert.Equal(2, world.GetCurrentSelectRegion());
         // Above them, where the region has no block, the tap meets the globe's body, not a block on the far side.
-        Vector3 bare = CameraControl.Instance.targetCamera.WorldToScreenPoint(Quaternion.Euler(-6f, 90f, 0f) * Vector3.forward * GameConstConfig.earthRadius);
-        Program.Run("tap " + bare.x + " " + bare.y);
+        Tap(Quaternion.Euler(-6f, 90f, 0f) * Vector3.forward * GameConstConfig.earthRadius);
         Assert.Equal(-1, world.GetCurrentSelectRegion());
         // Nor does a tap beside the rim, where region 4's sea block lies past it.
-        Vector3 rim = CameraControl.Instance.targetCamera.WorldToScreenPoint(Quaternion.Euler(-18.4f, 178f, 0f) * Vector3.forward * 68.5f);
-        Program.Run("tap " + rim.x + " " + rim.y);
+        Tap(Quaternion.Euler(-18.4f, 178f, 0f) * Vector3.forward * 68.5f);
         Assert.Equal(-1, world.GetCurrentSelectRegion());
         AbilityManager.Instance.GenerateAbility(1101);
         AbilityManager.Instance.GenerateAbility(1201);
