@@ -38,7 +38,7 @@ namespace Assets.Script.AI
         {
             if (_instance != null)
             {
-                Destroy(_instance);
+                Destroy(this);
                 return;
             }
             _instance = this;

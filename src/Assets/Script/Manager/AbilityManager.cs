@@ -121,7 +121,7 @@ namespace Assets.Script.Manager
             // Only one instance may be registered as Instance.
             if (_instance != null)
             {
-                Destroy(_instance);
+                Destroy(this);
                 return;
             }
             _instance = this;

@@ -82,7 +82,7 @@ namespace Assets.Script.Manager {
 		{
 			if (_instance != null)
 			{
-				Destroy(_instance);
+				Destroy(this);
 				return;
 			}
 			_instance = this;
