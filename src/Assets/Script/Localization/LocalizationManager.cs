@@ -393,11 +393,9 @@ namespace Assets.Script.Localization
         /// </summary>
         public void SwitchLanguage(ELanguage type)
         {
-            // Writes the setting only when it differs from the current _language, and never
-            // rebuilds the dictionary itself. _language starts at DEFAULT, so choosing ENGLISH
-            // before anything is loaded stores nothing, and the next build still follows the
-            // system language.
-            if (_language != type)
+            // Writes the setting when it differs from the current _language or the stored
+            // setting, and never rebuilds the dictionary itself.
+            if (_language != type || PlayerPrefs.GetString("LocalizationLanguage") != type.ToString())
             {
                 PlayerPrefs.SetString("LocalizationLanguage", type.ToString());
                 _language = type;
