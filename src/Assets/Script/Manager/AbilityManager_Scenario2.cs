@@ -396,13 +396,32 @@ namespace Assets.Script.Manager
 
             if (ability.skillType == SkillType.UNLOCK_KEYBLOCK)
             {
-                // HashSet.Remove returns false without error when the group is absent.
-                LearntUnlockKeyblockLevelList.Remove(ability.UnlockBlockGroup);
+                bool groupStillLearnt = false;
+                foreach (int learntId in LearntAbilities)
+                {
+                    LearntAbilityDisaster learnt = AbilityDictionary[learntId] as LearntAbilityDisaster;
+                    if (learntId != abilityId && learnt.skillType == SkillType.UNLOCK_KEYBLOCK && learnt.UnlockBlockGroup == ability.UnlockBlockGroup)
+                    {
+                        groupStillLearnt = true;
+                        break;
+                    }
+                }
+                if (!groupStillLearnt)
+                {
+                    // HashSet.Remove returns false without error when the group is absent.
+                    LearntUnlockKeyblockLevelList.Remove(ability.UnlockBlockGroup);
+                }
+                ((LearntAbilityDisaster)LearntUnlockBlockAbilities[ability.AffectDisasterType]).DamageShow -= ability.DamageShow;
+                ((LearntAbilityDisaster)LearntUnlockBlockAbilities[ability.AffectDisasterType]).SpreadShow -= ability.SpreadShow;
+                ((LearntAbilityDisaster)LearntUnlockBlockAbilities[ability.AffectDisasterType]).AwarenessShow -= ability.AwarenessShow;
             }
             else if (ability.skillType == SkillType.SECONDARY_DISASTER)
             {
                 ((LearntAbilityDisaster)LearntSecondaryDisasterAbilities[ability.AffectDisasterType]).TriggerChanceUp -= ability.TriggerChanceUp;
                 ((LearntAbilityDisaster)LearntSecondaryDisasterAbilities[ability.AffectDisasterType]).SpreadInRegion -= ability.SpreadInRegion;
+                ((LearntAbilityDisaster)LearntSecondaryDisasterAbilities[ability.AffectDisasterType]).DamageShow -= ability.DamageShow;
+                ((LearntAbilityDisaster)LearntSecondaryDisasterAbilities[ability.AffectDisasterType]).SpreadShow -= ability.SpreadShow;
+                ((LearntAbilityDisaster)LearntSecondaryDisasterAbilities[ability.AffectDisasterType]).AwarenessShow -= ability.AwarenessShow;
             }
             else if (ability.skillType == SkillType.COMMON_DISASTER)
             {
@@ -411,11 +430,19 @@ namespace Assets.Script.Manager
                 ((LearntAbilityDisaster)LearntCommonDisasterAbilities[ability.AffectDisasterType]).IncreaseSpreadRange -= ability.IncreaseSpreadRange;
                 ((LearntAbilityDisaster)LearntCommonDisasterAbilities[ability.AffectDisasterType]).IncreaseCarbon -= ability.IncreaseCarbon;
                 ((LearntAbilityDisaster)LearntCommonDisasterAbilities[ability.AffectDisasterType]).ReduceAwareness -= ability.ReduceAwareness;
+                ((LearntAbilityDisaster)LearntCommonDisasterAbilities[ability.AffectDisasterType]).UnlockReturnToken -= ability.UnlockReturnToken;
+                ((LearntAbilityDisaster)LearntCommonDisasterAbilities[ability.AffectDisasterType]).ReduceCcsProgression -= ability.ReduceCcsProgression;
+                ((LearntAbilityDisaster)LearntCommonDisasterAbilities[ability.AffectDisasterType]).DamageShow -= ability.DamageShow;
+                ((LearntAbilityDisaster)LearntCommonDisasterAbilities[ability.AffectDisasterType]).SpreadShow -= ability.SpreadShow;
+                ((LearntAbilityDisaster)LearntCommonDisasterAbilities[ability.AffectDisasterType]).AwarenessShow -= ability.AwarenessShow;
             }
             else if (ability.skillType == SkillType.WAR)
             {
                 ((LearntAbilityDisaster)LearntWarDisasterAbilities[ability.AffectDisasterType]).ReduceWarThreshold -= ability.ReduceWarThreshold;
                 ((LearntAbilityDisaster)LearntWarDisasterAbilities[ability.AffectDisasterType]).UnlockAutoWar -= ability.UnlockAutoWar;
+                ((LearntAbilityDisaster)LearntWarDisasterAbilities[ability.AffectDisasterType]).DamageShow -= ability.DamageShow;
+                ((LearntAbilityDisaster)LearntWarDisasterAbilities[ability.AffectDisasterType]).SpreadShow -= ability.SpreadShow;
+                ((LearntAbilityDisaster)LearntWarDisasterAbilities[ability.AffectDisasterType]).AwarenessShow -= ability.AwarenessShow;
             }
         }
 
