@@ -117,11 +117,11 @@ namespace Assets.Script.Manager
                         }
                         if (abilityAwarenessModifierDic.ContainsKey(skillid))
                         {
-                            abilityAwarenessModifierDic[skillid] += data.carbonModifier;
+                            abilityAwarenessModifierDic[skillid] += data.awarenessModifier;
                         }
-                        else if (data.carbonModifier != 0f)
+                        else if (data.awarenessModifier != 0f)
                         {
-                            abilityAwarenessModifierDic[skillid] = data.carbonModifier;
+                            abilityAwarenessModifierDic[skillid] = data.awarenessModifier;
                         }
                         if (abilityProfitPercentDic.ContainsKey(skillid))
                         {
