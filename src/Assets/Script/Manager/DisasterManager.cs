@@ -1276,6 +1276,7 @@ namespace Assets.Script.Manager
             _abilityDecreaseMaxDisasterPointNext = Convert.ToBoolean(data[T(SaveLoadItem.ABILITYDECREASEMAXDISASTERPOINTNEXT)]);
             _usercontrolledDisaster = Convert.ToBoolean(data[T(SaveLoadItem.USERCONTROLLEDDISASTER)]);
             List<object> disasterCandidateBlocks = data[T(SaveLoadItem.DISASTERCANDIDATEBLOCKS)] as List<object>;
+            _disasterCandidateBlocks.Clear();
             for (int i = 0; disasterCandidateBlocks != null && i < disasterCandidateBlocks.Count; ++i)
             {
                 _disasterCandidateBlocks.Add(Convert.ToInt32(disasterCandidateBlocks[i]));
