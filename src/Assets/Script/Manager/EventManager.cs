@@ -67,7 +67,7 @@ namespace Assets.Script.Manager
         {
             if (_instance != null)
             {
-                GameObject.Destroy(_instance);
+                GameObject.Destroy(this);
             }
             else
             {
