@@ -12,6 +12,7 @@ using Assets.Script.Plugin.StaticSync;
 using Assets.Script.UI;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Assets.Script.Data;
 using Assets.Script.Plugin.Utilities;
@@ -238,17 +239,17 @@ namespace Assets.Script.Manager
                 for (int i = 0; i < modStr.Length; i++)
                 {
                     // Enum.Parse throws on an unknown key name. A piece without '=' has no second
-                    // element, so indexing it throws. The float values parse with the current
+                    // element, so indexing it throws. The float values parse with the invariant
                     // culture.
                     var singleMod = modStr[i].Split('=');
                     var key = (WorldReactionModifiedType)Enum.Parse(typeof(WorldReactionModifiedType), singleMod[0]);
                     switch (key)
                     {
                         case WorldReactionModifiedType.TOTAL_PROFIT:
-                            totalProfitModifier = float.Parse(singleMod[1]);
+                            totalProfitModifier = float.Parse(singleMod[1], CultureInfo.InvariantCulture);
                             break;
                         case WorldReactionModifiedType.ABILITY_CARBON:
-                            carbonModifier = float.Parse(singleMod[1]);
+                            carbonModifier = float.Parse(singleMod[1], CultureInfo.InvariantCulture);
                             break;
                         case WorldReactionModifiedType.ABILITY_PRICE:
                             // The short fields parse with short.Parse, so a value with a decimal
@@ -259,25 +260,25 @@ namespace Assets.Script.Manager
                             profitModifier = short.Parse(singleMod[1]);
                             break;
                         case WorldReactionModifiedType.ABILITY_AWARENESS:
-                            awarenessModifier = float.Parse(singleMod[1]);
+                            awarenessModifier = float.Parse(singleMod[1], CultureInfo.InvariantCulture);
                             break;
                         case WorldReactionModifiedType.ABILITY_PRICE_PRECENT:
-                            pricePercent = float.Parse(singleMod[1]);
+                            pricePercent = float.Parse(singleMod[1], CultureInfo.InvariantCulture);
                             break;
                         case WorldReactionModifiedType.ABILITY_PROFIT_PRECENT:
-                            profitPercent = float.Parse(singleMod[1]);
+                            profitPercent = float.Parse(singleMod[1], CultureInfo.InvariantCulture);
                             break;
                         case WorldReactionModifiedType.GLOBAL_RESEARCH_BUDGET:
                             // The indexer overwrites a repeated key instead of throwing as Add
                             // would.
-                            this.globalModifier[key] = float.Parse(singleMod[1]);
+                            this.globalModifier[key] = float.Parse(singleMod[1], CultureInfo.InvariantCulture);
                             break;
                         case WorldReactionModifiedType.BUILD_SHELTER_NUMBER:
                             this.shelterNumber = short.Parse(singleMod[1]);
                             break;
                         case WorldReactionModifiedType.REDUCE_REGION_INCREASE:
                         case WorldReactionModifiedType.REDUCE_GLOBAL_CARBON:
-                            reduceRegionCarbonIncrease = float.Parse(singleMod[1]);
+                            reduceRegionCarbonIncrease = float.Parse(singleMod[1], CultureInfo.InvariantCulture);
                             break;
                         default:
                             break;
@@ -615,12 +616,12 @@ namespace Assets.Script.Manager
 
         /// <summary>
         /// Posts news that a regional requirement was met. News goes to the ability's own region,
-        /// while the text names affectRegionId. Groups are matched by searching the list text, so
-        /// for id 12 a list such as "112;7" also qualifies, and the first match supplies the name.
+        /// while the text names affectRegionId. Groups are matched by the ids in their ';'-separated
+        /// list, and the first match supplies the name.
         /// </summary>
         private void AddRegionRequirementToTopNews(int abilityId)
         {
-            List<AbilityGroupStatic> source = StaticDataManager.Instance.Filter<AbilityGroupStatic>((AbilityGroupStatic obj) => obj.ContainAbility.Contains(abilityId.ToString() ));
+            List<AbilityGroupStatic> source = StaticDataManager.Instance.Filter<AbilityGroupStatic>((AbilityGroupStatic obj) => obj.ContainAbility.Split(';').Contains(abilityId.ToString() ));
             int belongRegion = AbilityManager.Instance.AbilityDictionary[abilityId].belongRegionId;
             List<string> parameters = new List<string>();
             parameters.Add(source[0].LocGroupName);
