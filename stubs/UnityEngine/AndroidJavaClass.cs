@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class AndroidJavaClass
+    public class AndroidJavaClass : System.IDisposable
     {
         /// <summary>Every call made, in order: the Java class, the method and its arguments.</summary>
         public static readonly List<(string className, string method, object[] args)> Calls = new List<(string, string, object[])>();
@@ -15,5 +15,6 @@ namespace UnityEngine
             Calls.Add((m_className, methodName, args));
             Debug.Log("AndroidJavaClass " + m_className + "." + methodName + "(" + string.Join(", ", args) + ")");
         }
+        public void Dispose() { }
     }
 }

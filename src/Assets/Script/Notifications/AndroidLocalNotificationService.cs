@@ -68,7 +68,7 @@ namespace Assets.Script.Notifications
 			Color32 color32Title = new Color32(255, 68, 68, 255);
 
 			// Get Class
-			AndroidJavaClass jc = new AndroidJavaClass(fullClassName);
+			using (AndroidJavaClass jc = new AndroidJavaClass(fullClassName))
 
 			if (jc != null)
 			{
@@ -101,6 +101,8 @@ namespace Assets.Script.Notifications
 					Debug.Log("Notification {" + msg + "} has been cleaned.");
 				}
 			}
+
+			jc.Dispose();
 		}
 	}
 }
