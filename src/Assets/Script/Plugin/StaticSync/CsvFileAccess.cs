@@ -23,7 +23,7 @@ namespace Assets.Script.Plugin.StaticSync
                 }
                 str1 += "\n";
             }
-            UnityEngine.Debug.Log("line " + data.Count + ",column " + data[0].Count);
+            UnityEngine.Debug.Log("line " + data.Count + ",column " + (data.Count > 0 ? data[0].Count : 0));
             UnityEngine.Debug.Log(str1);
         }
 
