@@ -172,6 +172,7 @@ namespace Assets.Script.Plugin.StaticSync
             if (currentModelType == null)
             {
                 UnityEngine.Debug.LogWarning("Static Model Key:[" + modelkey + "] NOT Exist!!!");
+                return null;
             }
             this.StaticData.TryGetValue(currentModelType, out dictsModel);
             if (dictsModel == null)
@@ -213,6 +214,10 @@ namespace Assets.Script.Plugin.StaticSync
         {
             var dict = GetStaticDataList(type);
             OMFBaseStaticModel target = null;
+            if (dict == null)
+            {
+                return target;
+            }
             foreach (var model in dict.Values)
             {
                 PropertyInfo prop = model.GetType().GetProperty("Id");
@@ -233,6 +238,10 @@ namespace Assets.Script.Plugin.StaticSync
         {
             List<OMFBaseStaticModel> result = new List<OMFBaseStaticModel>();
             var dict = GetStaticDataList(type);
+            if (dict == null)
+            {
+                return result;
+            }
             foreach (var model in dict.Values)
             {
                 PropertyInfo prop = model.GetType().GetProperty(propertyName);
@@ -241,7 +250,7 @@ namespace Assets.Script.Plugin.StaticSync
                     object value = prop.GetValue(model, null);
                     // Equals on boxed values also compares types. An int property never equals a
                     // long or string propertyValue, even when the number is the same.
-                    if (value.Equals(propertyValue))
+                    if (object.Equals(value, propertyValue))
                     {
                         result.Add(model);
                     }
