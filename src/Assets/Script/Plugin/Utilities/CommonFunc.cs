@@ -79,7 +79,7 @@ namespace Assets.Script.Plugin.Utilities
             Dictionary<string, object> jsonObj = Json.Deserialize(jsonstr) as Dictionary<string, object>;
             foreach (KeyValuePair<string, object> kvp in jsonObj)
             {
-                result.Add(kvp.Key, kvp.Value.ToString());
+                result.Add(kvp.Key, kvp.Value == null ? null : kvp.Value.ToString());
             }
             return result;
         }
