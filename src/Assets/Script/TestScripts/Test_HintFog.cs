@@ -43,10 +43,12 @@ namespace Assets.Script.TestScripts
             if (!this._isFogOn)
             {
                 this._ScaleHintFogToTarget(this._targetScale);
+                this._isFogOn = true;
             }
             else
             {
                 this._ScaleHintFogToTarget(0.0f);
+                this._isFogOn = false;
             }
         }
 
@@ -60,7 +62,7 @@ namespace Assets.Script.TestScripts
             }
             else
             {
-                this._scaleSpeed = -1.0f * targetScale / this._expansionTime;
+                this._scaleSpeed = -1.0f * this._targetScale / this._expansionTime;
             }
 
             this._isFogExpanding = true;
