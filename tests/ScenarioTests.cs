@@ -69,6 +69,22 @@ public class ScenarioTests
     }
 
     [Fact]
+    public void Scenario2MapHidesABannedAbilityAndHintsARequiredOne()
+    {
+        Enter(2);
+        var map = (Panel_AbilityMap_Scenario2)UIManager.Instance.ShowPanel(UIPanelType.InGame_Ability);
+        AbilityManager.Instance.AbilityDictionary[1101].IsBan = true;
+        map.OnSelectAbility(1101);
+        Assert.False(map.ActiveButton.gameObject.activeSelf);
+        Assert.Contains("MediaWarningText: Banned by the summit", Harness.Show());
+        WorldManager.Instance.currentWorldReaction.requireAbilities.Add(1301);
+        map.OnSelectAbility(1301);
+        Assert.True(map.ActiveButton.gameObject.activeSelf);
+        Assert.True(map.requirementHintText.activeSelf);
+        Assert.False(map.MediaWarningText.activeSelf);
+    }
+
+    [Fact]
     public void Scenario5TokensStrikeRandomHighlightedBlocks()
     {
         Enter(5);

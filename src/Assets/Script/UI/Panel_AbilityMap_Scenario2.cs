@@ -334,7 +334,7 @@ namespace Assets.Script.UI
                 this.MediaWarningText.SetActive(true);
                 this.MediaWarningText.GetComponent<Text>().text = LocalizationManager.Instance.GetText("LOC_WorldReaction_RR_News_Investment_NotUnlock");
             }
-            else if (AbilityManager.Instance.UnlockedAbilities.Contains(_selectedIcon.ID))
+            else if (WorldManager.Instance.GetRegionDictionary().ContainsKey(abilityCollectionStatic.BelongRegion) && WorldManager.Instance.GetRegionDictionary()[abilityCollectionStatic.BelongRegion].GetRegionDestroyed())
             {
                 // An unlocked ability in a destroyed region hides everything. A region id missing
                 // from the dictionary counts as not destroyed, which leaves the button shown.
@@ -357,11 +357,11 @@ namespace Assets.Script.UI
             }
             else
             {
+                this.requirementHintText.SetActive(false);
                 if (WorldManager.Instance.currentWorldReaction.requireAbilities.Contains(_selectedIcon.ID))
                 {
                     this.requirementHintText.SetActive(true);
                 }
-                this.requirementHintText.SetActive(false);
                 if (WorldManager.Instance.currentWorldReaction.abilityPriceModifierDic.ContainsKey(_selectedIcon.ID) ||
                     WorldManager.Instance.currentWorldReaction.abilityCarbonModifierDic.ContainsKey(_selectedIcon.ID) ||
                     WorldManager.Instance.currentWorldReaction.abilityProfitModifierDic.ContainsKey(_selectedIcon.ID))
