@@ -150,6 +150,7 @@ namespace Assets.Script.UI
             else
             {
                 // Closes this popup when the shown disaster ends.
+                EventManager.Instance.OnDisasterEnd -= OnDisasterDistoryed;
                 EventManager.Instance.OnDisasterEnd += OnDisasterDistoryed;
                 _imgInfo.gameObject.SetActive(true);
             }
