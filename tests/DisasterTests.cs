@@ -40,6 +40,8 @@ public class DisasterTests
         for (int m = 0; m < 20 && !SequenceManager.Instance.IsDisasterButtonShow; m++) Months(1);
         var hud = (Panel_InGameHUD)UIManager.Instance.GetPanel(UIPanelType.InGame_HUD);
         Assert.True(hud.uiDisaterCreator.gameObject.activeInHierarchy);
+        // The news' flow cleared its overlay; closing gives it back, so later news still dim the globe.
+        Assert.NotEqual(0f, ((Panel_NewsHint)UIManager.Instance.GetPanel(UIPanelType.InGame_NewsHint)).BG.color.a);
         return hud;
     }
 

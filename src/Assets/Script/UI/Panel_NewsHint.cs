@@ -98,6 +98,7 @@ namespace Assets.Script.UI
                     TimeManager.Instance.SetGameState(TimeManager.EGameState.GAME_ON);
                 }
             }
+            BG.color = originalBgColor;
             ChangeBgm();
         }
 
@@ -357,6 +358,7 @@ namespace Assets.Script.UI
                 small.maxLastTime = 0;
             }
 
+            SoundManager.PlaySFXForBigNewsUp("hud_ingame_popup");
             TextNewsTitle.text = LocalizationManager.Instance.GetText("LOC_News_Title_Disaster_018");
             TextNewsContent.text = LocalizationManager.Instance.GetText("LOC_News_Content_Disaster_018");
             NewsPanel.SetActive(true);
@@ -369,7 +371,7 @@ namespace Assets.Script.UI
             {
                 yield return null;
             }
-            SoundManager.PlaySFXForBigNewsUp("hud_ingame_popup");
+            SoundManager.PlaySFX("hud_ingame_popdown");
             NewsPanel.SetActive(false);
             BG.gameObject.SetActive(false);
             yield return new WaitForSeconds(0.2f);
