@@ -135,6 +135,7 @@ namespace Assets.Script.UI
                 button.transform.FindChild("Text_Description").gameObject.SetActive(bInteractable);
 
                 //绑定解锁按钮
+                button.transform.FindChild("LockSample/Btn_UnlockNow").GetComponent<Button>().onClick.RemoveAllListeners();
                 button.transform.FindChild("LockSample/Btn_UnlockNow").GetComponent<Button>().onClick.AddListener(
                     delegate () 
                     {
@@ -429,7 +430,7 @@ namespace Assets.Script.UI
                 // The step is speed × frame time. For example, a speed of 800 at 0.016 s per frame
                 // moves about 12.8 units.
                 Vector3 delta = direction * Time.deltaTime * RPGetEffectSpeed;
-                float deltaDistance = delta.sqrMagnitude;
+                float deltaDistance = delta.magnitude;
                 if (deltaDistance >= disantce)
                 {
                     RPGetEffect.gameObject.SetActive(false);
