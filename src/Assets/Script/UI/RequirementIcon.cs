@@ -97,7 +97,9 @@ namespace Assets.Script.UI
 
             _IsPopupShowing = false;
             panelContainer.SetActive(false);
-            // Each call adds the handlers again, and OnDestroyIcon removes one pair.
+            // Any earlier pair is removed first, so each icon holds one pair for OnDestroyIcon to remove.
+            EventManager.Instance.OnClickEarth -= OnClickEarth;
+            EventManager.Instance.OnClickScreen -= OnClickScreen;
             EventManager.Instance.OnClickEarth += OnClickEarth;
             EventManager.Instance.OnClickScreen += OnClickScreen;
         }
@@ -160,7 +162,7 @@ namespace Assets.Script.UI
                 if (wData != null) {
                     if (completeAnim != null) {
                         playAnim = true;
-                        completeAnim.StartPlayback();
+                        completeAnim.StopPlayback();
                         if (wData.result == WorldReactionData.ResultType.SUCCESS) {
                             completeAnim.SetTrigger("success");
                         } else {
