@@ -30,7 +30,6 @@ namespace UnityEngine
         public void SetBool(string name, bool value) => m_params[name] = value;
         public bool GetBool(string name) => m_params.TryGetValue(name, out var v) && v is bool b && b;
         public void Play(int stateNameHash, int layer, float normalizedTime) => m_state = stateNameHash;
-        public void StartPlayback() => isPlayback = true;
         public void StopPlayback() => isPlayback = false;
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { m_hash = m_state };
     }

@@ -23,6 +23,8 @@ namespace Assets.Script.UI {
 
             _IsPopupShowing = false;
             panelContainer.SetActive(false);
+            EventManager.Instance.OnClickEarth -= OnClickEarth;
+            EventManager.Instance.OnClickScreen -= OnClickScreen;
             EventManager.Instance.OnClickEarth += OnClickEarth;
             EventManager.Instance.OnClickScreen += OnClickScreen;
         }
@@ -62,7 +64,7 @@ namespace Assets.Script.UI {
                 if (wData != null) {
                     if (completeAnim != null) {
                         playAnim = true;
-                        completeAnim.StartPlayback();
+                        completeAnim.StopPlayback();
                         if (wData.result == WorldReactionData.ResultType.SUCCESS) {
                             completeAnim.SetTrigger("success");
                         } else {
