@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 //see [String.Format Method](http://msdn.microsoft.com/en-us/library/system.string.format.aspx)
 namespace Assets.Script.Utilities
@@ -7,12 +8,12 @@ namespace Assets.Script.Utilities
     {
 
         /// <summary>
-        /// Writes and reads with the current culture, so text round-trips only when it is written
-        /// and read under the same culture.
+        /// Writes and reads with the invariant culture, so text round-trips under any current
+        /// culture.
         /// </summary>
         public static string Vector2ToString(UnityEngine.Vector2 v)
         {
-            return string.Format("{0},{1}", v.x, v.y);
+            return string.Format(CultureInfo.InvariantCulture, "{0},{1}", v.x, v.y);
         }
 
         /// <summary>
@@ -26,10 +27,10 @@ namespace Assets.Script.Utilities
             if (split == null) return buf;
             if (split.Length > 0)
             {
-                buf.x = Convert.ToSingle(split[0]);
+                buf.x = Convert.ToSingle(split[0], CultureInfo.InvariantCulture);
                 if (split.Length > 1)
                 {
-                    buf.y = Convert.ToSingle(split[1]);
+                    buf.y = Convert.ToSingle(split[1], CultureInfo.InvariantCulture);
                 }
             }
             return buf;
@@ -37,7 +38,7 @@ namespace Assets.Script.Utilities
 
         public static string Vector3ToString(UnityEngine.Vector3 v)
         {
-            return string.Format("{0},{1},{2}", v.x, v.y, v.z);
+            return string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", v.x, v.y, v.z);
         }
 
         /// <summary>
@@ -50,13 +51,13 @@ namespace Assets.Script.Utilities
             if (split == null) return buf;
             if (split.Length > 0)
             {
-                buf.x = Convert.ToSingle(split[0]);
+                buf.x = Convert.ToSingle(split[0], CultureInfo.InvariantCulture);
                 if (split.Length > 1)
                 {
-                    buf.y = Convert.ToSingle(split[1]);
+                    buf.y = Convert.ToSingle(split[1], CultureInfo.InvariantCulture);
                     if (split.Length > 2)
                     {
-                        buf.z = Convert.ToSingle(split[2]);
+                        buf.z = Convert.ToSingle(split[2], CultureInfo.InvariantCulture);
                     }
                 }
             }
@@ -65,7 +66,7 @@ namespace Assets.Script.Utilities
 
         public static string Vector4ToString(UnityEngine.Vector4 v)
         {
-            return string.Format("{0},{1},{2},{3}", v.x, v.y, v.z, v.w);
+            return string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", v.x, v.y, v.z, v.w);
         }
 
         /// <summary>
@@ -78,16 +79,16 @@ namespace Assets.Script.Utilities
             if (split == null) return buf;
             if (split.Length > 0)
             {
-                buf.x = Convert.ToSingle(split[0]);
+                buf.x = Convert.ToSingle(split[0], CultureInfo.InvariantCulture);
                 if (split.Length > 1)
                 {
-                    buf.y = Convert.ToSingle(split[1]);
+                    buf.y = Convert.ToSingle(split[1], CultureInfo.InvariantCulture);
                     if (split.Length > 2)
                     {
-                        buf.z = Convert.ToSingle(split[2]);
+                        buf.z = Convert.ToSingle(split[2], CultureInfo.InvariantCulture);
                         if (split.Length > 3)
                         {
-                            buf.w = Convert.ToSingle(split[3]);
+                            buf.w = Convert.ToSingle(split[3], CultureInfo.InvariantCulture);
                         }
                     }
                 }
