@@ -16,11 +16,11 @@ namespace Assets.ServiceSocial
     {
         private string sAppId = "YOUR_FACEBOOK_APP_ID";
         /// <summary>
-        /// The screen size is read once, when the component is created; every capture uses this
-        /// size for both the texture and the read rectangle.
+        /// The screen size is read when the texture is created and again at each capture; every
+        /// capture uses this size for both the texture and the read rectangle.
         /// </summary>
-        private int width = Screen.width;
-        private int height = Screen.height;
+        private int width;
+        private int height;
         private Texture2D LastResponseTexture { get; set; }
         private Texture2D screenshotTex = null;
         public string Status
@@ -37,8 +37,10 @@ namespace Assets.ServiceSocial
 
         public void Initialize()
         {
-            // One texture is allocated here and reused by every capture. It is RGB24 with no
-            // mipmaps.
+            // One texture is allocated here and reused by every capture while the screen size
+            // stays the same. It is RGB24 with no mipmaps.
+            width = Screen.width;
+            height = Screen.height;
             screenshotTex = new Texture2D(width, height, TextureFormat.RGB24, false);
             FB.Init(this._OnInitComplete, this._OnHideUnity);
 
@@ -205,6 +207,14 @@ namespace Assets.ServiceSocial
             // ReadPixels has to wait until rendering for the frame is finished, or it would copy
             // an incomplete frame buffer.
             yield return new WaitForEndOfFrame();
+
+            width = Screen.width;
+            height = Screen.height;
+            if (screenshotTex.width != width || screenshotTex.height != height)
+            {
+                Destroy(screenshotTex);
+                screenshotTex = new Texture2D(width, height, TextureFormat.RGB24, false);
+            }
 
             screenshotTex.ReadPixels(new Rect(0, 0, width, height), 0, 0);
             // Apply commits the copied pixels to the texture before it is encoded.
