@@ -113,12 +113,16 @@ namespace Assets.ServiceSocial
         private void Update()
         {
             // After 8 seconds of game time without a result, the attempt is reported as failed.
-            // The flag is set only after that call, because setting it first would make
-            // ProcessAuthentication return early and leave the callback pending.
+            // The flag is set only after that call, and only if the callback started no new attempt,
+            // because setting it first would make ProcessAuthentication return early and leave the
+            // callback pending.
             if (mAuthenticateCallBack != null && Time.time - mAuthStartTime > 8.0f)
             {
                 ProcessAuthentication(false);
-                mBreakAuthenticate = true;
+                if (mAuthenticateCallBack == null)
+                {
+                    mBreakAuthenticate = true;
+                }
             }
         }
 
