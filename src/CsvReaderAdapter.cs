@@ -1,5 +1,6 @@
 using System.IO;
 using System.Collections.Generic;
+using System.Globalization;
 using LumenWorks.Framework.IO.Csv;
 
 /// <summary>
@@ -98,12 +99,11 @@ public class CsvReaderAdapter
     {
         string strValue = this.GetString(strFieldName, nBodyLineNumber);
         int nValue = 0;
-        // Builds the value digit by digit. For "305" that is ((3*10)+0)*10+5 = 305. An empty cell
+        // Parses the cell as a whole integer, so "305" gives 305 and "-7" gives -7. An empty cell
         // gives 0.
-        for (int i = 0; i < strValue.Length; ++i)
+        if (strValue.Trim().Length > 0)
         {
-            int digit = strValue[i] - '0';
-            nValue = nValue * 10 + digit;
+            nValue = int.Parse(strValue);
         }
         return nValue;
     }
@@ -125,7 +125,7 @@ public class CsvReaderAdapter
     {
         string strValue = this.GetString(strFieldName, nBodyLineNumber);
         float fValue = 0;
-        float.TryParse(strValue, out fValue);
+        float.TryParse(strValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out fValue);
         return fValue;
     }
 

@@ -53,6 +53,23 @@ public class WorldTests
         Program.Run("tap " + point.x + " " + point.y);
     }
 
+    /// <summary>A machine that writes decimals with a comma still reads the tables' decimals: a global rate and a reaction's modifier.</summary>
+    [Fact]
+    public void TablesReadTheirDecimalsUnderACommaCulture()
+    {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            NewScenario1();
+            Assert.Equal(0.5f, WorldManager.Instance.GlobalTable.LeoDecreaseCarbonP1);
+            var government = new WorldReactionData();
+            government.initializeStaticProperty(StaticDataManager.Instance.Get<WorldReactionTableStatic>(201));
+            Assert.Equal(-0.5f, government.carbonModifier);
+        }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+    }
+
     [Fact]
     public void ScenarioBootsWithTheTablesOfItsDifficulty()
     {

@@ -79,7 +79,7 @@ namespace Assets.Script.Plugin.Models
             ModifyGroup = csvReader.GetInt("Modify_Group", nLineNumber);
             ShelterRegionId = csvReader.GetInt("Shelter_Region_Id", nLineNumber);
             ReduceCarbonRegionId = csvReader.GetInt("Reduce_Carbon_Region_Id", nLineNumber);
-            // Parsed with the current culture, and unparsable text becomes 0.
+            // Parsed with the invariant culture, and unparsable text becomes 0.
             CompleteAwareness = csvReader.GetFloat("Complete_Awareness", nLineNumber);
             TriggerAwareness = csvReader.GetFloat("Trigger_Awareness", nLineNumber);
             LocTitleStart = csvReader.GetString("LOC_TITLE_START", nLineNumber);
