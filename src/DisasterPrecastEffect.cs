@@ -273,7 +273,7 @@ public class DisasterPrecastEffect : MonoBehaviour
 
 
             //1. 压制方式判断
-            if(!DisasterManager.Instance.ShouldBlockHighlightForDisaster(block.blockId))
+            if(!DisasterManager.Instance.ShouldBlockHighlightForDisaster(curBlock.blockId))
             {
                 continue;
             }
@@ -350,7 +350,7 @@ public class DisasterPrecastEffect : MonoBehaviour
             //地点的earthquack海啸
             if (item.isCityLink)
             {
-                int nCityId = block.GetCityIdOnBlock();
+                int nCityId = curBlock.GetCityIdOnBlock();
                 if (nCityId > 0)
                 {
                     List<CityLinkTableStatic> linkedSources = StaticDataManager.GetInstance().Filter< CityLinkTableStatic>(obj =>
