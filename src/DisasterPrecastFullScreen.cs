@@ -62,6 +62,14 @@ public class DisasterPrecastFullScreen : MonoBehaviour
         m_Camera_UI.backgroundColor = m_oldUICameraBackgroundColor;
     }
 
+    void OnDestroy()
+    {
+        if (null != EarthPostMat)
+        {
+            Destroy(EarthPostMat);
+        }
+    }
+
     void OnRenderImage(RenderTexture src, RenderTexture target)
     {
         if (null == Material)
