@@ -225,9 +225,9 @@ public class DynamicUpdater : Singleton<DynamicUpdater>
             yield break;
         }
 
-        // A higher minor number calls for a new app, not a package. Example: local 1.2.5 against
-        // server 1.3.0 asks for an app update; against 1.2.6 it downloads the package.
-        if (m_metaInfo.Version.Minor > localVersion.Minor)
+        // A higher major or minor number calls for a new app, not a package. Example: local 1.2.5
+        // against server 1.3.0 asks for an app update; against 1.2.6 it downloads the package.
+        if (m_metaInfo.Version.Major > localVersion.Major || m_metaInfo.Version.Minor > localVersion.Minor)
         {
             m_WaitAction = Action_DoAppUpdate;
             m_dynamicUpdatePanel.ShowAskAppUpdate(OnCallBack);
@@ -259,6 +259,7 @@ public class DynamicUpdater : Singleton<DynamicUpdater>
         m_downloadHelper = new WWW(url);
 
         float fStartTime = Time.time;
+        float fLastProgress = 0f;
         do
         {
             if (m_downloadHelper.isDone || !string.IsNullOrEmpty(m_downloadHelper.error))
@@ -267,8 +268,14 @@ public class DynamicUpdater : Singleton<DynamicUpdater>
             }
 
             float fNowTime = Time.time;
-            // The limit covers the whole transfer, not idle time, so a package that takes longer
-            // than 10 seconds always lands on the retry prompt.
+            float fProgress = m_downloadHelper.progress;
+            if (fProgress > fLastProgress)
+            {
+                fLastProgress = fProgress;
+                fStartTime = fNowTime;
+            }
+            // The limit covers idle time since the last progress, so only a transfer that stalls
+            // for 10 seconds lands on the retry prompt.
             if (fNowTime - fStartTime >= 10) // 单个文件时间长点
             {
                 break;
