@@ -19,8 +19,10 @@ public class InputNavigator : MonoBehaviour {
 	void Update () {
         if (Input.GetKeyDown(KeyCode.Tab))
         {
-            // Something carrying a Selectable must already be selected when Tab is pressed.
-            Selectable next = system.currentSelectedGameObject.GetComponent<Selectable>().FindSelectableOnDown();
+            // When nothing carrying a Selectable is selected, focus goes to the first selected object.
+            GameObject current = system.currentSelectedGameObject;
+            Selectable currentSelectable = current != null ? current.GetComponent<Selectable>() : null;
+            Selectable next = currentSelectable != null ? currentSelectable.FindSelectableOnDown() : null;
 
             if (next != null)
             {
