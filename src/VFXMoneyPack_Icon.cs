@@ -141,6 +141,7 @@ public class VFXMoneyPack_Icon : MonoBehaviour
             }
             else
             {
+                _isShown = false;
                 gameObject.SetActive(false);
             }
         }
