@@ -13,7 +13,7 @@ using UnityEngine.UI;
 using Xunit;
 using UnitySceneManager = UnityEngine.SceneManagement.SceneManager;
 
-/// <summary>The title screen and front end (issue 3): start menu, scenario and difficulty select, shop, settings,
+/// <summary>The title screen and front end: start menu, scenario and difficulty select, shop, settings,
 /// prompts, dynamic update and localization.</summary>
 public class FrontEndTests
 {

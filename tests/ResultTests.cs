@@ -8,7 +8,7 @@ using Assets.Script.UI;
 using UnityEngine.SocialPlatforms;
 using Xunit;
 
-/// <summary>Winning, losing and the result screen (issue 8): the monthly check, the win's rewards, the close flow, the info pages.</summary>
+/// <summary>Winning, losing and the result screen: the monthly check, the win's rewards, the close flow, the info pages.</summary>
 public class ResultTests
 {
     static void RunUntil(Func<bool> done, int frames = 2000)

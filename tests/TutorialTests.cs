@@ -10,7 +10,7 @@ using UnityEngine;
 using Xunit;
 using UnitySceneManager = UnityEngine.SceneManagement.SceneManager;
 
-/// <summary>The tutorial scenario (issue 9): its scene, its scripted flows, its end.</summary>
+/// <summary>The tutorial scenario: its scene, its scripted flows, its end.</summary>
 public class TutorialTests
 {
     static UIPanelBase Panel(UIPanelType type) => UIManager.Instance?.GetPanel(type);
