@@ -355,7 +355,7 @@ namespace Assets.Script.Manager
             // progress, so the saved progress decides the gauge from the next increase on.
             _userDisasterPointProgress = System.Convert.ToSingle(data[T(SaveLoadItem.USERDISASTERPOINTPROGRESS)]);
             _userDisasterPoint = System.Convert.ToSingle(data[T(SaveLoadItem.USERDISASTERPOINT)]);
-            _autoDisasterPointProgress = (float)System.Convert.ToSingle(data[T(SaveLoadItem.AUTODISASTERPOINTPROGRESS)]);
+            _autoDisasterPointProgress = System.Convert.ToSingle(data[T(SaveLoadItem.AUTODISASTERPOINTPROGRESS)]);
             _autoDisasterPoint = System.Convert.ToInt32(data[T(SaveLoadItem.AUTODISASTERPOINT)]);
             _userAvailableDisasterCount = System.Convert.ToInt32(data[T(SaveLoadItem.USERAVAILABLEDISASTERCOUNT)]);
             _enableIncreasement = System.Convert.ToBoolean(data[T(SaveLoadItem.ENABLEINCREASEMENT)]);
