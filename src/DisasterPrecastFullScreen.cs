@@ -37,8 +37,8 @@ public class DisasterPrecastFullScreen : MonoBehaviour
         m_Camera_UI.clearFlags = CameraClearFlags.SolidColor;
         m_Camera_UI.backgroundColor = Color.clear;
 
-        var temp1 = m_Camera_Earth.gameObject.AddComponent<DisasterPrecastEarthCamera>();
-        temp1.Mat = EarthPostMat;
+        var earthCamera = m_Camera_Earth.gameObject.AddComponent<DisasterPrecastEarthCamera>();
+        earthCamera.Mat = EarthPostMat;
         // Reads the texture right after AddComponent. Awake has already run only if the object is
         // active, so an inactive camera object would give null here.
         RT = m_Camera_UI_3D.gameObject.AddComponent<DisasterPrecastEarthUICamera>().m_RenderTexture;

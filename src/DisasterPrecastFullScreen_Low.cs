@@ -12,8 +12,8 @@ public class DisasterPrecastFullScreen_Low : MonoBehaviour
         EarthPostMat = Resources.Load<Material>("Prefabs/Materials/m_Disaster_Precast_Low");
         m_Camera_Earth = GameObject.Find("CameraObject/CameraContainer/EarthCamera").GetComponent<Camera>();
         // DestroyManual removes this component again.
-        var temp1 = m_Camera_Earth.gameObject.AddComponent<DisasterPrecastEarthCamera_Low>();
-        temp1.Mat = EarthPostMat;
+        var earthCamera = m_Camera_Earth.gameObject.AddComponent<DisasterPrecastEarthCamera_Low>();
+        earthCamera.Mat = EarthPostMat;
     }
 
     public void DestroyManual()

@@ -446,14 +446,14 @@ namespace Assets.Script.Data
             {
                 // For example, 1.2345 points shows "1234 MT".
                 int calculateTemp = Mathf.FloorToInt(this.PollutionPoints * 1000);
-                string temp1 = calculateTemp.ToString() + " MT";
+                string carbonEmission = calculateTemp.ToString() + " MT";
 
-                double temp2 = ((double)this.CityHealthPoint / (double)WorldManager.Instance.GlobalTable.PopulationIconValue);
+                double populationImages = ((double)this.CityHealthPoint / (double)WorldManager.Instance.GlobalTable.PopulationIconValue);
                 // Any remainder adds an icon. For example, 2500 health with PopulationIconValue
                 // 1000 shows 3 icons, and 0 health shows none.
-                int temp3 = Mathf.CeilToInt(System.Convert.ToSingle(temp2));
+                int populationImageCount = Mathf.CeilToInt(System.Convert.ToSingle(populationImages));
 
-                OnUpdateCityStatsForPopupPanel(temp1, temp3, this);
+                OnUpdateCityStatsForPopupPanel(carbonEmission, populationImageCount, this);
             }
         }
 
