@@ -69,7 +69,6 @@ namespace Assets.Script.Notifications
 
 			// Get Class
 			using (AndroidJavaClass jc = new AndroidJavaClass(fullClassName))
-
 			if (jc != null)
 			{
 
