@@ -242,7 +242,10 @@ namespace Assets.Script.UI
             iconBackRect = iconBack.GetComponent<RectTransform>();
             damageImageRect = damageImage.GetComponent<RectTransform>();
 
-            // These handlers stay registered until OnDestroyIcon removes them.
+            // These handlers stay registered until OnDestroyIcon removes them. Any earlier pair is
+            // removed first, since each show of the billboard runs Initialize again.
+            EventManager.Instance.OnClickEarth -= OnClickEarth;
+            EventManager.Instance.OnClickScreen -= OnClickScreen;
             EventManager.Instance.OnClickEarth += OnClickEarth;
             EventManager.Instance.OnClickScreen += OnClickScreen;
         }
