@@ -337,15 +337,11 @@ namespace Assets.Script.UI
             else if (WorldManager.Instance.GetRegionDictionary().ContainsKey(abilityCollectionStatic.BelongRegion) && WorldManager.Instance.GetRegionDictionary()[abilityCollectionStatic.BelongRegion].GetRegionDestroyed())
             {
                 // An unlocked ability in a destroyed region hides everything. A region id missing
-                // from the dictionary counts as not destroyed, which leaves the button shown.
-                var regionId = abilityCollectionStatic.BelongRegion;
-                if (WorldManager.Instance.GetRegionDictionary().ContainsKey(regionId) && WorldManager.Instance.GetRegionDictionary()[regionId].GetRegionDestroyed())
-                {
-                    this.NerfWarningText.SetActive(false);
-                    ActiveButton.gameObject.SetActive(false);
-                    this.requirementHintText.SetActive(false);
-                    this.MediaWarningText.SetActive(false);
-                }
+                // from the dictionary counts as not destroyed and goes on to the branches below.
+                this.NerfWarningText.SetActive(false);
+                ActiveButton.gameObject.SetActive(false);
+                this.requirementHintText.SetActive(false);
+                this.MediaWarningText.SetActive(false);
             }
             else if (ability.IsBan)
             {
