@@ -400,7 +400,7 @@ namespace Assets.Script.Manager
                 foreach (int learntId in LearntAbilities)
                 {
                     LearntAbilityDisaster learnt = AbilityDictionary[learntId] as LearntAbilityDisaster;
-                    if (learntId != abilityId && learnt.skillType == SkillType.UNLOCK_KEYBLOCK && learnt.UnlockBlockGroup == ability.UnlockBlockGroup)
+                    if (learnt.skillType == SkillType.UNLOCK_KEYBLOCK && learnt.UnlockBlockGroup == ability.UnlockBlockGroup)
                     {
                         groupStillLearnt = true;
                         break;
