@@ -38,7 +38,7 @@ public class WinLoseManager : MonoBehaviour
     {
         if ( _instance != null )
         {
-            Destroy( _instance );
+            Destroy( this );
             return;
         }
         _instance = this;
