@@ -266,11 +266,11 @@ namespace Assets.Script.UI
         {
             // IsProcessing blocks a second save-and-quit from starting while one is running.
             if (UIManager.Instance.IsProcessing) return;
-            UIManager.Instance.IsProcessing = true;
 
             // A game that has already ended is not saved or quit again.
             if (TimeManager.Instance.GetGameState() == TimeManager.EGameState.GAME_END)
                 return;
+            UIManager.Instance.IsProcessing = true;
 
             // GAME_END is set before saving, so a repeated call stops at the check above.
             TimeManager.Instance.SetGameState(TimeManager.EGameState.GAME_END);
@@ -403,10 +403,10 @@ namespace Assets.Script.UI
                     // The same re-entry guard and end-state check as save-and-quit, so one
                     // confirmed skip runs only once.
                     if (UIManager.Instance.IsProcessing) return;
-                    UIManager.Instance.IsProcessing = true;
 
                     if (TimeManager.Instance.GetGameState() == TimeManager.EGameState.GAME_END)
                         return;
+                    UIManager.Instance.IsProcessing = true;
 
                     TimeManager.Instance.SetGameState(TimeManager.EGameState.GAME_END);
                     SoundManager.PlaySFX("ui_general_click");
