@@ -143,6 +143,7 @@ namespace Assets.Script.Manager
             LearntAbilityDictionary.Clear();
             GenerateTimeDic.Clear();
             DegenerateTimeDic.Clear();
+            _isFirstAbilityLearned = false;
             // Every region gets a zero counter here because the cost methods index these
             // dictionaries directly. A region without an entry would throw KeyNotFoundException.
             foreach (var regionID in WorldManager.Instance.GetRegionDictionary().Keys)
@@ -449,6 +450,7 @@ namespace Assets.Script.Manager
         protected virtual void _InitAbilityDic()
         {
             AbilityDictionary = new Dictionary<int, LearntAbility>();
+            AbilityDictionaryByRegionId = new Dictionary<int, List<int>>();
             List<AbilityCollectionStatic> AbilityLists =
                 StaticDataManager.GetInstance().Filter<AbilityCollectionStatic>(obj => true);
             foreach (AbilityCollectionStatic abilityData in AbilityLists)
@@ -715,8 +717,18 @@ namespace Assets.Script.Manager
 
         private void _InitLearntAbilities()
         {
-            // After a Reset this list is empty, so this loop only does work when called from
-            // Deserialize.
+            // The aggregates are rebuilt from the learnt ids, so they start empty. After a Reset
+            // the list is empty, so this loop only does work when called from Deserialize.
+            LearntProductAbilities.Clear();
+            LearntImpExpAbilities.Clear();
+            LearntRumorAwarenessAbilities.Clear();
+            LearntRumorLeoAbilities.Clear();
+            LearntAwarenessPreventRise.Clear();
+            LearntAwarenessPreventDisaster.Clear();
+            LearntAwarenessReduce.Clear();
+            LearntRumorSlowdownLeo.Clear();
+            LearntShelterModify.Clear();
+            LearntAbilityDictionary.Clear();
             foreach (int abilityId in LearntAbilities)
             {
                 _AddAbilityStoreInfo(abilityId);

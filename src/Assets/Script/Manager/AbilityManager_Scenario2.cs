@@ -456,10 +456,16 @@ namespace Assets.Script.Manager
         }
 
         /// <summary>
-        /// Restores only what the base class reads from data.
+        /// Restores only what the base class reads from data. The scenario's own totals and group
+        /// set are cleared first, as the base rebuilds them from the learnt ids.
         /// </summary>
         public override void Deserialize(SaveLoad.SerializationContext context, Utilities.CWDictionary<string, object> data)
         {
+            LearntSecondaryDisasterAbilities.Clear();
+            LearntCommonDisasterAbilities.Clear();
+            LearntWarDisasterAbilities.Clear();
+            LearntUnlockBlockAbilities.Clear();
+            LearntUnlockKeyblockLevelList.Clear();
             base.Deserialize(context, data);
         }
     }
