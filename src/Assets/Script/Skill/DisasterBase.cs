@@ -120,6 +120,7 @@ namespace Assets.Script.Skill
         /// </summary>
         protected float _initColliderSize = 7f;
         protected float _initModelSize = 1f;
+        private bool _isInitSizeRead;
 
         protected float _velocity = 1f;
 
@@ -473,8 +474,8 @@ namespace Assets.Script.Skill
         /// <summary>
         /// Must run before OnStart and before Deserialize, because both use the DisasterController
         /// fetched or added here. The model scale and collider radius are read here as the size-1
-        /// baselines. The transform should already be in place, since _InitAffectBlock raycasts
-        /// from it.
+        /// baselines, on the first construction only, as a pooled object keeps its last scale. The
+        /// transform should already be in place, since _InitAffectBlock raycasts from it.
         /// </summary>
         public virtual void OnConstruct(EDisasterType type)
         {
@@ -493,8 +494,12 @@ namespace Assets.Script.Skill
                 _disasterController = this.gameObject.AddComponent<DisasterController>();
             }
 
-            _initModelSize = _model.transform.localScale.x;
-            _initColliderSize = _collider.radius;
+            if (!_isInitSizeRead)
+            {
+                _initModelSize = _model.transform.localScale.x;
+                _initColliderSize = _collider.radius;
+                _isInitSizeRead = true;
+            }
             _velocity = _initVelocity;
 
             _scale = DisasterManager.Instance.GetDisasterScale(type);
