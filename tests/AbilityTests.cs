@@ -20,8 +20,13 @@ public class AbilityTests
     public void AbilityMapShowsPricesInvestsAndUnlocksFurtherAbilities()
     {
         StartScenario1();
+        // With no region selected, the first open shows tab 1 and an icon can be chosen.
+        Program.Run("tap 20 700");
+        Assert.Equal(-1, WorldManager.Instance.GetCurrentSelectRegion());
         Harness.Call("Panel_InGameHUD.OnClickAbility");
         Assert.Equal(TimeManager.EGameState.GAME_PAUSE, State);
+        Harness.Tap("AbilityIcon_1201");
+        Assert.Contains("TitleText: Export 1201", Harness.Show());
         Harness.Call("Panel_AbilityMap.OnClickTab", "1");
         Harness.Frames(30);
         Harness.Tap("AbilityIcon_1101");

@@ -214,9 +214,10 @@ namespace Assets.Script.UI
                 selectIndex = 1;
             }
             // Region ids double as tab numbers. The selected region picks the tab; 0 (nothing
-            // selected) or any value outside 1..6 falls to default and leaves the tab and panel
-            // position as they were.
-            selectIndex = ChooseIndex();
+            // selected) keeps tab 1 on the first open; otherwise it, like any value outside 1..6,
+            // falls to default and leaves the tab and panel position as they were.
+            int chosenIndex = ChooseIndex();
+            if (chosenIndex != 0) selectIndex = chosenIndex;
 
             if (selectIndex != -1)
             {
@@ -706,16 +707,17 @@ namespace Assets.Script.UI
             // Drag bounds are the box around all tab positions, widened by the offsets. For tab x
             // positions {-300, 200, 500} and X_offset 20, the panel can be dragged from x -320 to
             // 520.
-            minLocalX = maxLocalX = minLocalY = maxLocalY = 0f;
+            minLocalX = maxLocalX = PanelPositions[0].x;
+            minLocalY = maxLocalY = PanelPositions[0].y;
             foreach(Vector3 pos in PanelPositions)
             {
-                if (minLocalX == 0f || pos.x < minLocalX)
+                if (pos.x < minLocalX)
                     minLocalX = pos.x;
-                if (maxLocalX == 0f || pos.x > maxLocalX)
+                if (pos.x > maxLocalX)
                     maxLocalX = pos.x;
-                if (minLocalY == 0f || pos.y < minLocalY)
+                if (pos.y < minLocalY)
                     minLocalY = pos.y;
-                if (maxLocalY == 0f || pos.y > maxLocalY)
+                if (pos.y > maxLocalY)
                     maxLocalY = pos.y;
             }
             minLocalX -= X_offset;
