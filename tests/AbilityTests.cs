@@ -206,9 +206,30 @@ public class AbilityTests
         Harness.Call("Panel_Info.OnClickLeft");
         Harness.Frames(30);
         Assert.Equal(2, info.m_nCurrentPageNum);
+        // A slow drag let go past the right end turns to the next page, past the left end to the previous.
+        SlowDrag(info, -2700f);
+        Assert.Equal(0, info.m_nCurrentPageNum);
+        SlowDrag(info, 100f);
+        Assert.Equal(2, info.m_nCurrentPageNum);
+        Assert.Equal(-1280f, info.contentTran.anchoredPosition.x);
         Harness.Call("Panel_Info.OnClickClose");
         Assert.False(info.gameObject.activeSelf);
         Assert.Equal(TimeManager.EGameState.GAME_ON, State);
+        // With no region selected, the pages open on the world.
+        Program.Run("tap 20 700");
+        Harness.Call("Panel_InGameHUD.OnClickInfo");
+        Harness.Frames(2);
+        Assert.True(info.isWorld);
+    }
+
+    /// <summary>A drag that leaves the strip at x and rests there a frame before it is let go.</summary>
+    static void SlowDrag(Panel_Info info, float x)
+    {
+        Harness.Call("Panel_Info.OnStartDrag");
+        info.contentTran.anchoredPosition = new Vector2(x, 0f);
+        Harness.Frames(2);
+        Harness.Call("Panel_Info.OnEndDrag");
+        Harness.Frames(30);
     }
 
     [Fact]

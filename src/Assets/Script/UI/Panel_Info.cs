@@ -144,7 +144,8 @@ public class Panel_Info : UIPanelBase {
 
 
 
-        OnClickTab((int)Assets.Script.Manager.WorldManager.Instance.GetCurrentSelectRegion());
+        // With no region selected (-1), the World tab (0) opens.
+        OnClickTab(Mathf.Max(0, (int)Assets.Script.Manager.WorldManager.Instance.GetCurrentSelectRegion()));
 
 
         ChangeOrder();
@@ -385,13 +386,13 @@ public class Panel_Info : UIPanelBase {
             m_fConentTargetPosX = -1280;
         }
         else if (fRelativeDis <= -2f) {
-            m_nCurrentPageNum = (m_nCurrentPageNum + 2) % m_nPageNum;
-            m_fConentTargetPosX = -3840;
+            m_nCurrentPageNum = (m_nCurrentPageNum + 1) % m_nPageNum;
+            m_fConentTargetPosX = -2560;
             isChange = true;
         }
         else if (fRelativeDis >= 0f) {
-            m_nCurrentPageNum = (m_nCurrentPageNum + 1) % m_nPageNum;
-            m_fConentTargetPosX = m_fPageOriginalWidth;
+            m_nCurrentPageNum = (m_nCurrentPageNum + 2) % m_nPageNum;
+            m_fConentTargetPosX = 0;
             isChange = true;        }
 
     }
