@@ -100,10 +100,16 @@ public class AbilityTests
         Assert.Equal(0, WorldManager.Instance.GetRegionDictionary()[3].CoinPopupTurns);
         Assert.Equal(Mathf.CeilToInt(WorldManager.Instance.OneCoinValue / 4f), region1.CoinPopupTurns);
         WorldManager.Instance.currentWorldReaction.abilityProfitModifierDic.Clear();
+        // A passed ban holds from the moment the game is loaded.
+        WorldManager.Instance.currentWorldReaction.banAbilityDic[2101] = true;
+        NextMonth();
         SaveLoadManager.Instance.Save();
         Harness.Boot(data);
         ScenarioManager.Instance.IsStartNewGame = false;
         Harness.Call("Panel_StartMenu.OnClickLoad");
+        for (int i = 0; i < 300 && (AbilityManager.Instance == null || AbilityManager.Instance.LearntAbilities.Count == 0); i++)
+            Harness.Frames(1);
+        Assert.True(AbilityManager.Instance.AbilityDictionary[2101].IsBan);
         Harness.Frames(300);
         Assert.Equal(new List<int> { 1101 }, AbilityManager.Instance.LearntAbilities);
         Assert.True(AbilityManager.Instance.LearntProductAbilities.ContainsKey(1));

@@ -855,6 +855,9 @@ namespace Assets.Script.Manager
             // This replays _AddAbilityStoreInfo for every saved id, so the aggregates are rebuilt
             // without charging dark force again and without bumping the generate counters.
             _InitLearntAbilities();
+            // The rebuilt table holds no world reaction modifiers; the loaded reactions put back
+            // their prices, carbon and bans at once, not at the next month.
+            WorldManager.Instance.ApplyReactionModifiers();
         }
         #endregion
     }

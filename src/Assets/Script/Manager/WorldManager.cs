@@ -434,7 +434,7 @@ namespace Assets.Script.Manager
             _lastTemperature = WorldTemperature;
             _StartWorldReactions();
             _worldReactionManager.UpdatePerPeriod();
-            _ApplyReactionModifiers();
+            ApplyReactionModifiers();
             _UpdateTokenDisasters();
             foreach (var turns in _awarenessPreventTurns.Values) if (turns[0] > 0) turns[0]--;
             foreach (var city in m_sourceNodeDictionary.Values.ToList()) city.OnUpdate();
@@ -506,7 +506,7 @@ namespace Assets.Script.Manager
         }
 
         /// <summary>The price, carbon and ban modifiers the passed reactions put on each ability.</summary>
-        protected void _ApplyReactionModifiers()
+        public void ApplyReactionModifiers()
         {
             var r = currentWorldReaction;
             foreach (var ability in AbilityManager.Instance.AbilityDictionary.Values)
